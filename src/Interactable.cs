@@ -1,0 +1,117 @@
+using System;
+using UnityEngine;
+using UnityEngine.Events;
+
+public partial class Interactable : MonoBehaviour
+{
+    public Interactable.InteractableType myType;
+
+    public LayerMask triggerMask;
+
+    public UnityEvent onTriggerEnter;
+
+    public ParticleSystem effect;
+
+    public MeshRenderer mesh;
+
+    public Rigidbody rg;
+
+    private bool isDone;
+
+    public enum InteractableType
+    {
+        Trigger,
+        Finish,
+        Coin,
+        Key
+    }
+
+    public void Start()
+    {
+        if (this.myType == Interactable.InteractableType.Coin)
+        {
+            base.StartCoroutine(this.Anim());
+            return;
+        }
+        if (this.myType == Interactable.InteractableType.Key)
+        {
+            base.StartCoroutine(this.Spin());
+        }
+    }
+
+    public void OnTriggerEnter(Collider other)
+    {
+        // Tests the bit for the other collider's layer, so layer 8 checks mask bit 256. Layers
+        // outside the mask are ignored.
+        if (((1 << other.gameObject.layer) & this.triggerMask.value) == 0)
+        {
+            return;
+        }
+        if (this.myType == Interactable.InteractableType.Coin || this.myType == Interactable.InteractableType.Key)
+        {
+            // The mesh hides at once and the collider is disabled, so one pickup fires only once.
+            // The object itself lasts another 0.5 s.
+            this.mesh.enabled = false;
+            if (this.effect)
+            {
+                this.effect.Play();
+            }
+            this.enabled = false;
+            this.isDone = false;
+            base.GetComponent<Collider>().enabled = false;
+            UnityEvent triggerEvent = this.onTriggerEnter;
+            if (triggerEvent != null)
+            {
+                triggerEvent.Invoke();
+            }
+            UnityEngine.Object.Destroy(base.gameObject, 0.5f);
+            return;
+        }
+        UnityEvent enterEvent = this.onTriggerEnter;
+        if (enterEvent == null)
+        {
+            return;
+        }
+        enterEvent.Invoke();
+    }
+
+    public void OnTriggerStay(Collider other)
+    {
+        // Finish does not check triggerMask, so any staying collider fires it. Disabling the
+        // collider stops repeats.
+        if (this.myType == Interactable.InteractableType.Finish)
+        {
+            base.GetComponent<Collider>().enabled = false;
+            UnityEvent triggerEvent = this.onTriggerEnter;
+            if (triggerEvent == null)
+            {
+                return;
+            }
+            triggerEvent.Invoke();
+        }
+    }
+
+    private void OnTriggerExit(Collider other)
+    {
+        if ((this.myType == Interactable.InteractableType.Coin || this.myType == Interactable.InteractableType.Key) && !this.isDone)
+        {
+            this.isDone = true;
+        }
+    }
+
+    private void OnDisable()
+    {
+        this.enabled = false;
+    }
+
+    private void OnDrawGizmos()
+    {
+        Gizmos.color = Color.red;
+        // Only keys draw a red one-unit cube.
+        if (this.myType != Interactable.InteractableType.Key)
+        {
+            return;
+        }
+        Gizmos.DrawCube(base.transform.position, new Vector3(1f, 1f, 1f));
+    }
+}

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.Serialization;
+
+public class StageManager : MonoBehaviour
+{
+    public StageManager.OutType outType;
+
+    public List<Stage> stages;
+
+    public Stage currentStage;
+
+    public void Initialize(int number, string banned)
+    {
+    }
+
+    public void InstantiateStage(int number, string banned)
+    {
+        // banned is ignored. number must be a valid index into stages or the list throws.
+        // LoadScene replaces all open scenes.
+        SceneManager.LoadScene(SceneManager.GetSceneByBuildIndex(this.stages[number].targetScene).name);
+    }
+
+    /// <summary>
+    /// Not read in the code here.
+    /// </summary>
+    public enum OutType
+    {
+        Mix,
+        Repeat
+    }
+}

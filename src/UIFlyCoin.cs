@@ -1,0 +1,30 @@
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+
+public class UIFlyCoin : MonoBehaviour 
+{
+    public Image image;
+
+    public void FlyCoins(int coins) 
+    {
+        // Integer division: a width of 1080 gives 720.
+        float targetX = transform.position.x - Screen.width * 2 / 3;
+        float targetY = transform.position.y - Screen.height * 2 / 3;
+
+        // A copy flies, so the template image stays for later calls.
+        Image coinImage = Instantiate(image, image.transform.parent);
+
+        coinImage.gameObject.SetActive(true);
+        coinImage.rectTransform.anchoredPosition = new Vector2(0, 0);
+
+        coinImage.rectTransform.DOAnchorPos(new Vector2(targetX, targetY), 1).OnComplete(() => 
+        {
+            GameObject.Destroy(coinImage.gameObject);
+            GameObject.Destroy(coinImage);
+            // Coins are credited only when the flight ends.
+            Game.data.coins += coins;
+            Game.audio.CoinPing(0);
+        });
+    }
+}

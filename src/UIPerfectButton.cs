@@ -1,0 +1,72 @@
+using DG.Tweening;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UIPerfectButton : MonoBehaviour
+{
+    public float blinkDuration;
+
+    public float flashStartTime;
+    public float flashDuration;
+    public float flashFade;
+
+    public float scaleStartTime;
+    public float scaleDuration;
+    public float scale;
+
+    public float delay;
+
+    public Image flare, flash; //Used to create a blink animation
+    public Sprite normalButton, disabledButton; //The type of buttons in the composition
+    public TextMeshProUGUI buttonText; // The display text
+    public Button button;
+
+    public bool playOnAwake;
+    public bool isPlaying = false; //To check if the animation is ready to play
+
+    private Vector3 lastScale = new Vector3();
+    private Sequence sequence;
+
+
+    /// <summary>
+    /// Without playOnAwake, the object is deactivated if it carries a PerfectScreen.
+    /// </summary>
+    public void Awake()
+    {
+        if (playOnAwake)
+            Play();
+        else if (GetComponent<PerfectScreen>() != null)
+        {
+            GetComponent<PerfectScreen>().gameObject.SetActive(false);
+        }
+    }
+
+    //Play the main animation
+    public void Play()
+    {
+     Restart();
+    }
+
+    //Stop by killing the current tween
+    public void Stop()
+    {
+        // Killing the previous sequence keeps two animations from running at once.
+        if (sequence != null)
+            sequence.Kill();
+
+        // The scale is reset to lastScale only while isPlaying is false. lastScale starts at
+        // Vector3.zero.
+        if (!isPlaying)
+        {
+            gameObject.transform.localScale = lastScale;
+        }
+    }
+
+    public void Restart()
+    {
+        Stop();
+
+        sequence = DOTween.Sequence();
+    }
+}

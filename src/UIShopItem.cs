@@ -1,0 +1,31 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "Shop_Item", menuName = "Zomboss/Shop_Item", order = 0)]
+public class UIShopItem : ScriptableObject, ISkin 
+{
+    public bool unlocked = false;
+    public Sprite lockedIcon;
+    public Sprite unlockedIcon;
+    public Vector3 iconRotation;
+    public Vector3 iconScale;
+    public float weight;
+    public UIShopSlot usedSlot;
+
+    /// <summary>
+    /// Also swaps the slot icon to match the lock state.
+    /// </summary>
+    public void UnlockSkin(bool _unlocked) 
+    {
+        unlocked = _unlocked;
+        usedSlot.icon.sprite = _unlocked ? unlockedIcon : lockedIcon;
+        // Adds the name only once. Locking never removes it from the list.
+        if(_unlocked && _unlocked != PlayerRecord.unlockedItems.Contains(name))
+        {
+            PlayerRecord.unlockedItems.Add(name);
+        }
+    }
+
+    public string GetSkinName() => name;
+    public Sprite GetSkinIcon() => unlockedIcon;
+    public GameObject GetSkinPreview() => usedSlot.preview;
+}
