@@ -1,0 +1,97 @@
+// Stand-in for the Unity engine's Bounds (UnityEngine): axis-aligned box from center and extents.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Bounds : IEquatable<Bounds>
+    {
+        Vector3 m_Center;
+        Vector3 m_Extents;
+
+        public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
+
+        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+        public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
+        public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
+        public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
+        public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
+
+        public void SetMinMax(Vector3 min, Vector3 max)
+        {
+            m_Extents = (max - min) * 0.5f;
+            m_Center = min + m_Extents;
+        }
+
+        public bool Contains(Vector3 point)
+        {
+            Vector3 lo = min, hi = max;
+            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
+        }
+
+        public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
+
+        public void Encapsulate(Bounds bounds)
+        {
+            Encapsulate(bounds.min);
+            Encapsulate(bounds.max);
+        }
+
+        public void Expand(float amount) => m_Extents += new Vector3(amount, amount, amount) * 0.5f;
+
+        public bool Intersects(Bounds other)
+        {
+            Vector3 a0 = min, a1 = max, b0 = other.min, b1 = other.max;
+            return a0.x <= b1.x && a1.x >= b0.x && a0.y <= b1.y && a1.y >= b0.y && a0.z <= b1.z && a1.z >= b0.z;
+        }
+
+        // The point of the box nearest to point (point itself when inside).
+        public Vector3 ClosestPoint(Vector3 point)
+        {
+            Vector3 lo = min, hi = max;
+            return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
+        }
+
+        public float SqrDistance(Vector3 point) => (ClosestPoint(point) - point).sqrMagnitude;
+
+        public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
+
+        // Slab test; distance is 0 when the ray starts inside.
+        public bool IntersectRay(Ray ray, out float distance)
+        {
+            float tMin = 0f, tMax = float.PositiveInfinity;
+            Vector3 lo = min, hi = max, o = ray.origin, d = ray.direction;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Math.Abs(d[i]) < 1e-12f)
+                {
+                    if (o[i] < lo[i] || o[i] > hi[i])
+                    {
+                        distance = 0f;
+                        return false;
+                    }
+                    continue;
+                }
+                float t1 = (lo[i] - o[i]) / d[i];
+                float t2 = (hi[i] - o[i]) / d[i];
+                tMin = Math.Max(tMin, Math.Min(t1, t2));
+                tMax = Math.Min(tMax, Math.Max(t1, t2));
+                if (tMin > tMax)
+                {
+                    distance = 0f;
+                    return false;
+                }
+            }
+            distance = tMin;
+            return true;
+        }
+
+        public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.extents == b.extents;
+        public static bool operator !=(Bounds a, Bounds b) => !(a == b);
+
+        public bool Equals(Bounds other) => m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents);
+        public override bool Equals(object other) => other is Bounds b && Equals(b);
+        public override int GetHashCode() => HashCode.Combine(m_Center, m_Extents);
+        public override string ToString() => string.Format("Center: {0}, Extents: {1}", m_Center, m_Extents);
+    }
+}

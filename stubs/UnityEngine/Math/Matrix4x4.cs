@@ -1,0 +1,204 @@
+// Stand-in for the Unity engine's Matrix4x4 (UnityEngine): column-major 4x4 transform matrix.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Matrix4x4 : IEquatable<Matrix4x4>
+    {
+        // mRC: row R, column C.
+        public float m00, m10, m20, m30;
+        public float m01, m11, m21, m31;
+        public float m02, m12, m22, m32;
+        public float m03, m13, m23, m33;
+
+        public static Matrix4x4 identity
+        {
+            get
+            {
+                Matrix4x4 m = default;
+                m.m00 = m.m11 = m.m22 = m.m33 = 1f;
+                return m;
+            }
+        }
+
+        public static Matrix4x4 zero => default;
+
+        // Column-major index: row + column * 4.
+        public float this[int index]
+        {
+            get
+            {
+                switch (index)
+                {
+                    case 0: return m00; case 1: return m10; case 2: return m20; case 3: return m30;
+                    case 4: return m01; case 5: return m11; case 6: return m21; case 7: return m31;
+                    case 8: return m02; case 9: return m12; case 10: return m22; case 11: return m32;
+                    case 12: return m03; case 13: return m13; case 14: return m23; case 15: return m33;
+                    default: throw new IndexOutOfRangeException("Invalid matrix index!");
+                }
+            }
+            set
+            {
+                switch (index)
+                {
+                    case 0: m00 = value; break; case 1: m10 = value; break; case 2: m20 = value; break; case 3: m30 = value; break;
+                    case 4: m01 = value; break; case 5: m11 = value; break; case 6: m21 = value; break; case 7: m31 = value; break;
+                    case 8: m02 = value; break; case 9: m12 = value; break; case 10: m22 = value; break; case 11: m32 = value; break;
+                    case 12: m03 = value; break; case 13: m13 = value; break; case 14: m23 = value; break; case 15: m33 = value; break;
+                    default: throw new IndexOutOfRangeException("Invalid matrix index!");
+                }
+            }
+        }
+
+        public float this[int row, int column]
+        {
+            get { return this[row + column * 4]; }
+            set { this[row + column * 4] = value; }
+        }
+
+        public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
+        public Vector4 GetRow(int index) => new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
+
+        public void SetColumn(int index, Vector4 column)
+        {
+            this[0, index] = column.x;
+            this[1, index] = column.y;
+            this[2, index] = column.z;
+            this[3, index] = column.w;
+        }
+
+        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+        {
+            Matrix4x4 m = identity;
+            Vector3 c0 = q * new Vector3(s.x, 0f, 0f);
+            Vector3 c1 = q * new Vector3(0f, s.y, 0f);
+            Vector3 c2 = q * new Vector3(0f, 0f, s.z);
+            m.SetColumn(0, new Vector4(c0.x, c0.y, c0.z, 0f));
+            m.SetColumn(1, new Vector4(c1.x, c1.y, c1.z, 0f));
+            m.SetColumn(2, new Vector4(c2.x, c2.y, c2.z, 0f));
+            m.SetColumn(3, new Vector4(pos.x, pos.y, pos.z, 1f));
+            return m;
+        }
+
+        // Length of each basis column (sign lost, as in Unity for the usual case).
+        public Vector3 lossyScale => new Vector3(((Vector3)GetColumn(0)).magnitude, ((Vector3)GetColumn(1)).magnitude, ((Vector3)GetColumn(2)).magnitude);
+
+        public Quaternion rotation => Quaternion.LookRotation(GetColumn(2), GetColumn(1));
+
+        public Matrix4x4 inverse
+        {
+            get
+            {
+                // Inverse by cofactors (adjugate / determinant); zero matrix when singular.
+                float[] a = new float[16];
+                for (int i = 0; i < 16; i++)
+                {
+                    a[i] = this[i / 4, i % 4];
+                }
+                float[] inv = new float[16];
+                for (int r = 0; r < 4; r++)
+                {
+                    for (int c = 0; c < 4; c++)
+                    {
+                        // inv[r, c] = cofactor(c, r) / det
+                        inv[r * 4 + c] = Cofactor(a, c, r);
+                    }
+                }
+                float det = 0f;
+                for (int c = 0; c < 4; c++)
+                {
+                    det += a[c] * inv[c * 4];
+                }
+                if (Math.Abs(det) < 1e-30f)
+                {
+                    return zero;
+                }
+                Matrix4x4 m = default;
+                for (int i = 0; i < 16; i++)
+                {
+                    m[i / 4, i % 4] = inv[i] / det;
+                }
+                return m;
+            }
+        }
+
+        // a is row-major; signed minor of element (row, col).
+        static float Cofactor(float[] a, int row, int col)
+        {
+            float[] m = new float[9];
+            int k = 0;
+            for (int r = 0; r < 4; r++)
+            {
+                if (r == row) continue;
+                for (int c = 0; c < 4; c++)
+                {
+                    if (c == col) continue;
+                    m[k++] = a[r * 4 + c];
+                }
+            }
+            float det3 = m[0] * (m[4] * m[8] - m[5] * m[7]) - m[1] * (m[3] * m[8] - m[5] * m[6]) + m[2] * (m[3] * m[7] - m[4] * m[6]);
+            return ((row + col) % 2 == 0) ? det3 : -det3;
+        }
+
+        public Vector3 MultiplyPoint(Vector3 p)
+        {
+            Vector3 r = MultiplyPoint3x4(p);
+            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
+            return w != 0f && w != 1f ? r / w : r;
+        }
+
+        public Vector3 MultiplyPoint3x4(Vector3 p)
+        {
+            return new Vector3(
+                m00 * p.x + m01 * p.y + m02 * p.z + m03,
+                m10 * p.x + m11 * p.y + m12 * p.z + m13,
+                m20 * p.x + m21 * p.y + m22 * p.z + m23);
+        }
+
+        public Vector3 MultiplyVector(Vector3 v)
+        {
+            return new Vector3(
+                m00 * v.x + m01 * v.y + m02 * v.z,
+                m10 * v.x + m11 * v.y + m12 * v.z,
+                m20 * v.x + m21 * v.y + m22 * v.z);
+        }
+
+        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
+        {
+            Matrix4x4 m = default;
+            for (int r = 0; r < 4; r++)
+            {
+                for (int c = 0; c < 4; c++)
+                {
+                    m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
+                }
+            }
+            return m;
+        }
+
+        public static Vector4 operator *(Matrix4x4 m, Vector4 v)
+        {
+            return new Vector4(
+                m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
+                m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
+                m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
+                m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
+        }
+
+        public static bool operator ==(Matrix4x4 a, Matrix4x4 b) => a.Equals(b);
+        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) => !a.Equals(b);
+
+        public bool Equals(Matrix4x4 other)
+        {
+            for (int i = 0; i < 16; i++)
+            {
+                if (!this[i].Equals(other[i])) return false;
+            }
+            return true;
+        }
+
+        public override bool Equals(object other) => other is Matrix4x4 m && Equals(m);
+        public override int GetHashCode() => HashCode.Combine(GetColumn(0), GetColumn(1), GetColumn(2), GetColumn(3));
+    }
+}
