@@ -37,8 +37,6 @@ namespace UnityEngine
             Encapsulate(bounds.max);
         }
 
-        public void Expand(float amount) => m_Extents += new Vector3(amount, amount, amount) * 0.5f;
-
         public bool Intersects(Bounds other)
         {
             Vector3 a0 = min, a1 = max, b0 = other.min, b1 = other.max;
@@ -51,8 +49,6 @@ namespace UnityEngine
             Vector3 lo = min, hi = max;
             return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
         }
-
-        public float SqrDistance(Vector3 point) => (ClosestPoint(point) - point).sqrMagnitude;
 
         public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
 

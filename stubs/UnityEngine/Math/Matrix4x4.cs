@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Matrix4x4 (UnityEngine): column-major 4x4 transform matrix.
 using System;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -24,32 +25,14 @@ namespace UnityEngine
 
         public static Matrix4x4 zero => default;
 
-        // Column-major index: row + column * 4.
+        // Column-major index: row + column * 4 (the fields are declared in that order).
         public float this[int index]
         {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return m00; case 1: return m10; case 2: return m20; case 3: return m30;
-                    case 4: return m01; case 5: return m11; case 6: return m21; case 7: return m31;
-                    case 8: return m02; case 9: return m12; case 10: return m22; case 11: return m32;
-                    case 12: return m03; case 13: return m13; case 14: return m23; case 15: return m33;
-                    default: throw new IndexOutOfRangeException("Invalid matrix index!");
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0: m00 = value; break; case 1: m10 = value; break; case 2: m20 = value; break; case 3: m30 = value; break;
-                    case 4: m01 = value; break; case 5: m11 = value; break; case 6: m21 = value; break; case 7: m31 = value; break;
-                    case 8: m02 = value; break; case 9: m12 = value; break; case 10: m22 = value; break; case 11: m32 = value; break;
-                    case 12: m03 = value; break; case 13: m13 = value; break; case 14: m23 = value; break; case 15: m33 = value; break;
-                    default: throw new IndexOutOfRangeException("Invalid matrix index!");
-                }
-            }
+            get { return Unsafe.Add(ref m00, CheckIndex(index)); }
+            set { Unsafe.Add(ref m00, CheckIndex(index)) = value; }
         }
+
+        static int CheckIndex(int index) => (uint)index < 16u ? index : throw new IndexOutOfRangeException("Invalid matrix index!");
 
         public float this[int row, int column]
         {
@@ -58,7 +41,6 @@ namespace UnityEngine
         }
 
         public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-        public Vector4 GetRow(int index) => new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
 
         public void SetColumn(int index, Vector4 column)
         {
@@ -84,61 +66,47 @@ namespace UnityEngine
         // Length of each basis column (sign lost, as in Unity for the usual case).
         public Vector3 lossyScale => new Vector3(((Vector3)GetColumn(0)).magnitude, ((Vector3)GetColumn(1)).magnitude, ((Vector3)GetColumn(2)).magnitude);
 
-        public Quaternion rotation => Quaternion.LookRotation(GetColumn(2), GetColumn(1));
-
+        // Gauss-Jordan elimination with partial pivoting; the zero matrix when singular.
         public Matrix4x4 inverse
         {
             get
             {
-                // Inverse by cofactors (adjugate / determinant); zero matrix when singular.
-                float[] a = new float[16];
-                for (int i = 0; i < 16; i++)
+                Matrix4x4 a = this, inv = identity;
+                for (int c = 0; c < 4; c++)
                 {
-                    a[i] = this[i / 4, i % 4];
-                }
-                float[] inv = new float[16];
-                for (int r = 0; r < 4; r++)
-                {
-                    for (int c = 0; c < 4; c++)
+                    int p = c;
+                    for (int r = c + 1; r < 4; r++)
                     {
-                        // inv[r, c] = cofactor(c, r) / det
-                        inv[r * 4 + c] = Cofactor(a, c, r);
+                        if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
+                    }
+                    if (Math.Abs(a[p, c]) < 1e-30f)
+                    {
+                        return zero;
+                    }
+                    for (int k = 0; k < 4; k++)
+                    {
+                        (a[c, k], a[p, k]) = (a[p, k], a[c, k]);
+                        (inv[c, k], inv[p, k]) = (inv[p, k], inv[c, k]);
+                    }
+                    float d = a[c, c];
+                    for (int k = 0; k < 4; k++)
+                    {
+                        a[c, k] /= d;
+                        inv[c, k] /= d;
+                    }
+                    for (int r = 0; r < 4; r++)
+                    {
+                        float f = a[r, c];
+                        if (r == c || f == 0f) continue;
+                        for (int k = 0; k < 4; k++)
+                        {
+                            a[r, k] -= f * a[c, k];
+                            inv[r, k] -= f * inv[c, k];
+                        }
                     }
                 }
-                float det = 0f;
-                for (int c = 0; c < 4; c++)
-                {
-                    det += a[c] * inv[c * 4];
-                }
-                if (Math.Abs(det) < 1e-30f)
-                {
-                    return zero;
-                }
-                Matrix4x4 m = default;
-                for (int i = 0; i < 16; i++)
-                {
-                    m[i / 4, i % 4] = inv[i] / det;
-                }
-                return m;
+                return inv;
             }
-        }
-
-        // a is row-major; signed minor of element (row, col).
-        static float Cofactor(float[] a, int row, int col)
-        {
-            float[] m = new float[9];
-            int k = 0;
-            for (int r = 0; r < 4; r++)
-            {
-                if (r == row) continue;
-                for (int c = 0; c < 4; c++)
-                {
-                    if (c == col) continue;
-                    m[k++] = a[r * 4 + c];
-                }
-            }
-            float det3 = m[0] * (m[4] * m[8] - m[5] * m[7]) - m[1] * (m[3] * m[8] - m[5] * m[6]) + m[2] * (m[3] * m[7] - m[4] * m[6]);
-            return ((row + col) % 2 == 0) ? det3 : -det3;
         }
 
         public Vector3 MultiplyPoint(Vector3 p)

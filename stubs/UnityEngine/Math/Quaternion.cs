@@ -58,7 +58,7 @@ namespace UnityEngine
             {
                 angle += 360f;
             }
-            return angle >= 360f ? 0f : angle;
+            return angle >= 360f || angle == 0f ? 0f : angle;
         }
 
         // Rotates z degrees around z, then x around x, then y around y.

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Vector3 (UnityEngine): 3D vector math with Unity's formulas.
 using System;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -16,27 +17,11 @@ namespace UnityEngine
 
         public float this[int index]
         {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return x;
-                    case 1: return y;
-                    case 2: return z;
-                    default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0: x = value; break;
-                    case 1: y = value; break;
-                    case 2: z = value; break;
-                    default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
-                }
-            }
+            get { return Unsafe.Add(ref x, CheckIndex(index)); }
+            set { Unsafe.Add(ref x, CheckIndex(index)) = value; }
         }
+
+        static int CheckIndex(int index) => (uint)index < 3u ? index : throw new IndexOutOfRangeException("Invalid Vector3 index!");
 
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
         public static Vector3 one => new Vector3(1f, 1f, 1f);
@@ -51,7 +36,6 @@ namespace UnityEngine
         public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
         public Vector3 normalized => Normalize(this);
 
-        public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
         public void Normalize() { this = Normalize(this); }
         public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
 
@@ -95,12 +79,6 @@ namespace UnityEngine
         {
             float sqr = v.sqrMagnitude;
             return sqr > maxLength * maxLength ? v / (float)Math.Sqrt(sqr) * maxLength : v;
-        }
-
-        public static Vector3 Project(Vector3 v, Vector3 onNormal)
-        {
-            float sqr = Dot(onNormal, onNormal);
-            return sqr < Mathf.Epsilon ? zero : onNormal * (Dot(v, onNormal) / sqr);
         }
 
         public static Vector3 ProjectOnPlane(Vector3 v, Vector3 planeNormal)
