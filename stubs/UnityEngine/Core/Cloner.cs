@@ -76,6 +76,7 @@ namespace UnityEngine
             typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(ScriptableObject), typeof(Transform), typeof(object)
         };
 
+        static bool Marked(Type t) => t.IsDefined(typeof(SerializableAttribute), false);
         static bool IsStub(Type t) => t.Assembly == typeof(Object).Assembly;
 
         static FieldInfo[] Fields(Type type)
@@ -85,7 +86,7 @@ namespace UnityEngine
             for (Type t = type; t != null && !coreBases.Contains(t); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
-                    if (f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                     if (!IsStub(t) && (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || !Serializable(f.FieldType))) continue;
                     list.Add(f);
                 }
@@ -98,7 +99,7 @@ namespace UnityEngine
             if (t.IsArray) return Serializable(t.GetElementType());
             if (t.IsGenericType && (t.GetGenericTypeDefinition() == typeof(List<>) || t.GetGenericTypeDefinition() == typeof(Dictionary<,>)))
                 return Array.TrueForAll(t.GetGenericArguments(), Serializable);
-            return t.IsClass && !t.IsAbstract && (t.IsSerializable || IsStub(t));
+            return t.IsClass && !t.IsAbstract && (Marked(t) || IsStub(t));
         }
 
         internal static void CopyFields(object src, object dst, Func<Object, Object> remap) => CopyFields(src, dst, remap, 0);
@@ -132,7 +133,7 @@ namespace UnityEngine
                 foreach (DictionaryEntry e in (IDictionary)v) copy[CopyValue(e.Key, remap, depth + 1)] = CopyValue(e.Value, remap, depth + 1);
                 return copy;
             }
-            if (!t.IsSerializable && !IsStub(t)) return v;    // a stand-in's reference to a plain object: shared
+            if (!Marked(t) && !IsStub(t)) return v;    // a stand-in's reference to a plain object: shared
             object obj = Object.Create(t);
             CopyFields(v, obj, remap, depth + 1);
             return obj;

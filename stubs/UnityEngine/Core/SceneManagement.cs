@@ -13,10 +13,9 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        static Scene active = Named(0);
-
         // Stand-in only: scene names by build index (a missing one is "Scene<index>").
         public static string[] scenesInBuild = new string[0];
+        static Scene active = Named(0);
         // Stand-in only: the last scene LoadScene was asked for (null before any).
         public static string LastLoadedScene { get; private set; }
 
