@@ -102,6 +102,24 @@ namespace UnityEngine
             return t.IsClass && !t.IsAbstract && (Marked(t) || IsStub(t));
         }
 
+        // Unity's serializer never leaves a serialized string, array, List or [Serializable] class field null:
+        // a new game component or ScriptableObject gets "", empty collections and new instances (not Object refs).
+        internal static void InitSerialized(object obj, int depth = 0)
+        {
+            if (IsStub(obj.GetType()) || depth > 7) return;
+            foreach (FieldInfo f in Fields(obj.GetType()))
+            {
+                Type t = f.FieldType;
+                if (f.GetValue(obj) != null || t.IsValueType || typeof(Object).IsAssignableFrom(t)) continue;
+                object v = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0)
+                    : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(t)
+                    : Marked(t) && !t.IsGenericTypeDefinition ? Object.Create(t) : null;
+                if (v == null) continue;
+                if (!t.IsArray && !(v is IList) && !(v is string)) InitSerialized(v, depth + 1);
+                f.SetValue(obj, v);
+            }
+        }
+
         internal static void CopyFields(object src, object dst, Func<Object, Object> remap) => CopyFields(src, dst, remap, 0);
 
         static void CopyFields(object src, object dst, Func<Object, Object> remap, int depth)

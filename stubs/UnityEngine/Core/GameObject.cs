@@ -77,6 +77,7 @@ namespace UnityEngine
             try { c = (Component)Create(type); }
             finally { adding = prev; }
             c.go = this;
+            Cloner.InitSerialized(c);
             components.Add(c);
             if (c is Behaviour b) EngineLoop.behaviours.Add(b);
             return c;

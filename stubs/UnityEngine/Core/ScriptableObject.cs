@@ -10,6 +10,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Create(type);
+            Cloner.InitSerialized(so);
             EngineLoop.AwakeAsset(so);
             return so;
         }
