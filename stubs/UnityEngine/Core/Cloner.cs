@@ -76,7 +76,7 @@ namespace UnityEngine
             typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(ScriptableObject), typeof(Transform), typeof(object)
         };
 
-        static bool Marked(Type t) => t.IsDefined(typeof(SerializableAttribute), false);
+        static bool Marked(Type t) => t.IsDefined(typeof(SerializableAttribute), false) && !(t.Namespace ?? "").StartsWith("System");
         static bool IsStub(Type t) => t.Assembly == typeof(Object).Assembly;
 
         static FieldInfo[] Fields(Type type)
@@ -151,7 +151,13 @@ namespace UnityEngine
                 foreach (DictionaryEntry e in (IDictionary)v) copy[CopyValue(e.Key, remap, depth + 1)] = CopyValue(e.Value, remap, depth + 1);
                 return copy;
             }
-            if (!Marked(t) && !IsStub(t)) return v;    // a stand-in's reference to a plain object: shared
+            if (!Marked(t) && !IsStub(t))
+            {
+                // other collections with a copy constructor (HashSet...) are copied; any other plain object is shared
+                ConstructorInfo copyCtor = v is IEnumerable && t.IsGenericType
+                    ? t.GetConstructor(new[] { typeof(IEnumerable<>).MakeGenericType(t.GetGenericArguments()[0]) }) : null;
+                return copyCtor != null ? copyCtor.Invoke(new[] { v }) : v;
+            }
             object obj = Object.Create(t);
             CopyFields(v, obj, remap, depth + 1);
             return obj;
