@@ -16,6 +16,9 @@ namespace UnityEngine
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
         public static void LogException(Exception exception, Object context) => LogException(exception);
+        public static void Assert(bool condition, object message = null) { if (!condition) LogError("Assertion failed " + message); }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) { }   // nothing is drawn
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f) { }
     }
 }
 
