@@ -12,23 +12,6 @@ namespace UnityEngine
         public const float Rad2Deg = 180f / PI;
         public static readonly float Epsilon = float.Epsilon;
 
-        // Time.deltaTime for the overloads without a deltaTime argument. Time belongs to the core
-        // stand-in; it is looked up once by name so this folder also builds on its own.
-        static Func<float> deltaTime;
-
-        internal static float DeltaTime
-        {
-            get
-            {
-                if (deltaTime == null)
-                {
-                    var prop = Type.GetType("UnityEngine.Time")?.GetProperty("deltaTime");
-                    deltaTime = prop != null ? (Func<float>)Delegate.CreateDelegate(typeof(Func<float>), prop.GetGetMethod()) : () => 1f / 60f;
-                }
-                return deltaTime();
-            }
-        }
-
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);
         public static float Asin(float f) => (float)Math.Asin(f);
@@ -93,12 +76,12 @@ namespace UnityEngine
 
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
         {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, DeltaTime);
+            return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
         }
 
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
         {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, DeltaTime);
+            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
         }
 
         // Critically damped spring (Game Programming Gems 4, 1.10), never overshooting the target.
@@ -125,12 +108,12 @@ namespace UnityEngine
 
         public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime)
         {
-            return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, Infinity, DeltaTime);
+            return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
         }
 
         public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
         {
-            return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, maxSpeed, DeltaTime);
+            return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
         }
 
         public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)

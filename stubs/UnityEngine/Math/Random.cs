@@ -3,9 +3,16 @@ namespace UnityEngine
 {
     public static class Random
     {
-        // Unity seeds from the clock; this stand-in starts from a fixed seed so runs repeat.
+        // Unity seeds from the clock; this stand-in starts from a fixed seed so runs repeat,
+        // and EngineLoop.Reset() goes back to it.
         public const int DefaultSeed = 0;
         static System.Random rng = new System.Random(DefaultSeed);
+
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Hook()
+        {
+            EngineLoop.Resetting += () => InitState(DefaultSeed);
+        }
 
         public static void InitState(int seed)
         {
