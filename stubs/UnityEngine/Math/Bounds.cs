@@ -50,38 +50,6 @@ namespace UnityEngine
             return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
         }
 
-        public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
-
-        // Slab test; distance is 0 when the ray starts inside.
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            float tMin = 0f, tMax = float.PositiveInfinity;
-            Vector3 lo = min, hi = max, o = ray.origin, d = ray.direction;
-            for (int i = 0; i < 3; i++)
-            {
-                if (Math.Abs(d[i]) < 1e-12f)
-                {
-                    if (o[i] < lo[i] || o[i] > hi[i])
-                    {
-                        distance = 0f;
-                        return false;
-                    }
-                    continue;
-                }
-                float t1 = (lo[i] - o[i]) / d[i];
-                float t2 = (hi[i] - o[i]) / d[i];
-                tMin = Math.Max(tMin, Math.Min(t1, t2));
-                tMax = Math.Min(tMax, Math.Max(t1, t2));
-                if (tMin > tMax)
-                {
-                    distance = 0f;
-                    return false;
-                }
-            }
-            distance = tMin;
-            return true;
-        }
-
         public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.extents == b.extents;
         public static bool operator !=(Bounds a, Bounds b) => !(a == b);
 

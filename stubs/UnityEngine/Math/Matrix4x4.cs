@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 namespace UnityEngine
 {
     [Serializable]
-    public struct Matrix4x4 : IEquatable<Matrix4x4>
+    public struct Matrix4x4
     {
         // mRC: row R, column C.
         public float m00, m10, m20, m30;
@@ -40,7 +40,6 @@ namespace UnityEngine
             set { this[row + column * 4] = value; }
         }
 
-        public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
 
         public void SetColumn(int index, Vector4 column)
         {
@@ -62,9 +61,6 @@ namespace UnityEngine
             m.SetColumn(3, new Vector4(pos.x, pos.y, pos.z, 1f));
             return m;
         }
-
-        // Length of each basis column (sign lost, as in Unity for the usual case).
-        public Vector3 lossyScale => new Vector3(((Vector3)GetColumn(0)).magnitude, ((Vector3)GetColumn(1)).magnitude, ((Vector3)GetColumn(2)).magnitude);
 
         // Gauss-Jordan elimination with partial pivoting; the zero matrix when singular.
         public Matrix4x4 inverse
@@ -144,29 +140,5 @@ namespace UnityEngine
             }
             return m;
         }
-
-        public static Vector4 operator *(Matrix4x4 m, Vector4 v)
-        {
-            return new Vector4(
-                m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-                m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-                m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-                m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-        }
-
-        public static bool operator ==(Matrix4x4 a, Matrix4x4 b) => a.Equals(b);
-        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) => !a.Equals(b);
-
-        public bool Equals(Matrix4x4 other)
-        {
-            for (int i = 0; i < 16; i++)
-            {
-                if (!this[i].Equals(other[i])) return false;
-            }
-            return true;
-        }
-
-        public override bool Equals(object other) => other is Matrix4x4 m && Equals(m);
-        public override int GetHashCode() => HashCode.Combine(GetColumn(0), GetColumn(1), GetColumn(2), GetColumn(3));
     }
 }
