@@ -1,0 +1,37 @@
+// Stand-in for the Unity engine's PlayableGraph (UnityEngine.Playables): a handle that remembers whether it is valid and playing.
+namespace UnityEngine.Playables
+{
+    public struct PlayableGraph
+    {
+        sealed class State
+        {
+            internal string name;
+            internal bool valid = true;
+            internal bool playing;
+        }
+
+        State m_State;
+
+        public static PlayableGraph Create() => Create(null);
+        public static PlayableGraph Create(string name) => new PlayableGraph { m_State = new State { name = name } };
+
+        public bool IsValid() => m_State != null && m_State.valid;
+        public bool IsPlaying() => IsValid() && m_State.playing;
+        public string GetEditorName() => m_State?.name;
+
+        public void Play()
+        {
+            if (IsValid()) m_State.playing = true;
+        }
+
+        public void Stop()
+        {
+            if (IsValid()) m_State.playing = false;
+        }
+
+        public void Destroy()
+        {
+            if (m_State != null) m_State.valid = m_State.playing = false;
+        }
+    }
+}

@@ -1,0 +1,206 @@
+// Stand-in for the Unity engine's renderers (UnityEngine): Renderer, MeshRenderer, SkinnedMeshRenderer, SpriteRenderer, LineRenderer hold materials and data; nothing is drawn.
+using System.Collections.Generic;
+
+namespace UnityEngine.Rendering
+{
+    public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
+}
+
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        [SerializeField] Material[] m_Materials = new Material[0];
+        [SerializeField] MaterialPropertyBlock m_Block;
+        List<Material> m_Owned;
+
+        [field: SerializeField] public bool enabled { get; set; } = true;
+        [field: SerializeField] public bool forceRenderingOff { get; set; }
+        [field: SerializeField] public int sortingOrder { get; set; }
+
+        Material[] Slots => m_Materials ??= new Material[0];
+        List<Material> Owned => m_Owned ??= new List<Material>();
+
+        public Material sharedMaterial
+        {
+            get => Slots.Length > 0 ? Slots[0] : null;
+            set => SetSlot0(value);
+        }
+
+        public Material[] sharedMaterials
+        {
+            get => (Material[])Slots.Clone();
+            set => m_Materials = value != null ? (Material[])value.Clone() : new Material[0];
+        }
+
+        // Reading copies a shared material into this renderer's own instance ("<name> (Instance)") once;
+        // a material assigned through material/materials counts as this renderer's own and is not copied.
+        public Material material
+        {
+            get => Slots.Length > 0 ? Instance(0) : null;
+            set
+            {
+                SetSlot0(value);
+                Owned.Add(value);
+            }
+        }
+
+        public Material[] materials
+        {
+            get
+            {
+                for (int i = 0; i < Slots.Length; i++)
+                {
+                    Instance(i);
+                }
+                return (Material[])Slots.Clone();
+            }
+            set
+            {
+                sharedMaterials = value;
+                Owned.AddRange(Slots);
+            }
+        }
+
+        void SetSlot0(Material m)
+        {
+            if (Slots.Length == 0)
+            {
+                m_Materials = new Material[1];
+            }
+            m_Materials[0] = m;
+        }
+
+        Material Instance(int i)
+        {
+            Material m = m_Materials[i];
+            if (m != null && !Owned.Contains(m))
+            {
+                m = new Material(m) { name = m.name + " (Instance)" };
+                m_Materials[i] = m;
+                Owned.Add(m);
+            }
+            return m;
+        }
+
+        public bool HasPropertyBlock() => m_Block != null && !m_Block.isEmpty;
+
+        public void SetPropertyBlock(MaterialPropertyBlock properties)
+        {
+            m_Block = new MaterialPropertyBlock();
+            m_Block.store.CopyFrom(properties?.store);
+        }
+
+        public void GetPropertyBlock(MaterialPropertyBlock dest) => dest.store.CopyFrom(m_Block?.store);
+
+        // World axis-aligned bounds of the local bounds.
+        public Bounds bounds => ComponentsGeometry.TransformBounds(transform.localToWorldMatrix, LocalBounds());
+
+        internal virtual Bounds LocalBounds() => default;
+    }
+
+    public class MeshRenderer : Renderer
+    {
+        internal override Bounds LocalBounds()
+        {
+            MeshFilter mf = GetComponent<MeshFilter>();
+            return mf != null && mf.sharedMesh != null ? mf.sharedMesh.bounds : default;
+        }
+    }
+
+    public class SkinnedMeshRenderer : Renderer
+    {
+        [SerializeField] List<float> m_BlendWeights = new List<float>();
+
+        [field: SerializeField] public Mesh sharedMesh { get; set; }
+        [field: SerializeField] public Transform[] bones { get; set; } = new Transform[0];
+        [field: SerializeField] public Transform rootBone { get; set; }
+
+        internal override Bounds LocalBounds() => sharedMesh != null ? sharedMesh.bounds : default;
+
+        // No skinning: the baked mesh is a copy of sharedMesh (its data as stored, in this renderer's local space).
+        public void BakeMesh(Mesh mesh, bool useScale = false)
+        {
+            if (sharedMesh != null)
+            {
+                sharedMesh.CopyTo(mesh);
+            }
+            else
+            {
+                mesh.Clear();
+            }
+        }
+
+        public float GetBlendShapeWeight(int index) => m_BlendWeights != null && index >= 0 && index < m_BlendWeights.Count ? m_BlendWeights[index] : 0f;
+
+        public void SetBlendShapeWeight(int index, float value)
+        {
+            m_BlendWeights ??= new List<float>();
+            while (m_BlendWeights.Count <= index)
+            {
+                m_BlendWeights.Add(0f);
+            }
+            m_BlendWeights[index] = value;
+        }
+    }
+
+    public sealed class SpriteRenderer : Renderer
+    {
+        [field: SerializeField] public Sprite sprite { get; set; }
+        [field: SerializeField] public Color color { get; set; } = Color.white;
+
+        internal override Bounds LocalBounds()
+        {
+            if (sprite == null || sprite.pixelsPerUnit == 0f)
+            {
+                return default;
+            }
+            Rect r = sprite.rect;
+            Vector2 c = (r.size * 0.5f - sprite.pivot) / sprite.pixelsPerUnit;
+            return new Bounds(c, r.size / sprite.pixelsPerUnit);
+        }
+    }
+
+    public class LineRenderer : Renderer
+    {
+        [SerializeField] List<Vector3> m_Positions = new List<Vector3>();
+
+        [field: SerializeField] public bool useWorldSpace { get; set; } = true;
+        [field: SerializeField] public bool loop { get; set; }
+        [field: SerializeField] public float startWidth { get; set; } = 1f;
+        [field: SerializeField] public float endWidth { get; set; } = 1f;
+        [field: SerializeField] public float widthMultiplier { get; set; } = 1f;
+        [field: SerializeField] public Color startColor { get; set; } = Color.white;
+        [field: SerializeField] public Color endColor { get; set; } = Color.white;
+
+        List<Vector3> Points => m_Positions ??= new List<Vector3>();
+
+        public int positionCount
+        {
+            get => Points.Count;
+            set
+            {
+                while (Points.Count < value) Points.Add(Vector3.zero);
+                if (Points.Count > value) Points.RemoveRange(value, Points.Count - value);
+            }
+        }
+
+        public void SetPosition(int index, Vector3 position) => Points[index] = position;
+        public Vector3 GetPosition(int index) => Points[index];
+
+        public void SetPositions(Vector3[] positions)
+        {
+            for (int i = 0; i < positions.Length && i < Points.Count; i++)
+            {
+                Points[i] = positions[i];
+            }
+        }
+
+        public int GetPositions(Vector3[] positions)
+        {
+            int n = System.Math.Min(positions.Length, Points.Count);
+            Points.CopyTo(0, positions, 0, n);
+            return n;
+        }
+    }
+}
