@@ -43,10 +43,10 @@ namespace UnityEngine
         float m_Time;
         float m_Clock;
 
-        [SerializeField] float m_Speed = 1f;
+        float m_Speed = 1f;
 
-        [field: SerializeField] public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        [field: SerializeField] public bool applyRootMotion { get; set; }
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public bool applyRootMotion { get; set; }
 
         Dictionary<string, object> Params => m_Params ??= new Dictionary<string, object>();
 

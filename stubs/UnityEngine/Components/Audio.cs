@@ -22,17 +22,17 @@ namespace UnityEngine
     // stops playing once its length has passed. PlayOneShot only records the clip (PlayedOneShots).
     public sealed class AudioSource : Behaviour
     {
-        [SerializeField] float m_Volume = 1f;
+        float m_Volume = 1f;
         bool m_Playing;
         bool m_Paused;
         float m_Offset;
         float m_Start;
-        List<AudioClip> m_OneShots;
+        [NonSerialized] List<AudioClip> m_OneShots;
 
-        [field: SerializeField] public AudioClip clip { get; set; }
-        [field: SerializeField] public float pitch { get; set; } = 1f;
-        [field: SerializeField] public bool loop { get; set; }
-        [field: SerializeField] public bool mute { get; set; }
+        public AudioClip clip { get; set; }
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
 
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
 

@@ -10,19 +10,19 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        [SerializeField] float m_Aspect = -1f;
+        float m_Aspect = -1f;
 
-        [field: SerializeField] public bool orthographic { get; set; }
-        [field: SerializeField] public float orthographicSize { get; set; } = 5f;
-        [field: SerializeField] public float fieldOfView { get; set; } = 60f;
-        [field: SerializeField] public float nearClipPlane { get; set; } = 0.3f;
-        [field: SerializeField] public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);
-        [field: SerializeField] public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        [field: SerializeField] public int cullingMask { get; set; } = -1;
-        [field: SerializeField] public RenderTexture targetTexture { get; set; }
-        [field: SerializeField] public DepthTextureMode depthTextureMode { get; set; }
+        public bool orthographic { get; set; }
+        public float orthographicSize { get; set; } = 5f;
+        public float fieldOfView { get; set; } = 60f;
+        public float nearClipPlane { get; set; } = 0.3f;
+        public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);
+        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+        public int cullingMask { get; set; } = -1;
+        public RenderTexture targetTexture { get; set; }
+        public DepthTextureMode depthTextureMode { get; set; }
         // Normalized viewport rectangle on the target.
-        [field: SerializeField] public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+        public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
         // The first enabled camera tagged "MainCamera" on an active object.
         public static Camera main
@@ -72,7 +72,7 @@ namespace UnityEngine
         // Half the view's size at distance z in front of the camera.
         Vector2 HalfSize(float z)
         {
-            float h = orthographic ? orthographicSize : z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float h = orthographic ? orthographicSize : z * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
             return new Vector2(h * aspect, h);
         }
 
@@ -112,7 +112,7 @@ namespace UnityEngine
 
     public sealed class Light : Behaviour
     {
-        [field: SerializeField] public Color color { get; set; } = Color.white;
-        [field: SerializeField] public float intensity { get; set; } = 1f;
+        public Color color { get; set; } = Color.white;
+        public float intensity { get; set; } = 1f;
     }
 }

@@ -5,8 +5,8 @@ namespace UnityEngine
 {
     public class Collider : Component
     {
-        [field: SerializeField] public bool enabled { get; set; } = true;
-        [field: SerializeField] public bool isTrigger { get; set; }
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
 
         // World axis-aligned bounds.
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
@@ -24,13 +24,13 @@ namespace UnityEngine
             return true;
         }
 
-        internal virtual bool OverlapSphereInternal(Vector3 p, float r) => bounds.SqrDistance(p) <= r * r;
+        internal virtual bool OverlapSphereInternal(Vector3 p, float r) => (bounds.ClosestPoint(p) - p).sqrMagnitude <= r * r;
     }
 
     public class BoxCollider : Collider
     {
-        [field: SerializeField] public Vector3 center { get; set; }
-        [field: SerializeField] public Vector3 size { get; set; } = Vector3.one;
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
 
         public override Bounds bounds => ComponentsGeometry.TransformBounds(transform.localToWorldMatrix, new Bounds(center, size));
 
@@ -51,8 +51,8 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        [field: SerializeField] public Vector3 center { get; set; }
-        [field: SerializeField] public float radius { get; set; } = 0.5f;
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
 
         Vector3 WorldCenter => transform.TransformPoint(center);
 
@@ -92,11 +92,11 @@ namespace UnityEngine
     // Tested by its bounds.
     public class CapsuleCollider : Collider
     {
-        [field: SerializeField] public Vector3 center { get; set; }
-        [field: SerializeField] public float radius { get; set; } = 0.5f;
-        [field: SerializeField] public float height { get; set; } = 2f;
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
         // 0 = X, 1 = Y, 2 = Z.
-        [field: SerializeField] public int direction { get; set; } = 1;
+        public int direction { get; set; } = 1;
 
         public override Bounds bounds
         {
@@ -113,8 +113,8 @@ namespace UnityEngine
     // Without an assigned mesh it takes the MeshFilter's sharedMesh of its GameObject, as Unity does when added.
     public class MeshCollider : Collider
     {
-        [SerializeField] Mesh m_Mesh;
-        [SerializeField] bool m_MeshAssigned;
+        Mesh m_Mesh;
+        bool m_MeshAssigned;
 
         public Mesh sharedMesh
         {

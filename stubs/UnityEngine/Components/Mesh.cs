@@ -132,6 +132,6 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        [field: SerializeField] public Mesh sharedMesh { get; set; }
+        public Mesh sharedMesh { get; set; }
     }
 }

@@ -10,13 +10,13 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        [SerializeField] Material[] m_Materials = new Material[0];
-        [SerializeField] MaterialPropertyBlock m_Block;
-        List<Material> m_Owned;
+        Material[] m_Materials = new Material[0];
+        MaterialPropertyBlock m_Block;
+        [System.NonSerialized] List<Material> m_Owned;
 
-        [field: SerializeField] public bool enabled { get; set; } = true;
-        [field: SerializeField] public bool forceRenderingOff { get; set; }
-        [field: SerializeField] public int sortingOrder { get; set; }
+        public bool enabled { get; set; } = true;
+        public bool forceRenderingOff { get; set; }
+        public int sortingOrder { get; set; }
 
         Material[] Slots => m_Materials ??= new Material[0];
         List<Material> Owned => m_Owned ??= new List<Material>();
@@ -110,11 +110,11 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-        [SerializeField] List<float> m_BlendWeights = new List<float>();
+        List<float> m_BlendWeights = new List<float>();
 
-        [field: SerializeField] public Mesh sharedMesh { get; set; }
-        [field: SerializeField] public Transform[] bones { get; set; } = new Transform[0];
-        [field: SerializeField] public Transform rootBone { get; set; }
+        public Mesh sharedMesh { get; set; }
+        public Transform[] bones { get; set; } = new Transform[0];
+        public Transform rootBone { get; set; }
 
         internal override Bounds LocalBounds() => sharedMesh != null ? sharedMesh.bounds : default;
 
@@ -146,8 +146,8 @@ namespace UnityEngine
 
     public sealed class SpriteRenderer : Renderer
     {
-        [field: SerializeField] public Sprite sprite { get; set; }
-        [field: SerializeField] public Color color { get; set; } = Color.white;
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
 
         internal override Bounds LocalBounds()
         {
@@ -163,15 +163,15 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        [SerializeField] List<Vector3> m_Positions = new List<Vector3>();
+        List<Vector3> m_Positions = new List<Vector3>();
 
-        [field: SerializeField] public bool useWorldSpace { get; set; } = true;
-        [field: SerializeField] public bool loop { get; set; }
-        [field: SerializeField] public float startWidth { get; set; } = 1f;
-        [field: SerializeField] public float endWidth { get; set; } = 1f;
-        [field: SerializeField] public float widthMultiplier { get; set; } = 1f;
-        [field: SerializeField] public Color startColor { get; set; } = Color.white;
-        [field: SerializeField] public Color endColor { get; set; } = Color.white;
+        public bool useWorldSpace { get; set; } = true;
+        public bool loop { get; set; }
+        public float startWidth { get; set; } = 1f;
+        public float endWidth { get; set; } = 1f;
+        public float widthMultiplier { get; set; } = 1f;
+        public Color startColor { get; set; } = Color.white;
+        public Color endColor { get; set; } = Color.white;
 
         List<Vector3> Points => m_Positions ??= new List<Vector3>();
 

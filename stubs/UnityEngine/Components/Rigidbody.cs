@@ -15,15 +15,15 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         // velocity and linearVelocity are one value.
-        [field: SerializeField] public Vector3 velocity { get; set; }
+        public Vector3 velocity { get; set; }
         public Vector3 linearVelocity { get => velocity; set => velocity = value; }
-        [field: SerializeField] public Vector3 angularVelocity { get; set; }
-        [field: SerializeField] public float mass { get; set; } = 1f;
-        [field: SerializeField] public float drag { get; set; }
-        [field: SerializeField] public bool useGravity { get; set; } = true;
-        [field: SerializeField] public bool isKinematic { get; set; }
-        [field: SerializeField] public bool detectCollisions { get; set; } = true;
-        [field: SerializeField] public RigidbodyConstraints constraints { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public float mass { get; set; } = 1f;
+        public float drag { get; set; }
+        public bool useGravity { get; set; } = true;
+        public bool isKinematic { get; set; }
+        public bool detectCollisions { get; set; } = true;
+        public RigidbodyConstraints constraints { get; set; }
 
         // Force and Acceleration count as one fixed step (Time.fixedDeltaTime). Kinematic bodies ignore forces.
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
