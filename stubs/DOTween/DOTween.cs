@@ -33,19 +33,20 @@ namespace DG.Tweening
                 try { t.Update(dt); }
                 catch (Exception e)
                 {
-                    Debug.LogWarning("DOTween safe mode: tween killed after an error: " + e.Message);
+                    EngineLoop.Report(e);
                     t.Kill(false);
                 }
             }
             tweens.RemoveAll(t => !t.active);
         }
 
-        // Callbacks run in safe mode: an error is logged and the tween goes on.
+        // Safe mode: an error in a callback is reported (EngineLoop.Exceptions, log) and the tween goes on;
+        // an error in a getter or setter kills the tween.
         internal static void Fire(TweenCallback cb)
         {
             if (cb == null) return;
             try { cb(); }
-            catch (Exception e) { Debug.LogWarning("DOTween safe mode: an error inside a tween callback was ignored: " + e); }
+            catch (Exception e) { EngineLoop.Report(e); }
         }
 
         internal static V4 V(float x) => new V4(x, 0f, 0f, 0f);

@@ -20,6 +20,9 @@ namespace DG.Tweening
         internal Sequence parent;
         internal TweenCallback onStart, onPlay, onUpdate, onStepComplete, onComplete, onKill;
 
+        // Float time sums drift: an end, delay or sequence position within Eps seconds counts as reached.
+        internal const float Eps = 1e-4f;
+
         internal Tween() { DOTween.tweens.Add(this); }
 
         internal int LoopCount => loops < 0 && duration <= 0f ? 1 : loops;
@@ -39,8 +42,8 @@ namespace DG.Tweening
             if (delayElapsed < delay)
             {
                 delayElapsed += dt;
-                if (delayElapsed < delay) return;
-                dt = delayElapsed - delay;
+                if (delayElapsed < delay - Eps) return;
+                dt = Math.Max(0f, delayElapsed - delay);
                 delayElapsed = delay;
             }
             Goto(position + dt);
@@ -54,7 +57,7 @@ namespace DG.Tweening
             if (!startupDone) { startupDone = true; Startup(); }
             if (!started) { started = true; DOTween.Fire(onStart); if (!active) return; }
             float full = FullDuration;
-            to = Math.Clamp(to, 0f, full);
+            to = to >= full - Eps ? full : Math.Max(0f, to);
             int loopsDone = to >= full ? LoopCount : (int)(to / duration), steps = 0;
             if (loopsDone < completedLoops) completedLoops = loopsDone; // moving back: no callbacks for loops left behind
             while (completedLoops < loopsDone)
@@ -73,6 +76,7 @@ namespace DG.Tweening
             for (int i = 0; i < steps && active; i++) DOTween.Fire(onStepComplete);
             if (complete && !wasComplete && active)
             {
+                playing = false;
                 DOTween.Fire(onComplete);
                 if (autoKill && parent == null) Kill(false);
             }
@@ -136,7 +140,7 @@ namespace DG.Tweening
 
     public class Sequence : Tween
     {
-        private class Item { public float at, end; public Tween tween; public TweenCallback callback; }
+        private class Item { public float at; public Tween tween; public TweenCallback callback; }
 
         private List<Item> items = new List<Item>();
         private float lastInsert, seqPos;
@@ -154,7 +158,7 @@ namespace DG.Tweening
 
         public Sequence InsertCallback(float atPosition, TweenCallback callback)
         {
-            items.Add(new Item { at = atPosition, end = atPosition, callback = callback });
+            items.Add(new Item { at = atPosition, callback = callback });
             duration = Math.Max(duration, atPosition);
             return this;
         }
@@ -173,7 +177,7 @@ namespace DG.Tweening
             t.position = 0f;
             t.completedLoops = 0;
             float end = atPosition + t.duration * t.LoopCount;
-            items.Add(new Item { at = atPosition, end = end, tween = t });
+            items.Add(new Item { at = atPosition, tween = t });
             lastInsert = atPosition;
             duration = Math.Max(duration, end);
             return this;
@@ -188,7 +192,7 @@ namespace DG.Tweening
 
         private void Shift(float by)
         {
-            foreach (Item i in items) { i.at += by; i.end += by; }
+            foreach (Item i in items) i.at += by;
             duration += by;
         }
 
@@ -209,9 +213,9 @@ namespace DG.Tweening
                     if (!active) return;
                     if (i.callback != null)
                     {
-                        if ((i.at > from || fresh) && i.at <= to) DOTween.Fire(i.callback);
+                        if ((i.at > from + Eps || fresh) && i.at <= to + Eps) DOTween.Fire(i.callback);
                     }
-                    else if (i.at <= to && !i.tween.complete && i.tween.active && !i.tween.TargetGone) i.tween.Goto(to - i.at);
+                    else if (i.at <= to + Eps && !i.tween.complete && i.tween.active && !i.tween.TargetGone) i.tween.Goto(to - i.at);
                 }
             }
             else
