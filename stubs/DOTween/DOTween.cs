@@ -12,7 +12,9 @@ namespace DG.Tweening
     {
         internal static readonly List<Tween> tweens = new List<Tween>();
 
+#pragma warning disable CA2255 // the hook into EngineLoop is meant to run at load
         [ModuleInitializer]
+#pragma warning restore CA2255
         internal static void Hook()
         {
             EngineLoop.TweenStep += Step;
