@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro's TMP_InputField (TMPro): editable text with its events; the host types by setting text.
+// Stand-in for TextMesh Pro's TMP_InputField (TMPro): text with its events; the host types by setting text, ends editing with onEndEdit.Invoke(text).
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -30,8 +30,5 @@ namespace TMPro
                 m_OnValueChanged.Invoke(m_Text);
             }
         }
-
-        // Stand-in only: the host ends editing (focus lost / enter) and onEndEdit fires with the text.
-        public void EndEdit() => m_OnEndEdit.Invoke(m_Text);
     }
 }

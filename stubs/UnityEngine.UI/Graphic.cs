@@ -27,21 +27,13 @@ namespace UnityEngine.UI
             get
             {
                 if (s_DefaultMaterial == null)
-                    s_DefaultMaterial = Resources.Load<Material>("Default UI Material");
+                    s_DefaultMaterial = new Material(Shader.Find("UI/Default")) { name = "Default UI Material" };
                 return s_DefaultMaterial;
             }
         }
 
-        public RectTransform rectTransform
-        {
-            get
-            {
-                // A UI object always has a RectTransform; add one if the host built it with a plain Transform.
-                if (transform is RectTransform rt)
-                    return rt;
-                return gameObject.AddComponent<RectTransform>();
-            }
-        }
+        // RequireComponent gives every UI object a RectTransform, as in Unity.
+        public RectTransform rectTransform => transform as RectTransform;
     }
 
     public abstract class MaskableGraphic : Graphic
