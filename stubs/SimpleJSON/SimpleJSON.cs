@@ -1,0 +1,7 @@
+// Stand-in for the SimpleJSON library: src only imports the namespace.
+namespace SimpleJSON
+{
+    internal static class JSONNamespace
+    {
+    }
+}

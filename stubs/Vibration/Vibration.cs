@@ -1,0 +1,39 @@
+// Stand-in for the Vibration plugin's static Vibration class: records each request in Calls, vibrates nothing.
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class Vibration
+{
+    public class Pattern
+    {
+        public readonly string name;
+        public readonly long[] timings;
+
+        public Pattern(string name, params long[] timings)
+        {
+            this.name = name;
+            this.timings = timings;
+        }
+
+        public void Vibrate()
+        {
+            Calls.Add(name);
+        }
+    }
+
+    // Entries: "Vibrate 150" for Vibrate(150), the pattern's name (e.g. "VibrateSuccess") for a pattern.
+    public static readonly List<string> Calls = new List<string>();
+
+    public static readonly Pattern VibrateSuccess = new Pattern("VibrateSuccess", 0, 50, 80, 50);
+
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void Init()
+    {
+        EngineLoop.Resetting += Calls.Clear;
+    }
+
+    public static void Vibrate(long milliseconds)
+    {
+        Calls.Add("Vibrate " + milliseconds);
+    }
+}
