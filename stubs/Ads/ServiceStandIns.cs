@@ -8,7 +8,7 @@ using UnityEngine;
 internal static class ServiceStandIns
 {
     // Callbacks wait here and run at the end of the EngineLoop frame (after LateUpdate); one queued
-    // while they run waits for the next frame.
+    // while they run waits for the next frame. A callback that throws is reported like a message.
     private static readonly Queue<Action> pending = new Queue<Action>();
 
 #pragma warning disable CA2255
@@ -40,7 +40,14 @@ internal static class ServiceStandIns
     {
         for (int n = pending.Count; n > 0 && pending.Count > 0; n--)
         {
-            pending.Dequeue()();
+            try
+            {
+                pending.Dequeue()();
+            }
+            catch (Exception e)
+            {
+                EngineLoop.Report(e);
+            }
         }
     }
 
