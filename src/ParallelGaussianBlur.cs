@@ -109,8 +109,9 @@ public static class ParallelGaussianBlur
 
     private static void boxBlur_4(int[] colorChannel, int[] destChannel, int w, int h, int r)
     {
-        boxBlurH_4(colorChannel, destChannel, w, h, r);
-        boxBlurT_4(destChannel, colorChannel, w, h, r);
+        Array.Copy(colorChannel, destChannel, colorChannel.Length);
+        boxBlurH_4(destChannel, colorChannel, w, h, r);
+        boxBlurT_4(colorChannel, destChannel, w, h, r);
     }
 
     private static void boxBlurH_4(int[] colorChannel, int[] dest, int w, int h, int radial)
@@ -139,12 +140,12 @@ public static class ParallelGaussianBlur
             }
             for (int j = radial + 1; j < w - radial; j++)
             {
-                val += colorChannel[ri++] - dest[li++];
+                val += colorChannel[ri++] - colorChannel[li++];
                 dest[ti++] = (int)Math.Round(val * iar);
             }
             for (int j = w - radial; j < w; j++)
             {
-                val += lv - dest[li++];
+                val += lv - colorChannel[li++];
                 dest[ti++] = (int)Math.Round(val * iar);
             }
         });
