@@ -58,7 +58,7 @@ public class UIChestRoom : MonoBehaviour
     {
         chestRoomGroup.alpha = 0;
         chestRoomGroup.gameObject.SetActive(true);
-        UIManager.Instance.SaveChestRoomTime();
+        UIManager.instance.SaveChestRoomTime();
         AudioManager.Instance.PlayFinale();
 
         // The ad button is interactable only when the Chest placement can show an ad; the text
@@ -207,7 +207,7 @@ public class UIChestRoom : MonoBehaviour
         EventFactory.Instance.FireEvent(EventCategory.Game, eventReward);
 
         // Check empty player. Save refund ruby's value
-        long gold = UIManager.Instance.GetResourcesData(UIManager.ResourcesData.Gold);
+        long gold = UIManager.instance.GetResourcesData(UIManager.ResourcesData.Gold);
         if (gold == 0)
         {
             SaveManager.Instance.SaveInt(UIPurchase.PurchaseType.EmptyRubySpendForChest.ToString(), 
@@ -308,7 +308,7 @@ public class UIChestRoom : MonoBehaviour
             this.choseChestGroup.DOFade(1.0f, 0.15f);
         }
 
-        UIManager.Instance.SaveChestRoomTime();
+        UIManager.instance.SaveChestRoomTime();
     }
 
     public void ShowOptions()
@@ -340,7 +340,7 @@ public class UIChestRoom : MonoBehaviour
             SafetyPlayfab.ChestEvent("ChestAd", def);
             NativeApi.LogAF("ChestAd", def);
 
-            UIManager.Instance.SaveAdsOpenChestTime();
+            UIManager.instance.SaveAdsOpenChestTime();
             SaveManager.Instance.SaveBool("ShowAdsChest", true);
         }
         else

@@ -1,4 +1,3 @@
-using Extensions.HelperFunctions.CameraControl;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -52,5 +51,31 @@ public class UIFinish : UIScreen
     public void Complete()
     {
         
+    }
+
+    public void CloseFinish()
+    {
+        sequence?.Kill();
+        confetti.SetActive(false);
+        Hide();
+    }
+
+    public void CloseFinishButton()
+    {
+        collectButtonGroup.DOKill();
+        collectButtonGroup.alpha = 0;
+        collectButtonGroup.interactable = false;
+        collectButtonGroup.blocksRaycasts = false;
+    }
+
+    /// <summary>
+    /// Brings in the collect button, the finish screen's next step after a popup.
+    /// </summary>
+    public void NextFinishPopup(int delay)
+    {
+        collectButtonGroup.DOKill();
+        collectButtonGroup.interactable = true;
+        collectButtonGroup.blocksRaycasts = true;
+        collectButtonGroup.DOFade(1, 0.3f).SetDelay(delay);
     }
 }

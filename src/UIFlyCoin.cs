@@ -1,10 +1,13 @@
+using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
+using HyperCasual.Runner;
 
 public class UIFlyCoin : MonoBehaviour 
 {
     public Image image;
+    public AnimationCurve animationCurve;
 
     public void FlyCoins(int coins) 
     {
@@ -26,5 +29,34 @@ public class UIFlyCoin : MonoBehaviour
             Game.data.coins += coins;
             Game.audio.CoinPing(0);
         });
+    }
+
+    /// <summary>
+    /// Only the flight: count copies leave one after another, animationCurve giving the wait
+    /// before each one (over 0..1 of the run), fly for 1 s to target in world space, and onComplete
+    /// runs when the last one lands.
+    /// </summary>
+    public void Fly(int count, Vector3 target, System.Action onComplete = null)
+    {
+        StartCoroutine(FlyCoroutine(count, target, onComplete));
+    }
+
+    private IEnumerator FlyCoroutine(int count, Vector3 target, System.Action onComplete)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            yield return new WaitForSeconds(animationCurve.Evaluate((float)i / count));
+
+            Image coinImage = Instantiate(image, image.transform.parent);
+            coinImage.gameObject.SetActive(true);
+            bool last = i == count - 1;
+
+            coinImage.transform.DOMove(target, 1).OnComplete(() =>
+            {
+                GameObject.Destroy(coinImage.gameObject);
+                if (last)
+                    onComplete?.Invoke();
+            });
+        }
     }
 }

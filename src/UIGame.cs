@@ -1,4 +1,4 @@
-using Level;
+using static Level;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

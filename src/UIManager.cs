@@ -231,8 +231,8 @@ public class UIManager : MonoBehaviour
                 LevelManager.instance.playerController.upgradesController.Reload();
                 LevelManager.instance.playerController.ResetPlayerStats();
                 // The camera targets are read after the player controllers have reloaded.
-                userCamera.player = LevelManager.instance.playerFollow.GetTarget();
-                worldCurveController.player = LevelManager.instance.playerFollow.GetTarget();
+                userCamera.target = LevelManager.instance.playerFollow.GetTarget();
+                worldCurveController.target = LevelManager.instance.playerFollow.GetTarget();
 
                 LevelManager.instance.pigTransform.localPosition = new Vector3(0, 0.9f, 5f);
                 LevelManager.instance.pigTransform.localRotation = Quaternion.identity;
@@ -249,7 +249,7 @@ public class UIManager : MonoBehaviour
                 UIManager.instance.finishModule.CloseFinish();
                 UIManager.instance.finishModule.CloseFinishButton();
                 LevelManager.instance.StartLevel();
-                UnityEngine.UI.Button continueButton = finishModule.continueButton;
+                UnityEngine.UI.Button continueButton = finishModule.collectButton;
                 // levelWin is read after StartLevel, so the label reflects the flag as StartLevel
                 // leaves it.
                 string buttonText = LevelManager.instance.levelWin ? "CONTINUE" : "REVIVE";

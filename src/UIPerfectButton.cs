@@ -69,4 +69,12 @@ public class UIPerfectButton : MonoBehaviour
 
         sequence = DOTween.Sequence();
     }
+
+    //Make the button usable again, with its normal look and animation
+    public void Unlock()
+    {
+        button.interactable = true;
+        button.GetComponent<Image>().sprite = normalButton;
+        Play();
+    }
 }

@@ -1,4 +1,5 @@
 using DG.Tweening;
+using HyperCasual.Runner;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -84,6 +84,16 @@ public class UIRateUs : UIScreen
 
     public void AddAttempts()
     {
+        PlayerPrefs.SetInt("RateUsAttempts", PlayerPrefs.GetInt("RateUsAttempts", 0) + 1);
+    }
+
+    /// <summary>
+    /// The game's own prompt may ask while the player has not rated yet and the cooldown set by
+    /// Show has passed.
+    /// </summary>
+    public bool OwnUserRatingIsAvailable()
+    {
+        return UISave.instance.progress.profile.rateUsDate == 0 && Utils.CurrentUnixTime >= lastRateUsTime;
     }
 
 

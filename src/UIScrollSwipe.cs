@@ -123,6 +123,10 @@ public class UIScrollSwipe : MonoBehaviour, IDragHandler, IEndDragHandler, IBegi
 
     public IEnumerator ResetCoroutine()
     {
+        // Waits a frame for the pages to enable, then drops any drag and goes back to the first page.
         yield return null;
+        isRunning = false;
+        pages[currentPage].toggle.isOn = false;
+        SwipePage(0);
     }
 }

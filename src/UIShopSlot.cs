@@ -75,7 +75,7 @@ public class UIShopSlot : MonoBehaviour, IPointerDownHandler
             lockedImage.sprite = shop.lockedCrossSprite;
         }
 
-        Images.SetAlpha(icon, item.unlocked ? 1 : 0.7f);
+        Images.SetImageAlpha(icon, item.unlocked ? 1 : 0.7f);
     }
 
     public void Unselect()
@@ -85,7 +85,7 @@ public class UIShopSlot : MonoBehaviour, IPointerDownHandler
         if (Application.isPlaying)
             StartCoroutine(GeneralUtils.ChangeAlpha(highlight, 0.8f * highlight.material.color.a, 0.4f));
         else
-            Images.SetAlpha(highlight, 0.8f * highlight.material.color.a);
+            Images.SetImageAlpha(highlight, 0.8f * highlight.material.color.a);
 
     }
 

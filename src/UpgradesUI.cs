@@ -5,6 +5,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UpgradeIndexValues;
+using HyperCasual.Runner;
 
 [CreateAssetMenu(menuName = "Data/Upgrade")]
 public class Upgrade : ScriptableObject
@@ -167,7 +168,7 @@ public class UpgradesUI : UIScreen
     {
         // Calls for any other index are ignored.
         if(upgradeIndex == WatchADUpgradeIndex)
-            AdManager.main.ShowRewardedAd("UpgradeAvailable", GetUpgradeADCallback);
+            ADManager.ShowRewardedAd(GetUpgradeADCallback, "UpgradeAvailable");
     }
 
     public virtual void GetUpgradeADCallback(bool success)

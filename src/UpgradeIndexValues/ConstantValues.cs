@@ -1,0 +1,10 @@
+namespace UpgradeIndexValues
+{
+    public static class ConstantValues
+    {
+        public static int MaxUpgradeLevel()
+        {
+            return 5;
+        }
+    }
+}
