@@ -50,8 +50,7 @@ public class DynamicObjectsEditor : MonoBehaviour
                 if (Vector3.Distance(player.transform.position, this.groups[i].dynamicPoints[j].point) < this.groups[i].dynamicLoadDistance && !this.groups[i].dynamicPoints[j].done)
                 {
                     this.groups[i].dynamicPoints[j].done = true;
-                    // No point or group is passed, and DynamicSpawn is empty.
-                    this.DynamicSpawn();
+                    this.DynamicSpawn(this.groups[i], this.groups[i].dynamicPoints[j]);
                 }
             }
         }
@@ -71,7 +70,9 @@ public class DynamicObjectsEditor : MonoBehaviour
         }
     }
 
-    public void DynamicSpawn()
+    public void DynamicSpawn(DynamicObjectGroup group, DynamicPoint point)
     {
+        // Spawned objects live under the editor, where LevelManager clears them on a restart.
+        Instantiate(group.prefab, point.point, Quaternion.identity, this.transform);
     }
 }

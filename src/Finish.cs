@@ -14,8 +14,8 @@ public class Finish : MonoBehaviour, IInteractable
             return false;
         }
         this.isDone = true;
-        UIManager.Instance.ForceActionButtonInteractionInSeconds(4f);
-        UIManager.Instance.uIGamePanel.Hide();
+        UIManager.instance.ForceActionButtonInteractionInSeconds(4f);
+        UIManager.instance.gameModule.Hide();
         // Sets the same finishPrice of 4 that Key sets.
         GamesController.Instance.finishPrice = 4;
         PlayerData.ApplyNewValue("finishPrice", -1, "Finish tile money");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -64,6 +65,7 @@ public partial class Interactable : MonoBehaviour
             {
                 triggerEvent.Invoke();
             }
+            base.GetComponent<IInteractable>()?.Interact();
             UnityEngine.Object.Destroy(base.gameObject, 0.5f);
             return;
         }
@@ -82,6 +84,7 @@ public partial class Interactable : MonoBehaviour
         if (this.myType == Interactable.InteractableType.Finish)
         {
             base.GetComponent<Collider>().enabled = false;
+            base.GetComponent<IInteractable>()?.Interact();
             UnityEvent triggerEvent = this.onTriggerEnter;
             if (triggerEvent == null)
             {
@@ -113,5 +116,27 @@ public partial class Interactable : MonoBehaviour
             return;
         }
         Gizmos.DrawCube(base.transform.position, new Vector3(1f, 1f, 1f));
+    }
+
+    // Coins bob and turn until they are picked up.
+    private IEnumerator Anim()
+    {
+        Vector3 start = this.mesh.transform.localPosition;
+        while (this.enabled)
+        {
+            this.mesh.transform.localPosition = start + Vector3.up * (Mathf.Sin(Time.time * 4f) * 0.15f);
+            this.mesh.transform.Rotate(0f, 180f * Time.deltaTime, 0f);
+            yield return null;
+        }
+    }
+
+    // Keys turn until they are picked up.
+    private IEnumerator Spin()
+    {
+        while (this.enabled)
+        {
+            this.mesh.transform.Rotate(0f, 90f * Time.deltaTime, 0f);
+            yield return null;
+        }
     }
 }

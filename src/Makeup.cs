@@ -148,7 +148,7 @@ public class Makeup : Procedure
                 HeadCondition.Singleton.isComplete = true;
             }
             // The transfer to levelComplete happens whether or not IsCompleteAll() was true.
-            TransferTo(LevelManager.Singleton.levelComplete);
+            TransferTo(LevelManager.instance.levelComplete);
             StopCurrentSoundLoop();
             rightJoystick.gameObject.SetActive(false);
         }
@@ -167,7 +167,7 @@ public class Makeup : Procedure
         });
         this.LateCall(5, delegate ()
         {
-            TransferTo(LevelManager.Singleton.levelComplete);
+            TransferTo(LevelManager.instance.levelComplete);
         });
     }
     void FinishProcedure()

@@ -205,7 +205,7 @@ public class ShaveBeard : Shave
     {
         shaveCanvas.gameObject.SetActive(false);
         // The levelComplete target must be redirected before base.FinishShave runs.
-        LevelManager.Singleton.levelComplete.transform = Galaxy._environment.transform;
+        LevelManager.instance.levelComplete.transform = Galaxy._environment.transform;
         speedSlider.DOValue(0, 0.2f);
         base.FinishShave();
     }

@@ -11,6 +11,13 @@ public class StageManager : MonoBehaviour
 
     public Stage currentStage;
 
+    public static StageManager Instance;
+
+    private void Awake()
+    {
+        Instance = this;
+    }
+
     public void Initialize(int number, string banned)
     {
     }
@@ -18,6 +25,7 @@ public class StageManager : MonoBehaviour
     public void InstantiateStage(int number, string banned)
     {
         // banned is ignored. number must be a valid index into stages or the list throws.
+        this.currentStage = this.stages[number];
         // LoadScene replaces all open scenes.
         SceneManager.LoadScene(SceneManager.GetSceneByBuildIndex(this.stages[number].targetScene).name);
     }

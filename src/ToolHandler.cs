@@ -91,7 +91,7 @@ public partial class ToolHandler : MonoBehaviour
                 {
                     // Spots are checked before the transition so the check still sees the current
                     // tool's state.
-                    LevelManager.Instance.CheckAllSpotsFilled();
+                    LevelManager.instance.CheckAllSpotsFilled();
                     GameController.Instance.ToolTransition(currentKey);
                 }
             }

@@ -430,4 +430,12 @@ public class UIManager : MonoBehaviour
             chestRoom.UnlockTreasure(treasureChest);
         });;
     }
+
+    /// <summary>
+    /// The finish button takes clicks again after the given seconds, whatever held it off.
+    /// </summary>
+    public void ForceActionButtonInteractionInSeconds(float seconds)
+    {
+        DOVirtual.DelayedCall(seconds, () => finishModule.collectButton.interactable = true);
+    }
 }

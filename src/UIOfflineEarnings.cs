@@ -51,7 +51,7 @@ public class UIOfflineEarnings : MonoBehaviour
             offlineEaringsCoins = 0;
             Inventory.Coins += coins;
             UIFlyingText.Show(coins);
-            LevelController.Instance._UI.UpdateCoinsText(true);
+            LevelController.Instance._UI.UpdateMoneyText(true);
             LoggingManager.instance?.LogRewardVideoAd("Gift_From_Mine_Character");
         }
         else

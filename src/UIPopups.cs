@@ -33,6 +33,10 @@ public class UIPopups : MonoBehaviour
     private int lastKill;
     private int points;
     private int pointsCombo = 0;
+    public static float shakeTime = 0.3f;
+    public static float shakeStrength = 0.5f;
+    public static int shakeVibrate = 10;
+    public static float shakeRandomess = 90f;
     private void Start()
     {
     }
@@ -388,5 +392,9 @@ public class UIPopups : MonoBehaviour
             ComboText.transform.DOLocalMove(new Vector3(0f, 0f), 0.5f);
             ComboText.DOFade(0, 0.3f).SetDelay(1.5f);
         }
+    }
+    private void ShakePopup(Transform popup)
+    {
+        popup.DOShakeScale(shakeTime, shakeStrength, shakeVibrate, shakeRandomess);
     }
 }

@@ -1,0 +1,7 @@
+public static class InfinityAudio
+{
+    public static void Play(SfxName sfx)
+    {
+        AudioHandler.instance.PlayClip(sfx.ToString());
+    }
+}

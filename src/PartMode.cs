@@ -1,0 +1,5 @@
+public enum PartMode
+{
+    Levitate,
+    Fall
+}
