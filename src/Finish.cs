@@ -15,7 +15,7 @@ public class Finish : MonoBehaviour, IInteractable
         }
         this.isDone = true;
         UIManager.instance.ForceActionButtonInteractionInSeconds(4f);
-        UIManager.instance.uIGamePanel.Hide();
+        UIManager.instance.gameModule.Hide();
         // Sets the same finishPrice of 4 that Key sets.
         GamesController.Instance.finishPrice = 4;
         PlayerData.ApplyNewValue("finishPrice", -1, "Finish tile money");
