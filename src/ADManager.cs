@@ -283,7 +283,7 @@ public partial class ADManager: MonoBehaviour
 
 		Debug.Log("SHOW INTER " + (60f * Time.timeSinceLevelLoad > 120 ? 2 : 1).ToString());
 		if (60f * Time.timeSinceLevelLoad < 120)
-			FirebaseAnalytics.Instance.LogAD_ads("got2minPlay_barrel", $"Barrel-{(GameData.Instance.apples > 8 ? "Full" : "Normal")}");
+			FirebaseAnalytics.Instance.LogAD_ads("got2minPlay_barrel", $"Barrel-{(GameData.instance.apples > 8 ? "Full" : "Normal")}");
 
 		MaxSdk.ShowInterstitial(instance.interstitialAdUnitId, adPlacement);
 		ContinueGame();
@@ -397,7 +397,7 @@ public partial class ADManager: MonoBehaviour
 		
 		MaxSdk.ShowRewardedAd(instance.rewardedAdUnitId);
 		
-		FirebaseAnalytics.Instance.LogAD_ads("got2minPlay_rewarded", $"Rewarded-{(GameData.Instance.apples >= 8 ? "Full" : "Normal")}");
+		FirebaseAnalytics.Instance.LogAD_ads("got2minPlay_rewarded", $"Rewarded-{(GameData.instance.apples >= 8 ? "Full" : "Normal")}");
 		
 		instance.rewardVideoPlacement = adPlacement;
 		PauseGame();

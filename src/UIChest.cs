@@ -124,7 +124,7 @@ public class UIChest : MonoBehaviour, IPointerDownHandler
         // spin ends.
         chestPivot.gameObject.SetActive(false);
 
-        SFX.Instance.Play("chest_open");
+        AudioHandler.instance.PlayClip("chest_open");
 
         var gold = goldIcon.GetComponent<RectTransform>();
         gold.anchorMin = new Vector2(0.5f, 0.5f);
@@ -174,7 +174,7 @@ public class UIChest : MonoBehaviour, IPointerDownHandler
         if (!chestRoom.ready) return;
         if (isDone) return;
 
-        SFX.Instance.Play("chest_btn");
+        AudioHandler.instance.PlayClip("chest_btn");
 
         // isDone is set with the decrement so the same chest never costs a second attempt.
         chestRoom.attempt--;

@@ -58,12 +58,12 @@ public class UIChestRoom : MonoBehaviour
     {
         chestRoomGroup.alpha = 0;
         chestRoomGroup.gameObject.SetActive(true);
-        UIManager.Instance.SaveChestRoomTime();
+        UIManager.instance.SaveChestRoomTime();
         AudioManager.Instance.PlayFinale();
 
         // The ad button is interactable only when the Chest placement can show an ad; the text
         // colour override follows the same flag.
-        if (AdsManager.Instance.CanShowAd(AdsPlacement.Chest))
+        if (ADManager.instance.enableAds)
         {
             GetKeyAD.gameObject.GetComponent<MMTouchButton>().SetButtonInteractable(true);
             GetKeyAD.buttonText.overrideColorTags = false;
@@ -207,7 +207,7 @@ public class UIChestRoom : MonoBehaviour
         EventFactory.Instance.FireEvent(EventCategory.Game, eventReward);
 
         // Check empty player. Save refund ruby's value
-        long gold = UIManager.Instance.GetResourcesData(UIManager.ResourcesData.Gold);
+        long gold = UIManager.instance.GetResourcesData(UIManager.ResourcesData.Gold);
         if (gold == 0)
         {
             SaveManager.Instance.SaveInt(UIPurchase.PurchaseType.EmptyRubySpendForChest.ToString(), 
@@ -308,7 +308,7 @@ public class UIChestRoom : MonoBehaviour
             this.choseChestGroup.DOFade(1.0f, 0.15f);
         }
 
-        UIManager.Instance.SaveChestRoomTime();
+        UIManager.instance.SaveChestRoomTime();
     }
 
     public void ShowOptions()
@@ -320,7 +320,7 @@ public class UIChestRoom : MonoBehaviour
 
     public void AddKeys_Watch()
     {
-        NativeApi.ShowRewardVideo(AdsPlacement.Chest, 3);
+        ADManager.ShowRewardedAd(AddKeys_Callback, AdsPlacement.Chest.ToString());
     }
 
     /// <summary>
@@ -340,7 +340,7 @@ public class UIChestRoom : MonoBehaviour
             SafetyPlayfab.ChestEvent("ChestAd", def);
             NativeApi.LogAF("ChestAd", def);
 
-            UIManager.Instance.SaveAdsOpenChestTime();
+            UIManager.instance.SaveAdsOpenChestTime();
             SaveManager.Instance.SaveBool("ShowAdsChest", true);
         }
         else
@@ -364,13 +364,24 @@ public class UIChestRoom : MonoBehaviour
         if (index == 1)
         {
             UITransition.Instance.ShowInterstitialPopup(true);
-            AdsManager.Instance.ShowInterstitial();
+            ADManager.ShowInterstitialAd(AdsPlacement.Chest.ToString());
             MissionManager.Instance.Check<MissionWatchInterstitialAd>();
         }
         else
         {
             UITransition.Instance.Home(true);
         }
+
+        onChestRoomClose.Invoke();
+    }
+
+    /// <summary>
+    /// Opens the given chest without spending an attempt; its reveal ends in GiveTreasure.
+    /// </summary>
+    public void UnlockTreasure(UIChest chest)
+    {
+        chest.isDone = true;
+        chest.OpenChest();
     }
 
     /// <summary>

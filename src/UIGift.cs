@@ -1,3 +1,4 @@
+using DG.Tweening;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -60,6 +61,15 @@ public class UIGift : MonoBehaviour
     /// </summary>
     public virtual void InitializeGift(string headerText = "")
     {
+        // An empty header keeps the one set in the scene.
+        if (headerText != "") header.text = headerText;
+
+        group.DOKill();
+        group.alpha = 0;
+        group.interactable = true;
+        group.blocksRaycasts = true;
+        gameObject.SetActive(true);
+        group.DOFade(1, 0.3f).SetDelay(showDelay);
     }
 
     public virtual void TreasureLogic()
@@ -80,5 +90,11 @@ public class UIGift : MonoBehaviour
 
     public virtual void Close()
     {
+        group.DOKill();
+        group.alpha = 0;
+        group.interactable = false;
+        group.blocksRaycasts = false;
+        if (temporalTreasurePreview != null) Destroy(temporalTreasurePreview);
+        gameObject.SetActive(false);
     }
 }

@@ -430,4 +430,28 @@ public class UIManager : MonoBehaviour
             chestRoom.UnlockTreasure(treasureChest);
         });;
     }
+
+    // Chest room (rewards)
+    public enum ResourcesData
+    {
+        Gold
+    }
+
+    // Times are saved as Unix seconds.
+    public void SaveChestRoomTime()
+    {
+        PlayerPrefs.SetString("ChestRoomTime", System.DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString());
+        PlayerPrefs.Save();
+    }
+
+    public long GetResourcesData(ResourcesData data)
+    {
+        return DataManager.instance.money;
+    }
+
+    public void SaveAdsOpenChestTime()
+    {
+        PlayerPrefs.SetString("AdsOpenChestTime", System.DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString());
+        PlayerPrefs.Save();
+    }
 }

@@ -33,4 +33,25 @@ public class UIPig : UIGift
     public override void OpenGift(bool success)
     {
     }
+
+    public void Disable(bool instant)
+    {
+        group.DOKill();
+        group.interactable = false;
+        group.blocksRaycasts = false;
+        if (instant)
+        {
+            group.alpha = 0;
+            gameObject.SetActive(false);
+        }
+        else
+        {
+            group.DOFade(0, 0.3f).OnComplete(() => gameObject.SetActive(false));
+        }
+    }
+
+    public void LetPigPlayWithBall()
+    {
+        giftAnimator.SetTrigger("PlayWithBall");
+    }
 }

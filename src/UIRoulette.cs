@@ -19,7 +19,7 @@ public partial class UIRoulette : SerializedMonoBehaviour
 	}
 
 	public UIRoulette.RouletteWindow window;
-	public List<Treasure> treasures;
+	public List<UIFortuneWheel.WheelTreasure> treasures;
 	/// <summary>
 	/// Unity cannot serialize ObservableCollection; Odin's SerializedMonoBehaviour stores it.
 	/// </summary>
@@ -42,7 +42,7 @@ public partial class UIRoulette : SerializedMonoBehaviour
 	public OnDropEvent onDrop;
 	public float lastSpin;
 	public int lastItem;
-	public Treasure treasureWin;
+	public UIFortuneWheel.WheelTreasure treasureWin;
 	public int treasureValue;
-	public List<Treasure> treasuresForLoot;
+	public List<UIFortuneWheel.WheelTreasure> treasuresForLoot;
 }

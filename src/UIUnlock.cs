@@ -23,7 +23,8 @@ public class UIUnlock : UIGift
 
     public void InitializeGift(GameObject unlockPreview, string itemName, string headerText = "")
     {
-        base.Initialize(unlockPreview, headerText);
+        temporalTreasurePreview = Instantiate(unlockPreview, treasurePreviewHolder);
+        base.InitializeGift(headerText);
 
         giftName.text = itemName;
 
@@ -33,10 +34,10 @@ public class UIUnlock : UIGift
     {
 
             // Listeners run before Hide, while the popup is still shown.
-            if (onClose != null)
-                onClose.Invoke();
+            if (onGiftClose != null)
+                onGiftClose.Invoke();
 
-            Hide();
+            base.Close();
 
     }
 }

@@ -1,0 +1,6 @@
+using UnityEngine.Events;
+
+[System.Serializable]
+public class OnDropEvent : UnityEvent
+{
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public class Reward
+{
+    public RewardFactory factoryType;
+    public int amount;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UIPurchase : MonoBehaviour
+{
+    public enum PurchaseType
+    {
+        EmptyRubySpendForChest
+    }
+}
