@@ -63,7 +63,7 @@ public class UIChestRoom : MonoBehaviour
 
         // The ad button is interactable only when the Chest placement can show an ad; the text
         // colour override follows the same flag.
-        if (AdsManager.Instance.CanShowAd(AdsPlacement.Chest))
+        if (ADManager.instance.enableAds)
         {
             GetKeyAD.gameObject.GetComponent<MMTouchButton>().SetButtonInteractable(true);
             GetKeyAD.buttonText.overrideColorTags = false;
@@ -320,7 +320,7 @@ public class UIChestRoom : MonoBehaviour
 
     public void AddKeys_Watch()
     {
-        NativeApi.ShowRewardVideo(AdsPlacement.Chest, 3);
+        ADManager.ShowRewardedAd(AddKeys_Callback, AdsPlacement.Chest.ToString());
     }
 
     /// <summary>
@@ -364,13 +364,24 @@ public class UIChestRoom : MonoBehaviour
         if (index == 1)
         {
             UITransition.Instance.ShowInterstitialPopup(true);
-            AdsManager.Instance.ShowInterstitial();
+            ADManager.ShowInterstitialAd(AdsPlacement.Chest.ToString());
             MissionManager.Instance.Check<MissionWatchInterstitialAd>();
         }
         else
         {
             UITransition.Instance.Home(true);
         }
+
+        onChestRoomClose.Invoke();
+    }
+
+    /// <summary>
+    /// Opens the given chest without spending an attempt; its reveal ends in GiveTreasure.
+    /// </summary>
+    public void UnlockTreasure(UIChest chest)
+    {
+        chest.isDone = true;
+        chest.OpenChest();
     }
 
     /// <summary>

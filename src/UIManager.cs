@@ -438,4 +438,28 @@ public class UIManager : MonoBehaviour
     {
         DOVirtual.DelayedCall(seconds, () => finishModule.collectButton.interactable = true);
     }
+
+    // Chest room (rewards)
+    public enum ResourcesData
+    {
+        Gold
+    }
+
+    // Times are saved as Unix seconds.
+    public void SaveChestRoomTime()
+    {
+        PlayerPrefs.SetString("ChestRoomTime", System.DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString());
+        PlayerPrefs.Save();
+    }
+
+    public long GetResourcesData(ResourcesData data)
+    {
+        return DataManager.instance.money;
+    }
+
+    public void SaveAdsOpenChestTime()
+    {
+        PlayerPrefs.SetString("AdsOpenChestTime", System.DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString());
+        PlayerPrefs.Save();
+    }
 }
