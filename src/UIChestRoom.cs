@@ -158,9 +158,9 @@ public class UIChestRoom : MonoBehaviour
             bestRubies.gameObject.SetActive(false);
         }
 
-        var chest = SaveManager.Instance.AskActiveChest(bestTreasure.id);
+        var chest = SaveManager.Instance.AskActiveChest(bestTreasure.GetID());
         collectedKeys = chest.keys;
-        bestTreasureIcon.sprite = (Sprite)bestTreasure._icon;
+        bestTreasureIcon.sprite = (Sprite)bestTreasure.GetSkinIcon();
 
         // Every key icon goes back to white, then the first chest.keys icons darken. A keys value
         // above keysIcons.Count would index past the list.
@@ -336,7 +336,7 @@ public class UIChestRoom : MonoBehaviour
             def["plefab"] = chestPrefab.name;
             def["level"] = (GameLogic.Instance.CurrentLevelIndex + 1).ToString();
             def["id"] = attempt.ToString();
-            def["chestid"] = bestTreasure.id.ToString();
+            def["chestid"] = bestTreasure.GetID().ToString();
             SafetyPlayfab.ChestEvent("ChestAd", def);
             NativeApi.LogAF("ChestAd", def);
 

@@ -430,4 +430,13 @@ public class UIManager : MonoBehaviour
             chestRoom.UnlockTreasure(treasureChest);
         });;
     }
+
+    // Screen switching (UITools goes back to the game through it).
+    public UIManager menus => this;
+
+    public void ToggleScreen(ScreenState state)
+    {
+        if (state == ScreenState.Playing)
+            gameModule.Show();
+    }
 }

@@ -68,6 +68,12 @@ public class UIShop : MonoBehaviour
     public List<GameObject> enabledTabs;
     public List<GameObject> disabledTabs;
 
+    public Sprite normalSlot, normalSlotHighlight, lockedSlot, lockedSlotHighlight, lockedCrossSprite;
+    public Type type;
+    public UIShopAudio audio;
+    public int slotIndexSelected;
+    public UIShopSlot selectedSlot;
+
     /// <summary>
     /// Drag state: 0 idle, 1 finger dragging, 2 page snapping. OnFingerDrag only follows the finger
     /// while this is 1.
@@ -195,12 +201,13 @@ public class UIShop : MonoBehaviour
         for (int x = 0; x < splitSkins.Length; x++)
         {
             string[] modificationSplit = splitSkins[x].Split(new char[] {'.'}, System.StringSplitOptions.RemoveEmptyEntries);
+            if (modificationSplit.Length != 3) continue;
             for (int i = 0; i < modificationSplit.Length; i++) 
             { 
                 modifications.Add(modificationSplit[i]);
             }
         }
-        for (int x = 1; x < modifications.Count; x += 3)
+        for (int x = 2; x < modifications.Count; x += 3)
         {
             categories[categoryIndex].pages[int.Parse(modifications[x - 1]) - 1].items[int.Parse(modifications[x])].UnlockSkin(true);
             if (modifications[0] == "ALL") 
@@ -324,7 +331,7 @@ public class UIShop : MonoBehaviour
                         owned = true;
                     }
                 }
-                if (!owned && !categories[category].pages[i].pageUI.slots[a].purchased && !freeSlots.Contains(categories[category].pages[i].pageUI.slots[a]))
+                if (!owned && !categories[category].pages[i].pageUI.slots[a].item.unlocked && !freeSlots.Contains(categories[category].pages[i].pageUI.slots[a]))
                 {
                     freeSlots.Add(categories[category].pages[i].pageUI.slots[a]);
                 }
@@ -372,7 +379,7 @@ public class UIShop : MonoBehaviour
         categoryChanged = false;
         if (select) 
         {
-            if (slot != null) SelectItem(slot.itemScriptable.name);
+            if (slot != null) SelectItem(slot.item.name);
             UIEvents.SendPopup(GEM.LOADINGSCREEN, false);
         } 
         else 
@@ -599,7 +606,16 @@ public class UIShop : MonoBehaviour
 
     public void WatchAD() 
     { 
+        IronSourceManager.Instance.onRewardedVideoFinished -= OnRewardedVideoFinished;
+        IronSourceManager.Instance.onRewardedVideoFinished += OnRewardedVideoFinished;
         IronSourceManager.Instance.Invoke("RewardSequencePackage");
+    }
+
+    void OnRewardedVideoFinished(string placement, bool rewarded)
+    {
+        if (placement != "RewardSequencePackage") return;
+        IronSourceManager.Instance.onRewardedVideoFinished -= OnRewardedVideoFinished;
+        AddRubies(rewarded);
     }
     
     /// <summary>

@@ -10,6 +10,10 @@ public class UIShopItem : ScriptableObject, ISkin
     public Vector3 iconScale;
     public float weight;
     public UIShopSlot usedSlot;
+    public Color color = Color.white;
+
+    public Sprite icon => unlocked ? unlockedIcon : lockedIcon;
+    public bool itemSelected => usedSlot.shop.selectedItemObject == this;
 
     /// <summary>
     /// Also swaps the slot icon to match the lock state.
@@ -25,6 +29,11 @@ public class UIShopItem : ScriptableObject, ISkin
         }
     }
 
+    // Applies an owned item: it becomes the shop's selected item.
+    public void Purchase() => usedSlot.shop.SelectItem(name);
+
+    public string GetID() => name;
+    public int GetSkinID() => usedSlot.id;
     public string GetSkinName() => name;
     public Sprite GetSkinIcon() => unlockedIcon;
     public GameObject GetSkinPreview() => usedSlot.preview;

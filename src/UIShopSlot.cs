@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 /// A shop slot showing one item. Pressing it applies an unlocked item, or opens the price box for a
 /// locked one.
 /// </summary>
-public class UIShopSlot : MonoBehaviour, IPointerDownHandler
+public class UIShopSlot : MonoBehaviour, IPointerDownHandler, ISkin
 {
     public UIShopItem item;
     public bool selected;
@@ -19,12 +19,17 @@ public class UIShopSlot : MonoBehaviour, IPointerDownHandler
     public Image background;
     public Image highlight;
     public Image lockedImage;
+    public Image curtain;
+    public GameObject preview;
 
     private Tween exitShopTween;
+
+    public int id => page.slots.IndexOf(this);
 
     public void InitalizeSlot(UIShopItem fill)
     {
         item = fill;
+        item.usedSlot = this;
         icon.sprite = item.icon;
         icon.color = item.color;
 
@@ -48,10 +53,10 @@ public class UIShopSlot : MonoBehaviour, IPointerDownHandler
     {
         // An opaque page colour is used as is; a translucent one is tinted by
         // ColourUtils.backgroundHighlight first.
-        if (page.backgroundColor.a >= 1)
-            highlight.color = page.backgroundColor;
+        if (page.pageColor.a >= 1)
+            highlight.color = page.pageColor;
         else
-            highlight.color = page.backgroundColor * ColourUtils.backgroundHighlight;
+            highlight.color = page.pageColor * ColourUtils.backgroundHighlight;
         // Stops any running alpha fade, such as one from Unselect, so it can't fight the new fade.
         StopAllCoroutines();
         StartCoroutine(GeneralUtils.ChangeAlpha(highlight, 0.8f * highlight.color.a, 0.5f));
@@ -75,7 +80,7 @@ public class UIShopSlot : MonoBehaviour, IPointerDownHandler
             lockedImage.sprite = shop.lockedCrossSprite;
         }
 
-        Images.SetAlpha(icon, item.unlocked ? 1 : 0.7f);
+        Images.SetImageAlpha(icon, item.unlocked ? 1 : 0.7f);
     }
 
     public void Unselect()
@@ -85,7 +90,7 @@ public class UIShopSlot : MonoBehaviour, IPointerDownHandler
         if (Application.isPlaying)
             StartCoroutine(GeneralUtils.ChangeAlpha(highlight, 0.8f * highlight.material.color.a, 0.4f));
         else
-            Images.SetAlpha(highlight, 0.8f * highlight.material.color.a);
+            Images.SetImageAlpha(highlight, 0.8f * highlight.material.color.a);
 
     }
 
@@ -111,7 +116,7 @@ public class UIShopSlot : MonoBehaviour, IPointerDownHandler
 
             page.PopNextSlots();
             page.ChangeSkinWheelSlots();
-            shop.skinWheel.LoadNewSkin();
+            shop.ChangeSkin(false);
             shop.audio.Slot(0);
 
             // Runs after the 0.4 s unselect fades started in the loop above.
@@ -125,8 +130,8 @@ public class UIShopSlot : MonoBehaviour, IPointerDownHandler
         {
             shop.audio.SlotLocked(0);
             shop.selectedSlot = this;
-            shop.priceBox.Setup();
-            shop.priceBox.TweenStart();
+            shop.Previews(this);
+            shop.buttonGroup.transform.DOPunchScale(Vector3.one * 0.1f, 0.3f);
         }
     }
 
@@ -141,4 +146,11 @@ public class UIShopSlot : MonoBehaviour, IPointerDownHandler
         // The slot stops receiving raycasts, so further presses are ignored.
         GetComponent<Image>().raycastTarget = false;
     }
+
+    public string GetID() => item.GetID();
+    public int GetSkinID() => id;
+    public string GetSkinName() => item.GetSkinName();
+    public Sprite GetSkinIcon() => item.GetSkinIcon();
+    public GameObject GetSkinPreview() => preview;
+    public void UnlockSkin(bool unlocked) => item.UnlockSkin(unlocked);
 }

@@ -28,11 +28,26 @@ public class UIToolHandler : MonoBehaviour, IPointerClickHandler
     public TextMeshProUGUI unlockDayText;
 
     public UIPerfectButton perfectButton;
+    public Button infoButton;
+    public int skinIndex = -1; // -1 on a tool tile, else the skin the tile shows
     public Action onHandlerClick;
 
     // Properties
 
     private float showDayTimestamp;
+
+    // A tool tile shows its tool's lock, a skin tile its skin's.
+    public bool unlocked
+    {
+        get => skinIndex < 0 ? toolInfo.unlocked : toolInfo.toolUpgrades[skinIndex].unlocked;
+        set
+        {
+            if (skinIndex < 0)
+                toolInfo.unlocked = value;
+            else
+                toolInfo.toolUpgrades[skinIndex].UnlockSkin(value);
+        }
+    }
 
     // Implementation
 
@@ -56,6 +71,7 @@ public class UIToolHandler : MonoBehaviour, IPointerClickHandler
     public void FillSkin(UIToolObject _toolInfo, int toolIndex)
     {
         toolInfo = _toolInfo;
+        skinIndex = toolIndex;
         if (procedureImage != null)
             procedureImage.sprite = toolInfo.toolUpgrades[toolIndex].icon;
 

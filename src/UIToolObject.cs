@@ -18,6 +18,11 @@ public class UIToolObject : ScriptableObject
         public Sprite icon;
         public Sprite lockedIcon;
         public bool unlocked;
+        [NonSerialized] public UIToolObject tool;
+
+        public string GetID() => tool.name;
+        public int GetSkinID() => tool.toolUpgrades.IndexOf(this);
+
         public void UnlockSkin(bool _unlocked)
         {
             unlocked = _unlocked;
@@ -45,6 +50,10 @@ public class UIToolObject : ScriptableObject
     public bool unlocked;
 
     public Action onSkinUnlock;
+
+    public int index; // The tool's place in the tools list
+    public Animator info;
+    public Mesh mesh;
 
     public List<UISkinInfo> toolUpgrades;
 
@@ -109,6 +118,28 @@ public class UIToolObject : ScriptableObject
         if ( onSkinUnlock != null )
             onSkinUnlock.Invoke();
     }
+
+    // Each skin knows its tool.
+    public void Initialize()
+    {
+        foreach (UISkinInfo skin in toolUpgrades)
+        {
+            skin.tool = this;
+        }
+    }
+
+    public UISkinInfo GetSkin(string skinName)
+    {
+        return toolUpgrades.FirstOrDefault(x => x.skinName == skinName);
+    }
+
+    // A random skin whose name is not banned, or null when none is left.
+    public UISkinInfo GetRandomSkin(List<string> banned)
+    {
+        List<UISkinInfo> free = toolUpgrades.FindAll(x => banned == null || !banned.Contains(x.skinName));
+        return free.Count > 0 ? free[UnityEngine.Random.Range(0, free.Count)] : null;
+    }
+
     public void SelectTool(int toolIndex)
     {
         currentTool = toolIndex;

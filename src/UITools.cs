@@ -36,14 +36,14 @@ public partial class UITools : UIScreen
 
 	public UIToolObject GetTool(string toolName)
 	{
-		return this.allTools.Find((UIToolObject x) => x.toolName == toolName);
+		return this.allTools.Find((UIToolObject x) => x.name == toolName);
 	}
 
 	public void UnlockTool(string toolName)
 	{
 		// The name must match a created handler. The tool is saved again even if it was already
 		// unlocked.
-		UIToolHandler handler = this.toolsHandlers.Find((UIToolHandler x) => x.toolInfo.toolName == toolName);
+		UIToolHandler handler = this.toolsHandlers.Find((UIToolHandler x) => x.toolInfo.name == toolName);
 		if (!handler.unlocked)
 		{
 			handler.unlocked = true;
@@ -77,7 +77,7 @@ public partial class UITools : UIScreen
 		this.toolsHandlers.Add(component);
 		component.transform.SetParent(handlerSpace);
 		component.transform.localScale = Vector3.one;
-		component.Initialize(toolInfo);
+		component.FillProcedure(toolInfo);
 		// The index is captured once, so the listener reads the tool at this position even if it
 		// runs later.
 		int index = this.allTools.IndexOf(toolInfo);
@@ -110,7 +110,7 @@ public partial class UITools : UIScreen
 
 	public void UnlockSkin(ISkin skin, bool markAsNew = true)
 	{
-		UIToolHandler handler = this.toolSkinHandlers.Find((UIToolHandler x) => x.toolInfo.toolName == skin.GetID() && x.skinIndex == skin.GetSkinID());
+		UIToolHandler handler = this.toolSkinHandlers.Find((UIToolHandler x) => x.toolInfo.name == skin.GetID() && x.skinIndex == skin.GetSkinID());
 		handler.unlocked = true;
 		if (markAsNew)
 		{
@@ -121,7 +121,7 @@ public partial class UITools : UIScreen
 
 	public void UnlockSkin(string skin, bool marker)
 	{
-		UIToolHandler handler = this.toolSkinHandlers.Find((UIToolHandler x) => x.toolInfo.GetSkin(skin) == x.toolInfo.skinInfo);
+		UIToolHandler handler = this.toolSkinHandlers.Find((UIToolHandler x) => x.toolInfo.GetSkin(skin) == x.toolInfo.toolUpgrades[x.skinIndex]);
 		handler.unlocked = true;
 		if (marker)
 		{
@@ -134,9 +134,9 @@ public partial class UITools : UIScreen
 	{
 		// Each tool name is recorded once. The marker is switched on only when a name is first
 		// added.
-		if (!SkinSelection.newSkins.Contains(tool.toolName))
+		if (!SkinSelection.newSkins.Contains(tool.name))
 		{
-			SkinSelection.newSkins.Add(tool.toolName);
+			SkinSelection.newSkins.Add(tool.name);
 			this.newToolMarker.gameObject.SetActive(true);
 		}
 	}
@@ -148,14 +148,19 @@ public partial class UITools : UIScreen
 
 	public void SelectSkin(UIToolHandler handler, int skinIndex)
 	{
-		this.SelectSkin(handler.toolInfo.toolName, skinIndex);
+		this.SelectSkin(handler.toolInfo.name, skinIndex);
 	}
 
 	public void SelectSkin(string skinName)
 	{
 		// Looks the handler up by tool name and reuses that handler's skin index.
-		UIToolHandler handler = this.toolSkinHandlers.Find((UIToolHandler x) => x.toolInfo.toolName == skinName);
+		UIToolHandler handler = this.toolSkinHandlers.Find((UIToolHandler x) => x.toolInfo.name == skinName);
 		this.SelectSkin(skinName, handler.skinIndex);
+	}
+
+	public void SelectSkin(string toolName, int skinIndex)
+	{
+		this.GetTool(toolName).SelectTool(skinIndex);
 	}
 
 	public void BackToTools()
@@ -178,8 +183,8 @@ public partial class UITools : UIScreen
 			toolIndexes[i] = this.allTools[i].index;
 			// toolsHandlers must be in the same order as allTools, one per tool.
 			toolUnlocked[i] = this.toolsHandlers[i].unlocked;
-			skinUnlocked[i] = new bool[this.allTools[i].skins.Count];
-			for (int j = 0; j < this.allTools[i].skins.Count; j++)
+			skinUnlocked[i] = new bool[this.allTools[i].toolUpgrades.Count];
+			for (int j = 0; j < this.allTools[i].toolUpgrades.Count; j++)
 			{
 				// Reads slot tool index × 10 + skin, so tool index 2, skin 3 reads slot 23. The
 				// list must hold ten slots per tool, in index order.
@@ -212,7 +217,7 @@ public partial class UITools : UIScreen
 		}
 		for (int j = 0; j < this.allTools.Count; j++)
 		{
-			for (int k = 0; k < this.allTools[j].skins.Count; k++)
+			for (int k = 0; k < this.allTools[j].toolUpgrades.Count; k++)
 			{
 				UIToolHandler skinHandler = this.toolSkinHandlers.Find((UIToolHandler x) => x.toolInfo.name == this.allTools[j].name && x.skinIndex == k);
 				if (skinHandler.unlocked)
@@ -237,7 +242,7 @@ public partial class UITools : UIScreen
 		// Slides off to x = 4000, then switches to Playing once the move ends.
 		this.toolsGroup.GetComponent<RectTransform>().DOMoveX(4000f, 0.3f, false).SetUpdate(true).OnComplete(delegate()
 		{
-			UIManager.manager.menus.ToggleScreen(ScreenState.Playing);
+			UIManager.instance.menus.ToggleScreen(ScreenState.Playing);
 		});
 	}
 

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class Device
+{
+    public static bool IsPortrait => Screen.height > Screen.width;
+}

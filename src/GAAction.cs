@@ -1,0 +1,7 @@
+public enum GAAction
+{
+    spend,
+    offer,
+    impression,
+    unlocked
+}

@@ -1,0 +1,5 @@
+public enum GACategory
+{
+    IAP,
+    REWARD
+}

@@ -1,0 +1,8 @@
+public enum GEM
+{
+    LOADINGSCREEN,
+    POPUP_SPECIAL_OFFER_UI,
+    POPUP_VIP_UI,
+    HOMEUI_MENU,
+    HOMEUI
+}

@@ -1,0 +1,4 @@
+public interface IAudioService
+{
+    void PlaySFXByName(string name);
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public interface ISkin
+{
+    string GetID();
+    int GetSkinID();
+    string GetSkinName();
+    Sprite GetSkinIcon();
+    GameObject GetSkinPreview();
+    void UnlockSkin(bool unlocked);
+}

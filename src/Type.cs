@@ -1,0 +1,5 @@
+// What a shop sells.
+public enum Type
+{
+    SKINS
+}
