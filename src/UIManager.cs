@@ -462,4 +462,13 @@ public class UIManager : MonoBehaviour
         PlayerPrefs.SetString("AdsOpenChestTime", System.DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString());
         PlayerPrefs.Save();
     }
+
+    // Screen switching (UITools goes back to the game through it).
+    public UIManager menus => this;
+
+    public void ToggleScreen(ScreenState state)
+    {
+        if (state == ScreenState.Playing)
+            gameModule.Show();
+    }
 }
