@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 using Hospital;
 using Lofelt.NiceVibrations;
-using STM = ShootingTMP;
 
 public class Shave : Procedure
 {
@@ -64,7 +63,7 @@ public class Shave : Procedure
     /// Move direction of shave tool while a moving
     /// </summary>
     [HideInInspector]
-    public Vector2 moveDirection;
+    public Vector3 moveDirection;
 
     /// <summary>
     /// Movement boolean flag
@@ -95,6 +94,51 @@ public class Shave : Procedure
     /// Last sound playing time for destroy shave soap
     /// </summary>
     public float lastSoundTime;
+
+    [System.Serializable]
+    public class ToolBall
+    {
+        public GameObject ballPrefab;
+    }
+
+    public bool IsSample;
+    public Transform shaveCanvas;
+    public MapUI joyStick;
+    public Camera shaveCamera;
+    public Vector3[] shavePoints;
+    public List<GameObject> beards;
+    public string checkPointName;
+    public string remainCheckPointName;
+    public List<ToolBall> currentToolBalls;
+    public List<Transform> points;
+    public Transform currentBall;
+    public Slider speedSlider;
+    public TransferTarget foot;
+    public Text dialogText;
+
+    [HideInInspector]
+    public bool isPlaying;
+    [HideInInspector]
+    public Vector3 oldHandlePos, currentBallPosition;
+    [HideInInspector]
+    public Transform currentHair;
+    [HideInInspector]
+    public int currentIndex, currentCoveredPoint;
+
+    /// <summary>
+    /// Shows the message for the given seconds, then hides it and runs onClose.
+    /// </summary>
+    public void ShowDialog(string message, int seconds, System.Action onClose)
+    {
+        dialogText.text = message;
+        dialogText.gameObject.SetActive(true);
+
+        DOVirtual.DelayedCall(seconds, delegate ()
+        {
+            dialogText.gameObject.SetActive(false);
+            onClose?.Invoke();
+        }, false);
+    }
 
     /// <summary>
     /// Movement of shave tool in a 3D space

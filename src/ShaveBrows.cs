@@ -7,9 +7,14 @@ using static External.Sound.Master;
 
 public class ShaveBrows : Shave
 {
+    public static ShaveBrows Singleton;
     public Vector3 spawnPosition;
     private bool hairGenerated;
 
+    private void Awake()
+    {
+        Singleton = this;
+    }
 
     public override void FixedUpdate()
     {

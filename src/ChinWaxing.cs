@@ -1,0 +1,9 @@
+public class ChinWaxing : Procedure
+{
+    public static ChinWaxing Singleton;
+
+    private void Awake()
+    {
+        Singleton = this;
+    }
+}

@@ -1,0 +1,12 @@
+namespace External.Sound
+{
+    public static class Master
+    {
+        // The current loop is the one AudioHandler.PlayClipLoop started.
+        public static void StopCurrentSoundLoop()
+        {
+            if (AudioHandler.instance != null)
+                AudioHandler.instance.soundLoopSource.Stop();
+        }
+    }
+}
