@@ -45,6 +45,8 @@ public class Blob : MonoBehaviour
 
     private void Start()
     {
+        finishTime = time + timeToDestroy;
+
         // Renderer.bounds is a world-space box, so the random point is in world coordinates.
         var min = blobMesh.bounds.min;
         var max = blobMesh.bounds.max;      
@@ -95,6 +97,8 @@ public class Blob : MonoBehaviour
 
         // The rotation is per frame, not per second: 900 degrees per second at 60 fps.
         this.transform.Rotate(new Vector3(0, 15f, 0), Space.World);
+
+        time += Time.deltaTime;
 
         if (finishTime <= time)
         {

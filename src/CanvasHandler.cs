@@ -6,7 +6,7 @@ using UnityEngine.Serialization;
 using UnityEngine.Profiling;
 
 [System.Serializable]
-public class CanvasHandler
+public class CanvasHandler : MonoBehaviour
 {
     public Vector3 cameraPosition;
     public Vector3 cameraEuler;
@@ -19,6 +19,9 @@ public class CanvasHandler
     public CurvedLineRenderer[] tutorialLineRenderer;
     public List<Transform> keySpawnPoints;
     private int lastCharacter;
+
+    public ProgressBarHandler progressBarHandler;
+    public System.Action backAction;
 
     /// <summary>
     /// Bakes the skinned canvas mesh's current pose into a new Mesh on every call. The result goes
@@ -183,5 +186,25 @@ public class CanvasHandler
         
         Profiler.EndSample();
         return key.gameObject;
+    }
+
+    public void OpenProcedureProgressBar()
+    {
+        progressBarHandler.gameObject.SetActive(true);
+    }
+
+    public void CloseProcedureProgressBar()
+    {
+        progressBarHandler.gameObject.SetActive(false);
+    }
+
+    public void CanvasEnable(bool enable)
+    {
+        gameObject.SetActive(enable);
+    }
+
+    public void Showing()
+    {
+        canvasAnimation.Play("Showing", 0, 0);
     }
 }

@@ -97,7 +97,7 @@ public class Character : MonoBehaviour
         // Each helper copies procedures without one type at the moment it is called. Later changes
         // to procedures do not reach the attributes.
         List<Level.ProcedureType> rem() => (from x in procedures where x != Level.ProcedureType.Lips select (Level.ProcedureType)x).ToList();
-        List<Level.ProcedureType> remEyebrows() => (from x in procedures where x != Level.ProcedureType.Eyebrows select (Level.ProcedureType)x).ToList();
+        List<Level.ProcedureType> remEyebrows() => (from x in procedures where x != Level.ProcedureType.Brows select (Level.ProcedureType)x).ToList();
         List<Level.ProcedureType> remGlasses() => (from x in procedures where x != Level.ProcedureType.Glasses select (Level.ProcedureType)x).ToList();
 
         //Generate colors

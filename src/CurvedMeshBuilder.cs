@@ -192,7 +192,7 @@ public class CurvedMeshBuilder : MonoBehaviour
             InterpolateSegments();
         }
 
-        Save(temporalSegmentsPosition, temporalSegmentsRotation);
+        Save();
 
         vertices = new List<Vector3>();
         triangles = new List<int>();
@@ -385,8 +385,6 @@ public class CurvedMeshBuilder : MonoBehaviour
 
         for (int i = 0; i < count; i++)
         {
-            // The last temporal point gets no ring, so there are count - 1 rings.
-            if (i >= count - 1) break;
             var seg = GetPointOnSegment(temporalSegmentsPosition[i] - transform.localPosition,
                 temporalSegmentsRotation[i], (float) i / (float) (count - 1));
 
@@ -422,7 +420,17 @@ public class CurvedMeshBuilder : MonoBehaviour
 
     private Vector3 GetPointOnSegment(Vector3 position, Quaternion direction, float v)
     {
-        return position;
+        // The point lies v along the segment's heading, turned by eulerOffset.
+        return position + direction * Quaternion.Euler(eulerOffset) * Vector3.forward * v;
+    }
+
+    /// <summary>
+    /// Share of the path travelled at point index of count, spread over the ring's vertices, so the
+    /// triangle offset it gives stays under one vertex and consecutive rings join straight.
+    /// </summary>
+    public float TravelledPercentage(int index, int count)
+    {
+        return index / (float)count / pipeSegmentCount;
     }
 
     private void CreateQuadRing(Vector3 segmentA, Quaternion segmentDirectionA, Vector3 segmentB,
@@ -442,7 +450,7 @@ public class CurvedMeshBuilder : MonoBehaviour
             var pointAOfsetB = (pipeSegmentCount) * TravelledPercentage(index + 1, temporalSegmentsPosition.Count);
 
             var nextAOffset = i == pipeSegmentCount - 1 ? -pipeSegmentCount + 1 : 1;
-            var triangleOffset = 0;
+            var triangleOffset = i;
 
             triangles.Add(offsetA + triangleOffset + 0 + (int) pointAOfsetA);
             triangles.Add(offsetB + triangleOffset + nextAOffset + (int) pointAOfsetB);

@@ -100,8 +100,8 @@ public class Fungus : Procedure
 
     public void Update()
     {
-        // All input is ignored while canMove is false, which SwitchTools sets during its swap.
-        if (environmentSettings.character.canMove)
+        // All input is ignored while move is false, which SwitchTools sets during its swap.
+        if (environmentSettings.character.move)
         {
             if (Input.GetKeyDown(KeyCode.Mouse0))
             {
@@ -362,7 +362,7 @@ public class Fungus : Procedure
 
             sprayTool.SetVisual(false);
 
-            environmentSettings.character.canMove = false;
+            environmentSettings.character.move = false;
 
             // Анимация
             (environmentSettings.character as SmartCharacter).SetAnimation((game as Level).GetAnimation("spray_end_idle"), 0, true);
@@ -393,7 +393,7 @@ public class Fungus : Procedure
                 {
                     fungusTool.SetVisual(true);
 
-                    environmentSettings.character.canMove = true;
+                    environmentSettings.character.move = true;
                 });
             });
         }
@@ -425,7 +425,7 @@ public class Fungus : Procedure
 
             fungusTool.SetVisual(false);
 
-            environmentSettings.character.canMove = false;
+            environmentSettings.character.move = false;
 
             // Анимация
             (environmentSettings.character as SmartCharacter).SetAnimation((game as Level).GetAnimation("PaintingLittle_end_idle"), 0, true);
@@ -455,7 +455,7 @@ public class Fungus : Procedure
                 {
                     sprayTool.SetVisual(true);
 
-                    environmentSettings.character.canMove = true;
+                    environmentSettings.character.move = true;
                 });
             });
         }

@@ -38,6 +38,8 @@ public class HeadAnimator : MonoBehaviour
     private GameObject tempWear;
     private GameObject tempHair;
 
+    private bool paused;
+
     /// <summary>
     /// Returns the eyes to their rest local positions. The head's local yaw is set to the root's
     /// world yaw, as MoveHead gives at headRotation 0.
@@ -66,6 +68,8 @@ public class HeadAnimator : MonoBehaviour
 
     private void Update()
     {
+        if (paused) return;
+
         // Моргаем
         blinkTime += Time.deltaTime;
 
@@ -392,5 +396,23 @@ public class HeadAnimator : MonoBehaviour
 
     public void WearBody()
     {
+    }
+
+    /// <summary>
+    /// A paused head neither blinks, changes wear nor follows the tool.
+    /// </summary>
+    public void PauseAnimation(bool pause)
+    {
+        paused = pause;
+    }
+
+    /// <summary>
+    /// Turns the head by the input direction, or without one toward the tool's side of the head.
+    /// </summary>
+    public void PositionalMove(Vector3 toolPosition, Vector3? moveDirection)
+    {
+        if (paused) return;
+
+        MoveHead(moveDirection ?? head.transform.InverseTransformPoint(toolPosition));
     }
 }

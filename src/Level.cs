@@ -83,6 +83,13 @@ public class Level : MonoBehaviour
 	{
 	}
 
+	public AnimationClip[] animations;
+
+	public AnimationClip GetAnimation(string animationName)
+	{
+		return Array.Find(animations, x => x.name == animationName);
+	}
+
 	/// <summary>
 	/// Static, so every Level object shares this one reference, and Unity never serializes or shows
 	/// it in the inspector.
@@ -140,7 +147,9 @@ public class Level : MonoBehaviour
 		ShaveBeard,
 		FootCallus,
 		FootCallusSecondLayer,
-		ShaveBrows
+		ShaveBrows,
+		Glasses,
+		Makeup
 	}
 
 	[Serializable]
@@ -152,5 +161,10 @@ public class Level : MonoBehaviour
 		public Vector3 lightingDirection;
 		public float lightingIntensity;
 		public Vector3 gravity;
+		public Character character;
+		public Collider characterFrontArea;
+		public GameObject[] brushes;
+		public GameObject environmentItem;
+		public Action OnProcedureFinish;
 	}
 }

@@ -48,7 +48,7 @@ public class Makeup : Procedure
     {
         // This enables every canvas with the target. CheckDirt and CheckFootDirt enable only the
         // first match, and First() throws if none exists.
-        paints.Where(p => p.paintTarget == target).ToList().ForEach(p => p.gameObject.SetActive(true));
+        paints.Where(p => p.target == target).ToList().ForEach(p => p.gameObject.SetActive(true));
         rightJoystick.gameObject.SetActive(true);
         MapController.instance.TargetCharacter();
     }
@@ -67,15 +67,15 @@ public class Makeup : Procedure
         }
         else if (HeadCondition.Singleton.dirtenessLevel >= 50)
         {
-            paints.Where(p => p.paintTarget == PaintTarget.Lips).First().gameObject.SetActive(true);
+            paints.Where(p => p.target == PaintTarget.Lips).First().gameObject.SetActive(true);
         }
         else if (HeadCondition.Singleton.dirtenessLevel >= 40)
         {
-            paints.Where(p => p.paintTarget == PaintTarget.Brows).First().gameObject.SetActive(true);
+            paints.Where(p => p.target == PaintTarget.Brows).First().gameObject.SetActive(true);
         }
         else if (HeadCondition.Singleton.dirtenessLevel >= 10)
         {
-            paints.Where(p => p.paintTarget == PaintTarget.FaceMask).First().gameObject.SetActive(true);
+            paints.Where(p => p.target == PaintTarget.FaceMask).First().gameObject.SetActive(true);
         }
     }
 
@@ -90,16 +90,16 @@ public class Makeup : Procedure
             {
                 if (FootCondition.Singleton.callusDensitySecond <= 0.05f)
                 {
-                    paints.Where(p => p.paintTarget == PaintTarget.FootMask).First().gameObject.SetActive(true);
+                    paints.Where(p => p.target == PaintTarget.FootMask).First().gameObject.SetActive(true);
                 }
                 else
                 {
-                    paints.Where(p => p.paintTarget == PaintTarget.CallusSecondLayer).First().gameObject.SetActive(true);
+                    paints.Where(p => p.target == PaintTarget.CallusSecondLayer).First().gameObject.SetActive(true);
                 }
             }
             else
             {
-                paints.Where(p => p.paintTarget == PaintTarget.Callus).First().gameObject.SetActive(true);
+                paints.Where(p => p.target == PaintTarget.Callus).First().gameObject.SetActive(true);
             }
         }
     }
@@ -120,14 +120,14 @@ public class Makeup : Procedure
     private void FixedUpdate()
     {
         if (!HeadCondition.Singleton.isComplete && isMoving && isOn)
-            currentPaint.canvas.LookAt(Camera.main.ScreenToWorldPoint(MapController.instance.mapUI.joystick.handleRect.position + moveDirection));
+            currentPaint.canvas.transform.LookAt(Camera.main.ScreenToWorldPoint(MapController.instance.mapUI.joystick.handleRect.position + moveDirection));
     }
     private void Update()
     {
         // The canvas spins 5 degrees on z per rendered frame while the tool is active, so the spin
         // speed follows the frame rate.
         if (!HeadCondition.Singleton.isComplete && isMoving && isOn)
-            currentPaint.canvas.localEulerAngles = new Vector3(currentPaint.canvas.localEulerAngles.x, currentPaint.canvas.localEulerAngles.y, currentPaint.canvas.localEulerAngles.z + 5f);
+            currentPaint.canvas.transform.localEulerAngles = new Vector3(currentPaint.canvas.transform.localEulerAngles.x, currentPaint.canvas.transform.localEulerAngles.y, currentPaint.canvas.transform.localEulerAngles.z + 5f);
     }
     void CheckProgress()
     {
@@ -138,11 +138,11 @@ public class Makeup : Procedure
             currentPaint.OnFinish?.Invoke();
             currentPaint.canvas?.gameObject.SetActive(false);
             currentPaint.stencil.SetActive(false);
-            paints.Where(p => p.paintTarget == PaintTarget.Lips).FirstOrDefault()?.gameObject.SetActive(true);
-            paints.Where(p => p.paintTarget == PaintTarget.Brows).FirstOrDefault()?.gameObject.SetActive(true);
-            paints.Where(p => p.paintTarget == PaintTarget.FaceMask).FirstOrDefault()?.gameObject.SetActive(true);
-            paints.Where(p => p.paintTarget == PaintTarget.Wax).FirstOrDefault()?.gameObject.SetActive(true);
-            paints.Where(p => p.paintTarget == PaintTarget.Hair).FirstOrDefault()?.gameObject.SetActive(true);
+            paints.Where(p => p.target == PaintTarget.Lips).FirstOrDefault()?.gameObject.SetActive(true);
+            paints.Where(p => p.target == PaintTarget.Brows).FirstOrDefault()?.gameObject.SetActive(true);
+            paints.Where(p => p.target == PaintTarget.FaceMask).FirstOrDefault()?.gameObject.SetActive(true);
+            paints.Where(p => p.target == PaintTarget.Wax).FirstOrDefault()?.gameObject.SetActive(true);
+            paints.Where(p => p.target == PaintTarget.Hair).FirstOrDefault()?.gameObject.SetActive(true);
             if (IsCompleteAll())
             {
                 HeadCondition.Singleton.isComplete = true;

@@ -15,6 +15,29 @@ public class Names : MonoBehaviour
 
     private List<string> femaleNames, maleNames, lastNames, hobbiesStrings;
 
+    private void Awake()
+    {
+        femaleNames = Lines(femaleNamesAsset);
+        maleNames = Lines(maleNamesAsset);
+        lastNames = Lines(lastNamesAsset);
+        hobbiesStrings = Lines(hobbies);
+        RemoveOversize();
+    }
+
+    /// <summary>
+    /// One entry a line, blank lines and surrounding spaces dropped.
+    /// </summary>
+    private List<string> Lines(TextAsset asset)
+    {
+        List<string> lines = new List<string>();
+        foreach (string line in asset.text.Split('\n'))
+        {
+            if (line.Trim().Length > 0)
+                lines.Add(line.Trim());
+        }
+        return lines;
+    }
+
     /// <summary>
     /// Caps match the loops below: 9 characters for first names, 12 for last names.
     /// </summary>

@@ -19,6 +19,80 @@ public class PaintCanvas : CanvasHandler
     [HideInInspector]
     public float requiredPercentage;
 
+    public enum PaintType { Brush, Lip, Sticker }
+    public PaintType paintType;
+    public Color paintColor = Color.white;
+    public GameObject stencil;
+    public float finishPercentage = 85f;
+    [HideInInspector]
+    public bool executed;
+
+    public System.Action OnFinish;
+    public System.Action OnProcedureFinish;
+
+    [HideInInspector]
+    public List<Vector3> points;
+    [HideInInspector]
+    public List<GameObject> blobContainer;
+    [HideInInspector]
+    public int paintTimes, pointsTotalCount;
+    [HideInInspector]
+    public float progressRatio, prevValue;
+
+    public void Execute(RaycastHit hit)
+    {
+        brush.Color = paintColor;
+        canvas.Paint(brush, hit);
+    }
+
+    public void Erase(RaycastHit hit)
+    {
+        canvas.Erase(brush, hit);
+    }
+
+    /// <summary>
+    /// Forgets the last contact's result; PaintLogic sets executed again once a target is done.
+    /// </summary>
+    public void ClearTargets()
+    {
+        executed = false;
+    }
+
+    /// <summary>
+    /// Stickers are finished once placed, painted canvases once finishPercentage of the example is
+    /// covered.
+    /// </summary>
+    public bool isCanvasFinished()
+    {
+        return paintType == PaintType.Sticker ? executed : CheckCanvasProgress() >= finishPercentage;
+    }
+
+    public void RemovePaint()
+    {
+        ResetPaint(true);
+    }
+
+    /// <summary>
+    /// One point for each canvas mesh vertex whose UV lies on the example's paint, in the mesh's
+    /// local space.
+    /// </summary>
+    public void GeneratePaint()
+    {
+        Mesh mesh = canvasMesh.sharedMesh;
+        Vector3[] vertices = mesh.vertices;
+        Vector2[] uv = mesh.uv;
+        points = new List<Vector3>();
+
+        for (int i = 0; i < uv.Length; i++)
+        {
+            int x = Mathf.Min((int)(uv[i].x * examplePaintTexture.width), examplePaintTexture.width - 1);
+            int y = Mathf.Min((int)(uv[i].y * examplePaintTexture.height), examplePaintTexture.height - 1);
+
+            if (examplePaintTexture.GetPixel(x, y).a >= 0.1f)
+                points.Add(vertices[i]);
+        }
+    }
+
     /// <summary>
     /// Erase all paint
     /// </summary>

@@ -3,7 +3,6 @@ using Es.InkPainter;
 using System;
 using System.Linq;
 using Gley.MasterAudio;
-using Makeup;
 using Extensions.HelperFunctions;
 
 public partial class ToolHandler : MonoBehaviour
@@ -50,7 +49,7 @@ public partial class ToolHandler : MonoBehaviour
         dampEuler = toolBaseEuler;
         moveRefDamp = transform.position;
         refEuler = toolBaseEuler;
-        SetupSkin(GameController.Instance.CurrentSkinIndex);
+        SetupSkin(GameManager.instance.CurrentSkinIndex);
     }
 
     /// <summary>
@@ -92,7 +91,7 @@ public partial class ToolHandler : MonoBehaviour
                     // Spots are checked before the transition so the check still sees the current
                     // tool's state.
                     LevelManager.Instance.CheckAllSpotsFilled();
-                    GameController.Instance.ToolTransition(currentKey);
+                    GameManager.instance.ToolTransition(currentKey);
                 }
             }
         }
@@ -238,7 +237,7 @@ public partial class ToolHandler : MonoBehaviour
              // procedure.
              currentPaint.ClearTargets();
 
-             if (tooltarget != null && GameController.Instance.currentProcedure == tooltarget.procedureRequired)
+             if (tooltarget != null && GameManager.instance.currentProcedure == tooltarget.procedureRequired)
              {
                  // Eyebrow targets need at least two children: child 1 is shown and child 0
                  // hidden.
@@ -424,8 +423,63 @@ public partial class ToolHandler : MonoBehaviour
     /// </summary>
     public void ResetTool()
     {
-        SetupSkin(GameController.Instance.CurrentSkinIndex);
+        SetupSkin(GameManager.instance.CurrentSkinIndex);
         transform.eulerAngles = toolBaseEuler;
         toolGraphic.localEulerAngles = graphicBaseLocalEuler;
+    }
+
+    [HideInInspector]
+    public bool isMouseDown;
+
+    /// <summary>
+    /// Hands the tool to the player: the rest pose is captured and the tool is shown.
+    /// </summary>
+    public void EnableMinigameMode()
+    {
+        gameObject.SetActive(true);
+        InitTool();
+        SetVisual(true);
+    }
+
+    public void DisableMinigameMode()
+    {
+        isMouseDown = false;
+        StopToolSfx();
+    }
+
+    public void PlayParticles()
+    {
+        for (int i = 0; i < toolSfx.Length; i++)
+        {
+            if (toolSfx[i] != null)
+                toolSfx[i].Play();
+        }
+    }
+
+    public void SetVisual(bool visible)
+    {
+        toolGraphic.gameObject.SetActive(visible);
+    }
+
+    /// <summary>
+    /// Presses the tool; a press handed over from another tool passes false and starts no particles.
+    /// </summary>
+    public void MouseDown(bool withSfx)
+    {
+        isMouseDown = true;
+
+        if (withSfx)
+            PlayParticles();
+    }
+
+    /// <summary>
+    /// The target's ink canvas becomes the one PaintLogic places and paints, and its texture the
+    /// one the key search waits for.
+    /// </summary>
+    public void EnableTargetPaint(PaintTarget target)
+    {
+        canvas = target.inkCanvas;
+        canvas.gameObject.SetActive(true);
+        temporalPaintTexture = canvas.InkPaint.texture;
     }
 }

@@ -430,4 +430,27 @@ public class UIManager : MonoBehaviour
             chestRoom.UnlockTreasure(treasureChest);
         });;
     }
+
+    // Salon level (Blob, Fungus)
+    public Animator waiterAnimator;
+    public GameObject Equipment;
+    [HideInInspector]
+    public int currentLevel;
+
+    /// <summary>
+    /// Clears the black overlay over 0.4s on unscaled time; clicks are blocked until it is gone.
+    /// </summary>
+    public void FadeOut()
+    {
+        cameraBlackFade.raycastTarget = true;
+        cameraBlackFade.DOColor(new Color(0, 0, 0, 0), 0.4f).SetUpdate(true).OnComplete(() => cameraBlackFade.raycastTarget = false);
+    }
+
+    /// <summary>
+    /// Dims the screen to half black and back, 0.2s each way, on unscaled time.
+    /// </summary>
+    public void Dim()
+    {
+        cameraBlackFade.DOColor(new Color(0, 0, 0, 0.5f), 0.2f).SetLoops(2, LoopType.Yoyo).SetUpdate(true);
+    }
 }
