@@ -174,21 +174,21 @@ public partial class ADManager: MonoBehaviour
 	private static void ContinueGame()
 	{
 		if(isADPlaying)
-			AudioManager.Instance.SetVolumeLevel(AudioManager.Instance.volumeLevel);
+			AudioManager.instance.SetVolumeLevel(AudioManager.instance.volumeLevel);
 		
 		if(isADPlaying)
-			AudioManager.Instance.MuteAllEffects();
+			AudioManager.instance.MuteAllEffects();
 		
 		isADPlaying = false;
 	}
 
 	private static void PauseGame()
 	{
-		if(!isADPlaying && AudioManager.Instance.volumeLevel != 0)
-			AudioManager.Instance.MuteAllEffects();
+		if(!isADPlaying && AudioManager.instance.volumeLevel != 0)
+			AudioManager.instance.MuteAllEffects();
 		
 		if (isADPlaying) 
-			AudioManager.Instance.SetVolumeLevel(-80);
+			AudioManager.instance.SetVolumeLevel(-80);
 
 		isADPlaying = true;
 	}
@@ -364,6 +364,7 @@ public partial class ADManager: MonoBehaviour
             return;
         }
 
+        rewardRecived = reward.Amount > 0;
         AD_analytics.VideoWatch("rewarded", rewardVideoPlacement);
 		SendEvent_ads(SendEventType.video_ads_watch, SendEventADType.rewarded, "rewarded_" + rewardVideoPlacement, "watched");
 
@@ -391,6 +392,7 @@ public partial class ADManager: MonoBehaviour
 
 		instance.rewardedCallback = callback;
 		instance.rewardRecived = false;
+		instance.rewardLastEventFired = false;
 
 		PlayerPrefs.SetString("RewPlacement", adPlacement);
 		PlayerPrefs.Save();

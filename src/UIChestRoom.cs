@@ -59,7 +59,7 @@ public class UIChestRoom : MonoBehaviour
         chestRoomGroup.alpha = 0;
         chestRoomGroup.gameObject.SetActive(true);
         UIManager.Instance.SaveChestRoomTime();
-        AudioManager.Instance.PlayFinale();
+        AudioManager.instance.PlayFinale();
 
         // The ad button is interactable only when the Chest placement can show an ad; the text
         // colour override follows the same flag.
@@ -254,7 +254,7 @@ public class UIChestRoom : MonoBehaviour
                 // The popup takes input only after it has fully faded in.
                 this.treasurePopupGroup.blocksRaycasts = true;
                 this.treasurePopupGroup.interactable = true;
-                AudioManager.Instance.PlayFinale();
+                AudioManager.instance.PlayFinale();
             });
 
         Vibration.VibrateSuccess.Vibrate();

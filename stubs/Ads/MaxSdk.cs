@@ -60,6 +60,8 @@ public class MaxSdk : MaxSdkBase
         ServiceStandIns.Later(() => MaxSdkCallbacks.RewardedShown(adUnitId, new Reward { Label = "reward", Amount = 1 }));
     }
 
+    public static void ShowAppOpenAd(string adUnitId) => Record($"ShowAppOpenAd({adUnitId})");
+
     public static void CreateBanner(string adUnitId, BannerPosition position)
     {
         Record($"CreateBanner({adUnitId}, {position})");

@@ -1,4 +1,6 @@
-// Stand-in for the Unity engine's PlayableGraph (UnityEngine.Playables): a handle that remembers whether it is valid and playing.
+// Stand-in for the Unity engine's PlayableGraph (UnityEngine.Playables) and AnimationClipPlayable (UnityEngine.Animations): a handle that remembers whether it is valid and playing, and the clips given to it.
+using System.Collections.Generic;
+
 namespace UnityEngine.Playables
 {
     public struct PlayableGraph
@@ -8,6 +10,7 @@ namespace UnityEngine.Playables
             internal string name;
             internal bool valid = true;
             internal bool playing;
+            internal readonly List<AnimationClip> clips = new List<AnimationClip>();
         }
 
         State m_State;
@@ -18,6 +21,9 @@ namespace UnityEngine.Playables
         public bool IsValid() => m_State != null && m_State.valid;
         public bool IsPlaying() => IsValid() && m_State.playing;
         public string GetEditorName() => m_State?.name;
+
+        // Stand-in only: the clips given to AnimationClipPlayable.Create on this graph, in order.
+        public List<AnimationClip> Clips => m_State?.clips;
 
         public void Play()
         {
@@ -32,6 +38,18 @@ namespace UnityEngine.Playables
         public void Destroy()
         {
             if (m_State != null) m_State.valid = m_State.playing = false;
+        }
+    }
+}
+
+namespace UnityEngine.Animations
+{
+    public struct AnimationClipPlayable
+    {
+        public static AnimationClipPlayable Create(Playables.PlayableGraph graph, AnimationClip clip)
+        {
+            graph.Clips?.Add(clip);
+            return new AnimationClipPlayable();
         }
     }
 }
