@@ -31,11 +31,8 @@ public class UIFlyCoin : MonoBehaviour
         });
     }
 
-    /// <summary>
-    /// Only the flight: count copies leave one after another, animationCurve giving the wait
-    /// before each one (over 0..1 of the run), fly for 1 s to target in world space, and onComplete
-    /// runs when the last one lands.
-    /// </summary>
+    // Only the flight: copies leave one after another, animationCurve giving each wait, and
+    // onComplete runs when the last one lands.
     public void Fly(int count, Vector3 target, System.Action onComplete = null)
     {
         StartCoroutine(FlyCoroutine(count, target, onComplete));

@@ -39,6 +39,7 @@ public class UIPerfectButton : MonoBehaviour
     /// </summary>
     public void Awake()
     {
+        lastScale = transform.localScale;
         if (playOnAwake)
             Play();
         else if (GetComponent<PerfectScreen>() != null)
@@ -60,8 +61,8 @@ public class UIPerfectButton : MonoBehaviour
         if (sequence != null)
             sequence.Kill();
 
-        // The scale is reset to lastScale only while isPlaying is false. lastScale starts at
-        // Vector3.zero.
+        // The scale is reset to lastScale, the scale the button woke with, only while isPlaying is
+        // false.
         if (!isPlaying)
         {
             gameObject.transform.localScale = lastScale;

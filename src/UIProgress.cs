@@ -125,8 +125,8 @@ public class UIProgress : MonoBehaviour
     {
         var targetProgress = currentProgress + 1;
 
-        // Completes the point at the old currentProgress, so currentProgress must stay below
-        // points.Count.
+        // Completes the point at the old currentProgress and makes the next one current, so
+        // targetProgress must stay below points.Count.
         var targetPoint = points[currentProgress];
 
         {
@@ -162,6 +162,7 @@ public class UIProgress : MonoBehaviour
             }
 
             targetPoint.progressPoint.sprite = completeSprite;
+            currentPoint = points[targetProgress];
 
             if (currentPointFadeAnimation)
             {

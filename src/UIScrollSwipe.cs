@@ -63,14 +63,14 @@ public class UIScrollSwipe : MonoBehaviour, IDragHandler, IEndDragHandler, IBegi
         // Acts only when the matched page differs from the current one.
         if (swipe != 0 && currentPage != System.Math.Abs(swipe) % 10)
         {
-            if (System.Math.Abs(swipe) / 10 > 0 && currentPage != 0)
+            if (swipe > 0 && currentPage != 0)
             {
                 // Clears the old toggle before setting the new one, so one page stays marked.
                 pages[currentPage].toggle.isOn = false;
                 currentPage--;
                 pages[currentPage].toggle.isOn = true;
             }
-            else if(System.Math.Abs(swipe) / 10 < 0 && currentPage + 1 < pages.Count)
+            else if(swipe < 0 && currentPage + 1 < pages.Count)
             {
                 pages[currentPage].toggle.isOn = false;
                 currentPage++;

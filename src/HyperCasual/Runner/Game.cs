@@ -11,7 +11,12 @@ namespace HyperCasual.Runner
         [System.Serializable]
         public class Data
         {
-            public int coins;
+            // The coins are the wallet DataManager keeps.
+            public int coins
+            {
+                get => DataManager.instance.money;
+                set => DataManager.instance.money = value;
+            }
             public int[] upgradesValue = new int[5];
         }
 

@@ -1,0 +1,851 @@
+using System.Collections.Generic;
+using System.Linq;
+using Cinemachine;
+using HyperCasual.Runner;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class ScreensTests
+{
+    public ScreensTests() { EngineLoop.Reset(); }
+
+    static T Ui<T>(string name = "ui", Transform parent = null) where T : Component
+    {
+        var go = new GameObject(name);
+        if (parent != null) go.transform.SetParent(parent, false);
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
+    static TextMeshProUGUI Tmp() => Ui<TextMeshProUGUI>("text");
+
+    static T Live<T>(T c) where T : Component
+    {
+        c.gameObject.SetActive(true);
+        return c;
+    }
+
+    static Sprite Blank(string name = "sprite")
+    {
+        var sprite = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
+        sprite.name = name;
+        return sprite;
+    }
+
+    static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f)
+    {
+        Assert.True(Vector3.Distance(expected, actual) < tolerance, $"expected {expected}, got {actual}");
+    }
+
+    // The HUD as UIManager holds it, with the level and the wallet it reads.
+    static UIManager Hud(int money = 0)
+    {
+        Live(Scene.Add<LevelManager>("level"));
+        Live(Scene.Add<DataManager>("data")).money = money;
+        var ui = Scene.Add<UIManager>("ui");
+        ui.mainCanvas = Ui<Canvas>();
+        ui.moneyText = Ui<CanvasGroup>();
+        (ui.coinsText, ui.rubiesText) = (Tmp(), Tmp());
+        (ui.coinsIcon, ui.rubyIcon, ui.cameraBlackFade) = (Ui<Image>(), Ui<Image>(), Ui<Image>());
+        return Live(ui);
+    }
+
+    static AudioSource Sounds(string clip)
+    {
+        var handler = Scene.Add<AudioHandler>("audio");
+        handler.soundSource = handler.gameObject.AddComponent<AudioSource>();
+        handler.soundLoopSource = handler.gameObject.AddComponent<AudioSource>();
+        handler.master = new UnityEngine.Audio.AudioMixer();
+        handler.clips = new Dictionary<string, AudioClip> { [clip] = AudioClip.Create(clip, 100, 1, 100, false) };
+        Live(handler);
+        AudioHandler.soundsOn = true;
+        return handler.soundSource;
+    }
+
+    [Fact]
+    public void FadeOnStartClearsTheOverlayOnUnscaledTimeAfterItsDelay()
+    {
+        Image fade = Hud().cameraBlackFade;
+        Time.timeScale = 0;
+
+        UIManager.instance.FadeOnStart();
+        EngineLoop.Run(0.29f);
+        Assert.Equal(1f, fade.color.a, 3);
+        EngineLoop.Run(0.2f);
+        Assert.InRange(fade.color.a, 0.01f, 0.99f);
+        Assert.True(fade.raycastTarget);
+        EngineLoop.Run(0.25f);
+
+        Assert.Equal(0f, fade.color.a);
+        Assert.False(fade.raycastTarget);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void FadeInAndOutFadesOnUnscaledTimeAndHoldsOnGameTime()
+    {
+        Image fade = Hud().cameraBlackFade;
+        Time.timeScale = 0.5f;
+
+        UIManager.instance.FadeInAndOut(0.2f, 0.4f);
+        Assert.Equal(0f, fade.color.a);
+        EngineLoop.Run(0.25f);
+        Assert.Equal(1f, fade.color.a);
+        EngineLoop.Run(0.7f);
+        Assert.Equal(1f, fade.color.a);
+        Assert.True(fade.raycastTarget);
+        EngineLoop.Run(0.3f);
+
+        Assert.Equal(0f, fade.color.a);
+        Assert.False(fade.raycastTarget);
+    }
+
+    [Fact]
+    public void UpdateMoneyTextShowsCountsAndPunches()
+    {
+        var ui = Hud(1500);
+
+        ui.UpdateMoneyText();
+        Assert.Equal("1.5K", ui.coinsText.text);
+        EngineLoop.Run(0.15f);
+        Assert.InRange(ui.moneyText.alpha, 0.1f, 0.9f);
+        Assert.NotEqual(Vector3.one, ui.coinsIcon.transform.localScale);
+        EngineLoop.Run(0.5f);
+        Assert.Equal(1f, ui.moneyText.alpha);
+        Near(Vector3.one, ui.coinsIcon.transform.localScale);
+
+        ui.UpdateMoneyText(true, false, 100, 0.1f);
+        EngineLoop.Run(0.2f);
+        Assert.Equal("100", ui.coinsText.text);
+        ui.UpdateMoneyText(true, false, 250, 1f);
+        EngineLoop.Run(0.5f);
+        Assert.InRange(int.Parse(ui.coinsText.text), 170, 180);
+        EngineLoop.Run(0.6f);
+        Assert.Equal("250", ui.coinsText.text);
+
+        LevelManager.instance.levelWin = true;
+        ui.UpdateMoneyText(true, false, 900);
+        EngineLoop.Run(1.1f);
+        Assert.Equal("0", ui.coinsText.text);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    static UIStart StartScreen()
+    {
+        var start = Scene.Add<UIStart>("start");
+        start.startButton = Ui<Button>("start button");
+        start.noAdsbuttonCanvas = Ui<CanvasGroup>("no ads", start.transform);
+        (start.textDay, start.timer) = (Tmp(), Tmp());
+        start.timerCanvas = Ui<CanvasGroup>();
+        start.timerCanvas.alpha = 0;
+        return Live(start);
+    }
+
+    [Fact]
+    public void StartScreenNoAdsButtonUsernameAndButtonAnimation()
+    {
+        PlayerPrefs.SetInt("RemoveAds", 1);
+        var bought = StartScreen();
+        EngineLoop.Step();
+        Assert.False(bought.noAdsbuttonCanvas.gameObject.activeSelf);
+        PlayerPrefs.SetInt("RemoveAds", 0);
+        var start = StartScreen();
+        EngineLoop.Step();
+        GameObject noAds = start.noAdsbuttonCanvas.gameObject;
+        Assert.True(noAds.activeSelf);
+
+        start.HideNoAdsButton();
+        Assert.False(noAds.activeSelf);
+        start.ShowNoAdsButton();
+        Assert.False(noAds.activeSelf);
+        start.noAdsbuttonCanvas.alpha = 0;
+        start.ShowNoAdsButton();
+        Assert.True(noAds.activeSelf);
+        start.HideNoAdsButton();
+        Assert.True(noAds.activeSelf);
+
+        start.SetUsername("Mia");
+        Assert.Equal("Mia", start.textDay.text);
+
+        Live(Scene.Add<UICustomization>("customization"));
+        start.RunButtonAnimation();
+        EngineLoop.Run(0.25f);
+        Assert.True(start.startButton.transform.localScale.x > 1.01f);
+        start.StopButtonAnimation();
+        EngineLoop.Run(0.25f);
+        Assert.Equal(Vector3.one, start.startButton.transform.localScale);
+    }
+
+    [Fact]
+    public void RunTimerCountsDownOnGameTimeAndCallsBack()
+    {
+        var start = StartScreen();
+        int ended = 0;
+        Time.timeScale = 5;
+
+        start.RunTimer(125, () => ended++);
+        Assert.Equal("02:05", start.timer.text);
+        EngineLoop.Run(0.1f);
+        Assert.Equal(1f, start.timerCanvas.alpha);
+        EngineLoop.Run(61.5f / 5 - 0.1f);
+        Assert.Equal("01:05", start.timer.text);
+        EngineLoop.Run(64f / 5);
+        Assert.Equal((0, "00:01"), (ended, start.timer.text));
+        EngineLoop.Run(0.7f / 5);
+
+        Assert.Equal((1, "00:00"), (ended, start.timer.text));
+    }
+
+    static UIRateUs RateUs(int level, int lastRateUsLevel = 0)
+    {
+        Live(Scene.Add<UISave>("save")).progress.profile.lastRateUsLevel = lastRateUsLevel;
+        Live(Scene.Add<PlayerMovement>("player")).progress.level = level;
+        var rate = Scene.Add<UIRateUs>("rate us");
+        rate.RateUsLink = "https://store.example/app";
+        rate.rateUsButton = Ui<Button>("rate", rate.transform);
+        rate.stars = Enumerable.Range(0, 5).Select(i => Ui<RectTransform>("star", rate.transform)).ToList();
+        return Live(rate);
+    }
+
+    [Fact]
+    public void RateUsStarsAndRating()
+    {
+        var rate = RateUs(3);
+        rate.Show();
+        Assert.False(rate.rateUsButton.gameObject.activeSelf);
+
+        rate.SetStar(2);
+        Assert.Equal(new[] { 1.3f, 1.3f, 1.3f, 1f, 1f }, rate.stars.Select(s => s.localScale.x), (a, b) => Mathf.Abs(a - b) < 1e-4f);
+        Assert.True(rate.rateUsButton.gameObject.activeSelf);
+        Assert.False(rate.RateUsAvaialble());
+        rate.SetStar(5);
+        Assert.True(rate.RateUsAvaialble());
+
+        rate.RateUs();
+        Assert.Equal(rate.RateUsLink, Application.lastOpenedURL);
+        long rated = UISave.instance.progress.profile.rateUsDate;
+        Assert.InRange(rated, Utils.CurrentUnixTime - 5, Utils.CurrentUnixTime);
+        PlayerPrefs.ReloadFromDisk();
+        Assert.Equal(rated.ToString(), PlayerPrefs.GetString("RateUsDate"));
+        Assert.False(rate.gameObject.activeSelf);
+        Assert.False(rate.RateUsAvaialble());
+    }
+
+    [Fact]
+    public void RateUsHideMovesTheLevelGateAndShowTimesTheNextAskFromTheAttempts()
+    {
+        var rate = RateUs(10, 6);
+        var lastRateUsTime = typeof(UIRateUs).GetField("lastRateUsTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        float Hours() => ((float)lastRateUsTime.GetValue(rate) - Utils.CurrentUnixTime) / 3600f;
+
+        rate.Show();
+        Assert.Equal(0f, (float)lastRateUsTime.GetValue(rate));
+        UISave.instance.progress.profile.rateUsDate = Utils.CurrentUnixTime;
+        rate.Show();
+        Assert.InRange(Hours(), Mathf.Pow(10, 0.65f) / 3 - 0.05f, Mathf.Pow(10, 0.65f) / 3 + 0.05f);
+
+        rate.Hide();
+        Assert.False(rate.gameObject.activeSelf);
+        Assert.Equal(10, PlayerMovement.instance.progress.level);
+        Assert.Equal(1, PlayerPrefs.GetInt("RateUsAttempts"));
+        PlayerPrefs.ReloadFromDisk();
+        Assert.Equal(10, PlayerPrefs.GetInt("LastRateUsLevel"));
+
+        rate.Show();
+        Assert.InRange(Hours(), 1.95f, 2.05f);
+        rate.Hide();
+        Assert.Equal(14, UISave.instance.progress.profile.lastRateUsLevel);
+        Assert.Equal(2, PlayerPrefs.GetInt("RateUsAttempts"));
+    }
+
+    [Fact]
+    public void XPCarriesOverflowIntoTheNextRankAndSavesIt()
+    {
+        Live(Scene.Add<UISave>("save"));
+        var xp = Scene.Add<UIXP>("xp");
+        xp.slider = Ui<Slider>();
+        (xp.currentLevelText, xp.nextLevelText, xp.rankXPText) = (Tmp(), Tmp(), Tmp());
+
+        xp.Initialize(80, 3);
+        Assert.True(xp.gameObject.activeSelf);
+        Assert.Equal(new[] { "3", "4", "80/100" }, new[] { xp.currentLevelText.text, xp.nextLevelText.text, xp.rankXPText.text });
+        Assert.Equal(80f, xp.slider.value);
+        xp.SetXP(50, 0);
+        EngineLoop.Run(0.4f);
+        Assert.Equal(3, xp.currentRank);
+        EngineLoop.Run(0.2f);
+
+        Assert.Equal(new[] { "4", "5" }, new[] { xp.currentLevelText.text, xp.nextLevelText.text });
+        Assert.Equal(30f, xp.slider.value, 3);
+        Assert.Equal(4, UISave.instance.progress.xpBoost);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void DebugCameraPresetAndSkinSwitch()
+    {
+        var camera = Scene.Add<GameplayCamera>("camera");
+        camera.cam = camera.gameObject.AddComponent<Camera>();
+        Live(camera);
+        var player = Scene.Add<PlayerMovement>("player");
+        player.skinHolder = Ui<Transform>("holder");
+        Live(player);
+        var skins = new List<GameObject> { EngineLoop.MakePrefab(new GameObject("skin A")), EngineLoop.MakePrefab(new GameObject("skin B")) };
+        Live(Scene.Add<Database>("database")).operatorSkins = skins;
+        var debug = Live(Scene.Add<UIDebug>("debug"));
+        debug.devCameraPreset = 2;
+
+        debug.ChangeCameraDev();
+        Assert.Equal(42f, camera.cam.fieldOfView);
+        Assert.False(camera.supportAim || camera.startRotating);
+        debug.ChangeCameraDev();
+        Assert.Equal(11f, camera.cam.fieldOfView);
+        Assert.True(camera.supportAim && camera.startRotating);
+
+        debug.ChangeSkinDebug();
+        Assert.Equal("skin B", player.currentSkin.name);
+        debug.ChangeSkinDebug();
+        EngineLoop.Step();
+        Assert.Equal("skin A", player.currentSkin.name);
+        Assert.Equal(1, player.skinHolder.childCount);
+    }
+
+    static UIFlyCoin FlyCoin()
+    {
+        var fly = Scene.Add<UIFlyCoin>("fly coin");
+        fly.image = Ui<Image>("coin", Ui<RectTransform>("coins").transform);
+        fly.image.gameObject.SetActive(false);
+        return Live(fly);
+    }
+
+    static UIOfflineEarnings OfflineEarnings()
+    {
+        Live(Scene.Add<LevelController>("level controller"))._UI = Hud(100);
+        var flying = Scene.Add<UIFlyingText>("flying text");
+        flying.text = Tmp();
+        Live(flying);
+        var offline = Scene.Add<UIOfflineEarnings>("offline");
+        offline.offlineEarningsGroup = Ui<CanvasGroup>();
+        (offline.earningsText, offline.earningsForVideoText) = (Tmp(), Tmp());
+        offline.rays = Ui<RectTransform>();
+        offline.flyCoin = FlyCoin();
+        return Live(offline);
+    }
+
+    [Fact]
+    public void OfflineEarningsForAVideoCreditsDoubleOnce()
+    {
+        var offline = OfflineEarnings();
+
+        offline.OfflineEarnings(250);
+        Assert.Equal(("250", "500"), (offline.earningsText.text, offline.earningsForVideoText.text));
+        Assert.Equal(1f, offline.offlineEarningsGroup.alpha);
+        offline.Give(true);
+        Assert.Equal("+500", UIFlyingText.instance.text.text);
+        offline.Give(true);
+        EngineLoop.Run(1.1f);
+
+        Assert.Equal(600, DataManager.instance.money);
+        Assert.Equal("600", UIManager.instance.coinsText.text);
+        Assert.Equal(0f, offline.offlineEarningsGroup.alpha);
+        Assert.False(offline.offlineEarningsGroup.blocksRaycasts);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void OfflineEarningsWithoutVideoAndInitializePayThePendingCoinsWithFlyingCoins()
+    {
+        var offline = OfflineEarnings();
+        Transform coins = offline.flyCoin.image.transform.parent;
+
+        offline.OfflineEarnings(4);
+        offline.Give(false);
+        offline.Give(false);
+        Assert.Equal(104, DataManager.instance.money);
+        EngineLoop.Run(0.45f);
+        Assert.Equal(4, coins.Cast<Transform>().Count(c => c.gameObject.activeSelf));
+        EngineLoop.Run(1f);
+        Assert.Equal(1, coins.childCount);
+
+        offline.OfflineEarnings(40);
+        offline.Initialize();
+        offline.Initialize();
+        Assert.Equal(144, DataManager.instance.money);
+        EngineLoop.Run(0.15f);
+        Assert.True(coins.childCount > 1);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void FlyCoinsCreditsAndPingsWhenTheCopyLands()
+    {
+        Hud(10);
+        var ping = Sounds("CoinPing");
+        var fly = FlyCoin();
+        Transform coins = fly.image.transform.parent;
+
+        fly.FlyCoins(7);
+        var copy = (RectTransform)coins.GetChild(1);
+        EngineLoop.Run(0.5f);
+        Assert.Equal(10, DataManager.instance.money);
+        Assert.True(copy.anchoredPosition.x < -100 && copy.anchoredPosition.y < -100);
+        EngineLoop.Run(0.55f);
+
+        Assert.Equal(17, DataManager.instance.money);
+        Assert.Equal("CoinPing", ping.PlayedOneShots.Single().name);
+        Assert.Equal(fly.image.transform, coins.Cast<Transform>().Single());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    static UIEffects Effects(out RectTransform layer)
+    {
+        Hud();
+        layer = Ui<RectTransform>("layer");
+        var effects = Scene.Inactive("effects", layer).AddComponent<UIEffects>();
+        effects.UICoin = EngineLoop.MakePrefab(Ui<Image>("coin").gameObject);
+        return Live(effects);
+    }
+
+    [Fact]
+    public void EffectsFlyCoinsLaunchesThemApartAndDestroysEachAfterItsShrink()
+    {
+        var effects = Effects(out RectTransform layer);
+        var end = Ui<RectTransform>("end", layer);
+        Sprite sprite = Blank();
+        int Coins() => layer.childCount - 2;
+
+        effects.FlyCoins(Ui<RectTransform>("start"), end, 4, 1f, sprite);
+        Assert.Equal(1, Coins());
+        Assert.Equal(sprite, layer.GetChild(2).GetComponent<Image>().sprite);
+        EngineLoop.Run(0.2f);
+        Assert.Equal(2, Coins());
+        EngineLoop.Run(0.2f);
+        Assert.Equal(4, Coins());
+        EngineLoop.Run(0.65f);
+        Assert.Equal(3, Coins());
+        EngineLoop.Run(0.4f);
+        Assert.Equal(0, Coins());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void EffectsFlyObjectTakesSevenSixthsOfItsDurationInThreePhases()
+    {
+        var effects = Effects(out RectTransform layer);
+        var end = Ui<RectTransform>("end", layer);
+        end.position = new Vector3(2, 3, 0);
+
+        UIManager.instance.mainCanvas.scaleFactor = 2;
+
+        effects.FlyObject(end, 3f, null, new Vector2(40, 60));
+        var flown = (RectTransform)layer.GetChild(2);
+        EngineLoop.Run(1.05f);
+        Near(new Vector2(40, 60), flown.anchoredPosition);
+        EngineLoop.Run(2f);
+        Near(new Vector2(600, 200), flown.anchoredPosition);
+        EngineLoop.Run(0.4f);
+        Assert.Equal(3, layer.childCount);
+        EngineLoop.Run(0.2f);
+
+        Assert.Equal(2, layer.childCount);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void TextCounterEndsExactlyOnTheTarget()
+    {
+        var effects = Effects(out _);
+        var (up, down) = (Tmp(), Tmp());
+
+        effects.TextCounter(up, 0, 100, 0.5f, " coins");
+        effects.TextCounter(down, 90, 7, 0.25f);
+        EngineLoop.Run(0.2f);
+        Assert.NotEqual("100 coins", up.text);
+        EngineLoop.Run(0.5f);
+
+        Assert.Equal(("100 coins", "7"), (up.text, down.text));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void PerfectButtonKeepsItsScaleWhenPlayedStoppedAndUnlocked()
+    {
+        var perfect = Scene.Add<UIPerfectButton>("perfect");
+        perfect.button = perfect.gameObject.AddComponent<Button>();
+        perfect.gameObject.AddComponent<Image>();
+        perfect.normalButton = Blank();
+        perfect.playOnAwake = true;
+        perfect.button.interactable = false;
+        Live(perfect);
+        Assert.Equal(Vector3.one, perfect.transform.localScale);
+
+        perfect.transform.localScale = Vector3.one * 1.3f;
+        perfect.isPlaying = true;
+        perfect.Stop();
+        Assert.Equal(1.3f, perfect.transform.localScale.x, 4);
+        perfect.isPlaying = false;
+        perfect.Restart();
+        Assert.Equal(Vector3.one, perfect.transform.localScale);
+
+        perfect.Unlock();
+        Assert.True(perfect.button.interactable);
+        Assert.Equal(perfect.normalButton, perfect.GetComponent<Image>().sprite);
+        Assert.Equal(Vector3.one, perfect.transform.localScale);
+
+        var screen = Scene.Add<UIPerfectButton>("screen button");
+        screen.gameObject.AddComponent<PerfectScreen>();
+        Assert.False(Live(screen).gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void SwitchToggleFlipsThePairsAndReportsTheIndex()
+    {
+        var toggles = Scene.Add<UIToggles>("toggles");
+        GameObject Pair(string name, bool on) { var go = new GameObject(name); go.SetActive(on); return go; }
+        toggles.activeToggle = new[] { Pair("on", true), Pair("on", false), Pair("on", false) };
+        toggles.notActiveToggle = new[] { Pair("off", false), Pair("off", true), Pair("off", true) };
+        toggles.OnSwitch = new UIToggles.OnSwitchCallback();
+        var switched = new List<int>();
+        toggles.OnSwitch.AddListener(switched.Add);
+        Live(toggles);
+
+        toggles.SwitchToggle(2);
+
+        Assert.Equal(new[] { false, false, true }, toggles.activeToggle.Select(g => g.activeSelf));
+        Assert.Equal(new[] { true, true, false }, toggles.notActiveToggle.Select(g => g.activeSelf));
+        Assert.Equal(new[] { 2 }, switched);
+    }
+
+    // Pages every 10 units toward lower x.
+    static UIScrollSwipe Swipe(int pages, int startPage)
+    {
+        var swipe = Scene.Add<UIScrollSwipe>("swipe");
+        swipe.scroll = swipe.GetComponent<ScrollRect>();
+        swipe.pagesRect = Ui<RectTransform>("pages");
+        swipe.pages = Enumerable.Range(0, pages).Select(i => new UIScrollSwipe.ScrollPage { pagePosition = -10 * i, toggle = Ui<Toggle>("dot") }).ToList();
+        swipe.currentPage = startPage;
+        swipe.pages[startPage].toggle.isOn = true;
+        swipe.isRunning = true;
+        Live(swipe);
+        EngineLoop.Step();
+        return swipe;
+    }
+
+    static bool[] Dots(UIScrollSwipe swipe) => swipe.pages.Select(p => p.toggle.isOn).ToArray();
+
+    [Fact]
+    public void ScrollSwipeResetsOnEnableAndTurnsPagesWithTheWheelDuringADrag()
+    {
+        var swipe = Swipe(2, 1);
+        var wheelUp = new PointerEventData(null) { scrollDelta = new Vector2(0, 1) };
+        Assert.Equal(0, swipe.currentPage);
+        Assert.Equal(new[] { true, false }, Dots(swipe));
+
+        swipe.OnDrag(wheelUp);
+        Assert.Equal(0, swipe.currentPage);
+        swipe.OnBeginDrag(new PointerEventData(null));
+        swipe.OnDrag(wheelUp);
+        Assert.Equal(1, swipe.currentPage);
+        Assert.True(swipe.pages[1].toggle.isOn);
+        swipe.OnDrag(new PointerEventData(null) { scrollDelta = new Vector2(0, -1) });
+        Assert.Equal(0, swipe.currentPage);
+
+        swipe.SwipePage(7);
+        Assert.Equal(1, swipe.currentPage);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void ScrollSwipeEndDragTurnsOnePageEachWay()
+    {
+        var swipe = Swipe(3, 0);
+        void Drag(int page, float fromX, float toX)
+        {
+            swipe.pages[swipe.currentPage].toggle.isOn = false;
+            swipe.SwipePage(page);
+            swipe.transform.localPosition = new Vector3(fromX, 0, 0);
+            swipe.OnBeginDrag(new PointerEventData(null));
+            swipe.transform.localPosition = new Vector3(toX, 0, 0);
+            swipe.OnEndDrag(new PointerEventData(null));
+        }
+
+        Drag(1, 0, -5);
+        Assert.Equal(0, swipe.currentPage);
+        Assert.Equal(new[] { true, false, false }, Dots(swipe));
+        Drag(0, -10, -5);
+        Assert.Equal(1, swipe.currentPage);
+        Assert.Equal(new[] { false, true, false }, Dots(swipe));
+        Drag(1, 0, 5);
+        Assert.Equal(2, swipe.currentPage);
+        Drag(2, -15, -20);
+        Assert.Equal(2, swipe.currentPage);
+    }
+
+    static UIProgress Progress(int points)
+    {
+        var progress = Scene.Add<UIProgress>("progress");
+        (progress.currentSprite, progress.completeSprite) = (Blank("current"), Blank("complete"));
+        progress.points = Enumerable.Range(0, points).Select(i => new UIProgress.ProgressPoint
+        {
+            progressPoint = Ui<Image>("point", progress.transform),
+            progressPointIcon = Ui<Image>("icon", progress.transform)
+        }).ToList();
+        progress.progressSlider = Ui<Slider>();
+        progress.progressText = Tmp();
+        return Live(progress);
+    }
+
+    static string Look(UIProgress.ProgressPoint p) => p.progressPoint.gameObject.activeSelf ? (p.progressPoint.sprite?.name ?? "-") + p.progressPoint.color.a.ToString("0.##") : "hidden";
+
+    [Fact]
+    public void ProgressInitializeMarksThePointsAndMovesTheSlider()
+    {
+        var progress = Progress(7);
+
+        progress.Initialize(2, 5);
+
+        Assert.Equal(new[] { "complete1", "complete1", "current0", "-1", "-1", "-1", "hidden" }, progress.points.Select(Look));
+        Assert.Equal(0.4f, progress.CurrentProgress, 4);
+        EngineLoop.Run(0.35f);
+        Assert.Equal(0.4f, progress.progressSlider.value, 4);
+    }
+
+    [Fact]
+    public void ProgressToNextCompletesThePointAndMovesOn()
+    {
+        var progress = Progress(6);
+        progress.currentPointFadeAnimation = true;
+        progress.Initialize(3, 5);
+        EngineLoop.Run(1f);
+
+        progress.ProgressToNext(true);
+        EngineLoop.Run(0.15f);
+        Assert.True(progress.points[3].progressPoint.transform.localScale.x > 1.05f);
+        EngineLoop.Run(0.85f);
+
+        Assert.Equal(new[] { "complete1", "complete1", "current1" }, progress.points.Skip(2).Take(3).Select(Look));
+        Near(Vector3.one, progress.points[3].progressPoint.transform.localScale);
+        Assert.Equal("80% TO NEXT UPGRADE", progress.progressText.text);
+        Assert.Equal(0.8f, progress.progressSlider.value, 4);
+        Assert.Equal(0.8f, progress.CurrentProgress, 4);
+        progress.ProgressToNext(true);
+        EngineLoop.Run(0.6f);
+        Assert.Equal("UPGRADES COMPLETE", progress.progressText.text);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // The upgrades panel inside its menu, with the levels 0, 3, 5 (max), 1, 4.
+    static UpgradesUI Upgrades(List<(Upgrade, int, bool)> bought)
+    {
+        Game.data.upgradesValue = new[] { 0, 3, 5, 1, 4 };
+        var menu = Scene.Add<UIMenu>("menu");
+        menu.buyUpgradeADButton = new GameObject("upgrade for a video");
+        var upgrades = Scene.Inactive("upgrades", menu.transform).AddComponent<UpgradesUI>();
+        upgrades.gameObject.SetActive(true);
+        upgrades.slots = Enumerable.Range(0, 5).Select(i =>
+        {
+            var slot = Ui<UIUpgradeSlot>("slot", upgrades.transform);
+            (slot.priceText, slot.videoPriceText, slot.videoNameText, slot.nameText, slot.levelText) = (Tmp(), Tmp(), Tmp(), Tmp(), Tmp());
+            slot.image = Ui<Image>();
+            slot.completeSlot = new GameObject("complete");
+            return slot;
+        }).ToArray();
+        upgrades.onUpgradePurchase = (u, i, video) => bought.Add((u, i, video));
+        Live(menu);
+        EngineLoop.Step();
+        return upgrades;
+    }
+
+    [Fact]
+    public void UpgradesStartBindsTheSlotsAndStaggersTheirPopOnShow()
+    {
+        var upgrades = Upgrades(new List<(Upgrade, int, bool)>());
+        Assert.Equal(new[] { 0, 3, 5, 1, 4 }, upgrades.slots.Select(s => s.upgradeValue));
+
+        upgrades.Show();
+        EngineLoop.Run(0.25f);
+        Assert.True(upgrades.slots[2].transform.localScale.x < 0.9f);
+        Assert.Equal(Vector3.one, upgrades.slots[3].transform.localScale);
+        EngineLoop.Run(0.1f);
+        Assert.True(upgrades.slots[3].transform.localScale.x < 0.9f);
+        EngineLoop.Run(1f);
+
+        Assert.All(upgrades.slots, s => Assert.Equal(1f, s.transform.localScale.x, 4));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void UpgradeAvailabilityPricesVideoOffersAndPurchases()
+    {
+        var bought = new List<(Upgrade, int, bool)>();
+        var upgrades = Upgrades(bought);
+        string Row(int i)
+        {
+            var s = upgrades.slots[i];
+            upgrades.UpdateUpgradeAvailability(i);
+            return string.Join(" ", s.levelText.text, s.priceText.text, s.videoPriceText.text, s.image.color.a, s.completeSlot.activeSelf);
+        }
+
+        Assert.Equal("3 800 800 1 False", Row(1));
+        Assert.Equal("4 2,500 2,500 1 False", Row(4));
+        Assert.Equal("MAX -  0.5 True", Row(2));
+        Assert.Equal(4, upgrades.GetAvailableUpgradesCount());
+
+        for (int n = 0; n < 5; n++) upgrades.AddRandomVideoUpgrade();
+        Assert.Equal(new[] { 0, 1, 3, 4 }, upgrades.randomVideoUpgrades.OrderBy(i => i));
+        Assert.False(upgrades.isUpgradeAvailable(3));
+        Assert.Equal("- -  0.5 True", Row(3));
+        upgrades.PurchaseUpgrade(3);
+        Assert.Empty(bought);
+        upgrades.randomVideoUpgrades.Clear();
+        upgrades.PurchaseUpgrade(3);
+        upgrades.PurchaseUpgrade(2);
+        Assert.Equal(new[] { ((Upgrade)null, 3, false) }, bought);
+    }
+
+    [Fact]
+    public void UpgradeForAVideoGrantsTheUpgradeThroughTheRewardedAd()
+    {
+        Live(Scene.Add<OpenGameData>("open game data"));
+        Live(Scene.Add<Loading>("loading"));
+        Sounds("click");
+        Live(Scene.Add<AudioManager>("audio manager"));
+        Live(Scene.Add<GameData>("game data"));
+        Live(Scene.Add<ADManager>("ads")).InitializeRewardedAds();
+        var bought = new List<(Upgrade, int, bool)>();
+        var upgrades = Upgrades(bought);
+        upgrades.randomVideoUpgrades.Add(1);
+
+        upgrades.GetUpgradeAD(3);
+        EngineLoop.Run(0.1f);
+        Assert.DoesNotContain(MaxSdk.Calls, c => c.StartsWith("MaxSdk.ShowRewardedAd"));
+        upgrades.GetUpgradeAD(0);
+        EngineLoop.Run(0.1f);
+
+        Assert.Contains(MaxSdk.Calls, c => c.StartsWith("MaxSdk.ShowRewardedAd"));
+        Assert.Equal(new[] { ((Upgrade)null, 0, true) }, bought);
+        Assert.False(upgrades.GetComponentInParent<UIMenu>().buyUpgradeADButton.activeSelf);
+        Assert.Empty(upgrades.randomVideoUpgrades);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void AutoUpgradeValueGrowsByAFifthPerLevelWithinZeroToThree()
+    {
+        var upgrade = ScriptableObject.CreateInstance<Upgrade>();
+        (upgrade.baseValue, upgrade.currentLevel) = (1, 4);
+        Assert.Equal(1.8f, upgrade.GetAutoUpgradeValue(), 4);
+        upgrade.currentLevel = 12;
+        Assert.Equal(3f, upgrade.GetAutoUpgradeValue());
+        (upgrade.baseValue, upgrade.currentLevel) = (-2, 0);
+        Assert.Equal(0f, upgrade.GetAutoUpgradeValue());
+    }
+
+    static Follow Follower(Transform target, Follow.PositionMode position, Follow.RotationMode rotation, Transform parent = null)
+    {
+        var follow = Scene.Inactive("follower", parent).AddComponent<Follow>();
+        (follow.target, follow.positionMode, follow.rotationMode) = (target, position, rotation);
+        (follow.positionSmoothDamp, follow.rotationSmoothDamp) = (0.1f, 5f);
+        return Live(follow);
+    }
+
+    [Fact]
+    public void FollowMovesTowardTheTargetInEachPositionMode()
+    {
+        var target = Ui<Transform>("target");
+        target.position = new Vector3(10, 0, 0);
+        var parent = Ui<Transform>("parent");
+        parent.position = new Vector3(0, 0, 5);
+        parent.localScale = Vector3.one * 2;
+        var world = Follower(target, Follow.PositionMode.worldMode, Follow.RotationMode.None);
+        world.positionOffset = new Vector3(0, 1, 0);
+        var local = Follower(target, Follow.PositionMode.localMode, Follow.RotationMode.None, parent);
+        local.positionOffset = new Vector3(0, 1, 0);
+        var manual = Follower(target, Follow.PositionMode.manualMode, Follow.RotationMode.None, parent);
+
+        EngineLoop.Run(0.05f);
+        Assert.InRange(world.transform.position.x, 0.5f, 9f);
+        EngineLoop.Run(2f);
+
+        Near(new Vector3(10, 1, 0), world.transform.position);
+        Near(new Vector3(5, 1, -2.5f), local.transform.localPosition);
+        Near(target.position, manual.transform.position, 0.02f);
+
+        world.ChangeOffset(3);
+        Assert.Equal(new Vector3(0, 1, 3), world.positionOffset);
+        world.positionSmoothDamp = 0;
+        world.ForceUpdate();
+        Near(new Vector3(10, 1, 3), world.transform.position);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void FollowTurnsTowardTheTargetInEachRotationMode()
+    {
+        var target = Ui<Transform>("target");
+        target.position = new Vector3(0, 0, 10);
+        target.rotation = Quaternion.Euler(0, 90, 0);
+        var inherit = Follower(target, Follow.PositionMode.None, Follow.RotationMode.inheritMode);
+        var manual = Follower(target, Follow.PositionMode.None, Follow.RotationMode.manualMode);
+        manual.rotationSmoothDamp = 0.1f;
+        var look = Follower(target, Follow.PositionMode.None, Follow.RotationMode.lookAtMode);
+
+        EngineLoop.Step();
+        Assert.InRange(Quaternion.Angle(inherit.transform.rotation, target.rotation), 10f, 89f);
+        EngineLoop.Run(3f);
+
+        Assert.True(Quaternion.Angle(inherit.transform.rotation, target.rotation) < 0.5f);
+        Assert.True(Quaternion.Angle(manual.transform.rotation, target.rotation) < 0.5f);
+        Assert.True(Vector3.Angle(look.transform.forward, new Vector3(0, -15, 10)) < 0.5f);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void CameraManShakesAndZoomsTheVirtualCamera()
+    {
+        var man = Scene.Add<CameraMan>("camera man");
+        var cam = man.GetComponent<CinemachineVirtualCamera>();
+        var noise = man.gameObject.AddComponent<CinemachineBasicMultiChannelPerlin>();
+        noise.m_FrequencyGain = 0;
+        Live(man);
+
+        man.ShakeCamera(3, 1);
+        man.ZoomCamera(10, 1, 20);
+        man.ZoomCamera(40, 1, 60, false);
+        EngineLoop.Run(0.52f);
+        Assert.Equal((3f, 20f, 60f), (noise.m_FrequencyGain, cam.m_Lens.OrthographicSize, cam.m_Lens.FieldOfView));
+        man.ResetZoom(8);
+        man.ResetZoom(35, false);
+        EngineLoop.Run(0.45f);
+        Assert.Equal(3f, noise.m_FrequencyGain);
+        EngineLoop.Run(0.6f);
+
+        Assert.Equal((0f, 8f, 35f), (noise.m_FrequencyGain, cam.m_Lens.OrthographicSize, cam.m_Lens.FieldOfView));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void FinishButtonComesInAfterThePopupAndTheScreenCloses()
+    {
+        var finish = Scene.Add<UIFinish>("finish");
+        finish.collectButton = Ui<Button>("collect", finish.transform);
+        CanvasGroup group = finish.collectButtonGroup = finish.collectButton.gameObject.AddComponent<CanvasGroup>();
+        finish.confetti = new GameObject("confetti");
+        Live(finish);
+
+        finish.CloseFinishButton();
+        Assert.Equal((0f, false, false), (group.alpha, group.interactable, group.blocksRaycasts));
+        finish.NextFinishPopup(1);
+        Assert.True(group.interactable && group.blocksRaycasts);
+        EngineLoop.Run(0.95f);
+        Assert.Equal(0f, group.alpha);
+        EngineLoop.Run(0.4f);
+        Assert.Equal(1f, group.alpha);
+
+        finish.CloseFinish();
+        Assert.False(finish.confetti.activeSelf);
+        Assert.False(finish.gameObject.activeSelf);
+    }
+}
