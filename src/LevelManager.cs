@@ -24,7 +24,6 @@ public class LevelManager : MonoBehaviour
     // Percent of the run done when the level ended.
     public float levelEndProgress;
     public int currentFeverPoints = 40;
-    public int currentTarget;
 
     public PlayerController playerController;
     public FollowTarget playerFollow;
@@ -99,7 +98,6 @@ public class LevelManager : MonoBehaviour
 
     public void ChangeTarget(int target)
     {
-        currentTarget = target;
         for (int i = 0; i < targets.Count; i++)
         {
             targets[i].SetActive(i == target);

@@ -4,7 +4,6 @@ using UnityEngine;
 public class PlayerPart : MonoBehaviour
 {
     public bool belt;
-    public PartMode mode;
 
     private Vector3 startPosition;
 
@@ -21,7 +20,6 @@ public class PlayerPart : MonoBehaviour
     // A levitating part is held in place; a falling one is left to physics.
     public void ChangeMode(PartMode newMode)
     {
-        mode = newMode;
         if (TryGetComponent(out Rigidbody body))
         {
             body.isKinematic = newMode == PartMode.Levitate;

@@ -66,9 +66,9 @@ public class Ragdoll : MonoBehaviour
         // Done before the ragdoll is activated so the ragdoll hip starts with the running body's
         // momentum.
         this.ragdollHip.linearVelocity = this.originalHip.GetComponentInParent<Rigidbody>().linearVelocity;
-        ComponentsUtils.SyncronizeComponents(this.character.GetComponentsInChildren<Rigidbody>().ToList<Rigidbody>(), this.ragdoll.GetComponentsInChildren<Rigidbody>().ToList<Rigidbody>(), true, true);
-        ComponentsUtils.SyncronizeComponents(this.character.GetComponentsInChildren<CapsuleCollider>().ToList<CapsuleCollider>(), this.ragdoll.GetComponentsInChildren<CapsuleCollider>().ToList<CapsuleCollider>(), true, true);
-        ComponentsUtils.SyncronizeComponents(this.character.GetComponentsInChildren<BoxCollider>().ToList<BoxCollider>(), this.ragdoll.GetComponentsInChildren<BoxCollider>().ToList<BoxCollider>(), true, true);
+        ComponentsUtils.SyncronizeComponents(this.character.GetComponentsInChildren<Rigidbody>().ToList<Rigidbody>(), this.ragdoll.GetComponentsInChildren<Rigidbody>(true).ToList<Rigidbody>(), true, true);
+        ComponentsUtils.SyncronizeComponents(this.character.GetComponentsInChildren<CapsuleCollider>().ToList<CapsuleCollider>(), this.ragdoll.GetComponentsInChildren<CapsuleCollider>(true).ToList<CapsuleCollider>(), true, true);
+        ComponentsUtils.SyncronizeComponents(this.character.GetComponentsInChildren<BoxCollider>().ToList<BoxCollider>(), this.ragdoll.GetComponentsInChildren<BoxCollider>(true).ToList<BoxCollider>(), true, true);
         this.ragdoll.gameObject.SetActive(true);
         // The player body stops moving and colliding so it cannot push against the ragdoll that
         // replaces it.

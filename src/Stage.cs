@@ -8,12 +8,10 @@ public class Stage
     public class Prison
     {
         public GameObject door;
-        public bool opened;
 
         public void Open()
         {
             // The door slides up out of the way, then hides.
-            opened = true;
             door.transform.DOLocalMoveY(door.transform.localPosition.y + 3f, 0.5f).OnComplete(() => door.SetActive(false));
         }
     }
