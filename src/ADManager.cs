@@ -65,6 +65,7 @@ public partial class ADManager: MonoBehaviour
 		MaxSdkCallbacks.OnSdkInitializedEvent += sdkConfiguration =>
 		{
 			loader.ShowAppOpen();
+			InitializeRewardedAds();
 			
 			#if UNITY_IOS
 			if (buildDebug && mediationDebug)

@@ -4,14 +4,10 @@ public class EventFactory
 
     public static readonly EventFactory Instance = new EventFactory();
 
+    // Gold is the only reward kind: it goes to the player's money.
     public void FireEvent(EventCategory category, EventReward eventReward)
     {
-        if (eventReward.eventType != PlayerAddItem) return;
-
         foreach (var reward in eventReward.rewards)
-        {
-            if (reward.factoryType == RewardFactory.Gold)
-                DataManager.instance.AddMoney(reward.amount, false);
-        }
+            DataManager.instance.AddMoney(reward.amount, false);
     }
 }

@@ -300,6 +300,7 @@ public class UIChestRoom : MonoBehaviour
         }
         else if (this.attempt == 0)
         {
+            noThanksText.gameObject.SetActive(true);
             seq.Insert(0, noThanksTween);
         }
         else

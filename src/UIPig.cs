@@ -36,18 +36,7 @@ public class UIPig : UIGift
 
     public void Disable(bool instant)
     {
-        group.DOKill();
-        group.interactable = false;
-        group.blocksRaycasts = false;
-        if (instant)
-        {
-            group.alpha = 0;
-            gameObject.SetActive(false);
-        }
-        else
-        {
-            group.DOFade(0, 0.3f).OnComplete(() => gameObject.SetActive(false));
-        }
+        Close();
     }
 
     public void LetPigPlayWithBall()
