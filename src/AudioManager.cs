@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class AudioManager : MonoBehaviour
+public class AudioManager : MonoBehaviour, IAudioService
 {
 	public const string ParticleExplosion = "PARTICLE_EXPLOSION";
 	public const string CoinsPop = "COINS_POP";
@@ -40,6 +40,11 @@ public class AudioManager : MonoBehaviour
 	public void PlaySFX(string clip)
 	{
 		AudioHandler.instance.PlayClip(clip);
+	}
+
+	public void PlaySFXByName(string clip)
+	{
+		PlaySFX(clip);
 	}
 
 	public void ButtonClickSound()

@@ -464,8 +464,6 @@ public class UIManager : MonoBehaviour
     }
 
     // Screen switching (UITools goes back to the game through it).
-    public UIManager menus => this;
-
     public void ToggleScreen(ScreenState state)
     {
         if (state == ScreenState.Playing)

@@ -73,6 +73,7 @@ public class UIShop : MonoBehaviour
     public UIShopAudio audio;
     public int slotIndexSelected;
     public UIShopSlot selectedSlot;
+    public UIPriceBox priceBox;
 
     /// <summary>
     /// Drag state: 0 idle, 1 finger dragging, 2 page snapping. OnFingerDrag only follows the finger

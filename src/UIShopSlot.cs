@@ -26,6 +26,11 @@ public class UIShopSlot : MonoBehaviour, IPointerDownHandler, ISkin
 
     public int id => page.slots.IndexOf(this);
 
+    void Awake()
+    {
+        InitalizeSlot(item);
+    }
+
     public void InitalizeSlot(UIShopItem fill)
     {
         item = fill;
@@ -130,8 +135,8 @@ public class UIShopSlot : MonoBehaviour, IPointerDownHandler, ISkin
         {
             shop.audio.SlotLocked(0);
             shop.selectedSlot = this;
-            shop.Previews(this);
-            shop.buttonGroup.transform.DOPunchScale(Vector3.one * 0.1f, 0.3f);
+            shop.priceBox.Setup();
+            shop.priceBox.TweenStart();
         }
     }
 

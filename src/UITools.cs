@@ -242,7 +242,7 @@ public partial class UITools : UIScreen
 		// Slides off to x = 4000, then switches to Playing once the move ends.
 		this.toolsGroup.GetComponent<RectTransform>().DOMoveX(4000f, 0.3f, false).SetUpdate(true).OnComplete(delegate()
 		{
-			UIManager.instance.menus.ToggleScreen(ScreenState.Playing);
+			UIManager.instance.ToggleScreen(ScreenState.Playing);
 		});
 	}
 
