@@ -8,6 +8,9 @@ public class Joystick : MonoBehaviour, IDragHandler, IEndDragHandler
     [HideInInspector]
     public bool isMoving;
 
+    // The handle's offset from the centre, 1 at handleRange.
+    public Vector3 Direction => (handleRect.position - transform.position) / handleRange;
+
     // The handle follows the pointer, no further than handleRange from the joystick's centre.
     public void OnDrag(PointerEventData eventData)
     {

@@ -41,9 +41,10 @@ public class LevelManager : MonoBehaviour
 
     public event Action OnLevelStart;
 
+    // Makeup adds one of its own to hear the level start; the scene's manager stays the instance.
     private void Awake()
     {
-        instance = this;
+        if (instance == null) instance = this;
     }
 
     private void Start()

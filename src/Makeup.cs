@@ -49,6 +49,8 @@ public class Makeup : Procedure
         // This enables every canvas with the target. CheckDirt and CheckFootDirt enable only the
         // first match, and First() throws if none exists.
         paints.Where(p => p.target == target).ToList().ForEach(p => p.gameObject.SetActive(true));
+        currentPaint = paints.First(p => p.target == target);
+        isOn = true;
         rightJoystick.gameObject.SetActive(true);
         MapController.instance.TargetCharacter();
     }
@@ -124,6 +126,7 @@ public class Makeup : Procedure
     }
     private void Update()
     {
+        isMoving = rightJoystick.isMoving;
         // The canvas spins 5 degrees on z per rendered frame while the tool is active, so the spin
         // speed follows the frame rate.
         if (!HeadCondition.Singleton.isComplete && isMoving && isOn)

@@ -175,6 +175,9 @@ public class Shave : Procedure
         // 0 or the prefab has no children, this happens on the first frame after starting.
         if (isOn)
         {
+            isMoving = rightJoystick.isMoving;
+            moveDirection = rightJoystick.Direction;
+
             if (remainHairs.Count <= 0)
             {
                 FinishShave();
@@ -303,6 +306,8 @@ public class Shave : Procedure
     /// </summary>
     public virtual void FinishShave()
     {
+        // Update would call this again every frame until the delayed call below turns isOn off.
+        isOn = false;
         procedureCursor.SetActive(false);
 
         NotTeethAnimationController();

@@ -32,7 +32,7 @@ public class ShaveBeard : Shave
                 currentBallPosition += moveDirection * 45 * Time.deltaTime;
                 // triangleIndex is meaningful only for a MeshCollider hit, so shavePoints needs
                 // one entry per triangle of that mesh.
-                if (Physics.Raycast(shaveCamera.WorldToScreenPoint(currentBallPosition), shaveCamera.transform.forward, out RaycastHit hit, Mathf.Infinity))
+                if (Physics.Raycast(shaveCamera.ScreenToWorldPoint(currentBallPosition), shaveCamera.transform.forward, out RaycastHit hit, Mathf.Infinity))
                 {
                     isMoving = true;
                     currentBall.position = shavePoints[hit.triangleIndex];
@@ -63,9 +63,7 @@ public class ShaveBeard : Shave
         currentHair?.GetComponentsInChildren<MeshRenderer>().Where(x => x.name == remainCheckPointName).ToList().ForEach(x => x.gameObject.SetActive(false));
         shaveCanvas.gameObject.SetActive(false);
         currentHair.gameObject.SetActive(false);
-        currentHair = null;
         currentToolBalls[currentIndex].ballPrefab.SetActive(false);
-        currentBall = null;
         currentCoveredPoint = 0;
         Debug.Log("deactivated");
         GenerateHairs();
@@ -85,6 +83,7 @@ public class ShaveBeard : Shave
 
        }); });
         hairGenerated = true;
+        currentTool = procedureTools[0];
         Debug.Log("beru");
         // beardPoints must be filled here before GenerateHairs and CheckIfBeardExist read it.
         beardPoints = currentHair.GetComponentsInChildren<MeshRenderer>().Where(x => x.name == checkPointName).ToList();
@@ -142,7 +141,7 @@ public class ShaveBeard : Shave
             this.LateCall(0.4f, delegate ()
             {
                 if (points == null) return;
-                points = points.Where(x => x.gameObject.activeInHierarchy).ToList();
+                points = points.Where(x => !x.gameObject.activeInHierarchy).ToList();
 
                 // Each revealed point costs 20 powder. Once the candidates or the powder run out,
                 // points becomes null and the remaining callbacks return early.

@@ -31,7 +31,7 @@ public class ShaveBrows : Shave
             {
                 moveDirection = joyStick.joystick.handleRect.position - oldHandlePos;
                 currentBallPosition += moveDirection * 45 * Time.deltaTime;
-                if (Physics.Raycast(shaveCamera.WorldToScreenPoint(currentBallPosition), shaveCamera.transform.forward, out RaycastHit hit, Mathf.Infinity))
+                if (Physics.Raycast(shaveCamera.ScreenToWorldPoint(currentBallPosition), shaveCamera.transform.forward, out RaycastHit hit, Mathf.Infinity))
                 {
                     isMoving = true;
                     currentBall.position = shavePoints[hit.triangleIndex];
@@ -64,6 +64,7 @@ public class ShaveBrows : Shave
            }
        }); });
         hairGenerated = true;
+        currentTool = procedureTools[0];
         currentBallPosition = Camera.main.WorldToScreenPoint(currentBall.position);
         shaveCanvas.gameObject.SetActive(true);
         currentHair.GetComponentsInChildren<MeshRenderer>().Where(x => x.name == checkPointName).ToList().ForEach(x => { x.transform.DOScale(1f, 1f); x.gameObject.SetActive(true); });
