@@ -113,7 +113,7 @@ public partial class ADManager: MonoBehaviour
 
 	public static void CheckNoAds()
 	{
-		if (PlayerPrefs.HasKey("noAds"))
+		if (PlayerPrefs.GetInt("noAds") == 1)
 		{
 			noadsEnabled = true;
 		}

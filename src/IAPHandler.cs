@@ -8,7 +8,7 @@ public class IAPHandler: MonoBehaviour
 	private void Start()
 	{
 		FindObjectOfType<IAPManager>().InitializePurchasing();
-		if (!ADManager.noadsEnabled)
+		if (ADManager.noadsEnabled)
 			ADManager.onNoAdsDisabled += ShowNoAdsButton;
 		else
 			ADManager.onNoAdsEnabled += HideNoAdsButton;

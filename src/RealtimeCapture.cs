@@ -61,7 +61,7 @@ public class RealtimeCapture : MonoBehaviour
 
         tempTexture.SetPixels(fillPixels);
 
-        tempTexture.SetPixels(0, screenShot.width - 256, blockWidth, blockHeight, screenShot.GetPixels(srcX, srcY, blockWidth, blockHeight));
+        tempTexture.SetPixels(0, screenShot.width - blockHeight, blockWidth, blockHeight, screenShot.GetPixels(srcX, srcY, blockWidth, blockHeight));
 
         tempTexture.Apply();
         screenShot = tempTexture;
