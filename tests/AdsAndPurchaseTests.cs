@@ -96,7 +96,7 @@ public class AdsAndPurchaseTests
         Assert.True(ads.enableAds);
         Assert.Equal(1, disabled);
         Assert.Equal(new[] { "MaxSdk.SetVerboseLogging(False)", "MaxSdk.InitializeSdk()", "MaxSdk.ShowAppOpenAd(YOUR_APP_OPEN_AD_UNIT_ID)",
-            "MaxSdk.SetHasUserConsent(True)", "MaxSdk.SetDoNotSell(True)", "MaxSdk.SetIsAgeRestrictedUser(True)" }, MaxSdk.Calls);
+            "MaxSdk.LoadRewardedAd(YOUR_REWARDED_AD_UNIT_ID)", "MaxSdk.SetHasUserConsent(True)", "MaxSdk.SetDoNotSell(True)", "MaxSdk.SetIsAgeRestrictedUser(True)" }, MaxSdk.Calls);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
