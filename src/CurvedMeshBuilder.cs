@@ -117,7 +117,7 @@ public class CurvedMeshBuilder : MonoBehaviour
             }
         }
 
-        Save(temporalSegmentsPosition, temporalSegmentsRotation);
+        Save();
     }
 
     public void UpdateCollider()
@@ -385,6 +385,8 @@ public class CurvedMeshBuilder : MonoBehaviour
 
         for (int i = 0; i < count; i++)
         {
+            // The last temporal point gets no ring, so there are count - 1 rings.
+            if (i >= count - 1) break;
             var seg = GetPointOnSegment(temporalSegmentsPosition[i] - transform.localPosition,
                 temporalSegmentsRotation[i], (float) i / (float) (count - 1));
 
@@ -407,7 +409,7 @@ public class CurvedMeshBuilder : MonoBehaviour
 
         for (int i = 0; i < count; i++)
         {
-            if (i >= count - 1) break;
+            if (i >= count - 2) break;
 
             var seg = temporalSegmentsPosition[i] - transform.localPosition;
             var seg2 = temporalSegmentsPosition[i + 1] - transform.localPosition;
@@ -425,12 +427,13 @@ public class CurvedMeshBuilder : MonoBehaviour
     }
 
     /// <summary>
-    /// Share of the path travelled at point index of count, spread over the ring's vertices, so the
-    /// triangle offset it gives stays under one vertex and consecutive rings join straight.
+    /// Share of a turn the ring at index has travelled round the tube from the first ring, which
+    /// shifts its quads by that many of its vertices. SetVertices starts every ring at the same
+    /// angle, so none has travelled and vertex j joins vertex j of the next ring.
     /// </summary>
-    public float TravelledPercentage(int index, int count)
+    private float TravelledPercentage(int index, int count)
     {
-        return index / (float)count / pipeSegmentCount;
+        return 0f;
     }
 
     private void CreateQuadRing(Vector3 segmentA, Quaternion segmentDirectionA, Vector3 segmentB,

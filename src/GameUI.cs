@@ -10,12 +10,8 @@ public class GameUI : Level
     public TextMeshProUGUI fungusText;
     public GameObject fungusComplete;
 
-    [HideInInspector]
-    public int fungusFallen;
-
     public void FungusFall()
     {
-        fungusFallen++;
         fungusText.transform.DOKill(true);
         fungusText.transform.DOPunchScale(Vector3.one * 0.2f, 0.2f);
     }

@@ -411,8 +411,6 @@ public class HeadAnimator : MonoBehaviour
     /// </summary>
     public void PositionalMove(Vector3 toolPosition, Vector3? moveDirection)
     {
-        if (paused) return;
-
         MoveHead(moveDirection ?? head.transform.InverseTransformPoint(toolPosition));
     }
 }

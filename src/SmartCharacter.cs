@@ -16,8 +16,6 @@ public class SmartCharacter : Character
     public Color darkColor = new Color(0.5f, 0.5f, 0.5f, 1f);
 
     [HideInInspector]
-    public Collider frontArea;
-    [HideInInspector]
     public GameObject[] brushes;
 
     /// <summary>
@@ -25,7 +23,6 @@ public class SmartCharacter : Character
     /// </summary>
     public void PhysicsData(bool physics, Collider area)
     {
-        frontArea = area;
         area.enabled = physics;
 
         foreach (Rigidbody body in GetComponentsInChildren<Rigidbody>())
