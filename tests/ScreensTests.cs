@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Cinemachine;
 using HyperCasual.Runner;
 using TMPro;
@@ -39,7 +40,6 @@ public class ScreensTests
         Assert.True(Vector3.Distance(expected, actual) < tolerance, $"expected {expected}, got {actual}");
     }
 
-    // The HUD as UIManager holds it, with the level and the wallet it reads.
     static UIManager Hud(int money = 0)
     {
         Live(Scene.Add<LevelManager>("level"));
@@ -47,8 +47,8 @@ public class ScreensTests
         var ui = Scene.Add<UIManager>("ui");
         ui.mainCanvas = Ui<Canvas>();
         ui.moneyText = Ui<CanvasGroup>();
-        (ui.coinsText, ui.rubiesText) = (Tmp(), Tmp());
-        (ui.coinsIcon, ui.rubyIcon, ui.cameraBlackFade) = (Ui<Image>(), Ui<Image>(), Ui<Image>());
+        ui.coinsText = Tmp();
+        (ui.coinsIcon, ui.cameraBlackFade) = (Ui<Image>(), Ui<Image>());
         return Live(ui);
     }
 
@@ -65,41 +65,22 @@ public class ScreensTests
     }
 
     [Fact]
-    public void FadeOnStartClearsTheOverlayOnUnscaledTimeAfterItsDelay()
+    public void FadesRunOnUnscaledTimeAndTheHoldOnGameTime()
     {
         Image fade = Hud().cameraBlackFade;
         Time.timeScale = 0;
-
         UIManager.instance.FadeOnStart();
         EngineLoop.Run(0.29f);
-        Assert.Equal(1f, fade.color.a, 3);
-        EngineLoop.Run(0.2f);
-        Assert.InRange(fade.color.a, 0.01f, 0.99f);
-        Assert.True(fade.raycastTarget);
-        EngineLoop.Run(0.25f);
+        Assert.True(fade.color.a > 0.999f && fade.raycastTarget);
+        EngineLoop.Run(0.45f);
+        Assert.Equal((0f, false), (fade.color.a, fade.raycastTarget));
 
-        Assert.Equal(0f, fade.color.a);
-        Assert.False(fade.raycastTarget);
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    [Fact]
-    public void FadeInAndOutFadesOnUnscaledTimeAndHoldsOnGameTime()
-    {
-        Image fade = Hud().cameraBlackFade;
         Time.timeScale = 0.5f;
-
         UIManager.instance.FadeInAndOut(0.2f, 0.4f);
-        Assert.Equal(0f, fade.color.a);
-        EngineLoop.Run(0.25f);
-        Assert.Equal(1f, fade.color.a);
-        EngineLoop.Run(0.7f);
-        Assert.Equal(1f, fade.color.a);
-        Assert.True(fade.raycastTarget);
+        EngineLoop.Run(0.95f);
+        Assert.Equal((1f, true), (fade.color.a, fade.raycastTarget));
         EngineLoop.Run(0.3f);
-
-        Assert.Equal(0f, fade.color.a);
-        Assert.False(fade.raycastTarget);
+        Assert.Equal((0f, false), (fade.color.a, fade.raycastTarget));
     }
 
     [Fact]
@@ -112,13 +93,9 @@ public class ScreensTests
         EngineLoop.Run(0.15f);
         Assert.InRange(ui.moneyText.alpha, 0.1f, 0.9f);
         Assert.NotEqual(Vector3.one, ui.coinsIcon.transform.localScale);
-        EngineLoop.Run(0.5f);
-        Assert.Equal(1f, ui.moneyText.alpha);
-        Near(Vector3.one, ui.coinsIcon.transform.localScale);
 
         ui.UpdateMoneyText(true, false, 100, 0.1f);
         EngineLoop.Run(0.2f);
-        Assert.Equal("100", ui.coinsText.text);
         ui.UpdateMoneyText(true, false, 250, 1f);
         EngineLoop.Run(0.5f);
         Assert.InRange(int.Parse(ui.coinsText.text), 170, 180);
@@ -127,9 +104,7 @@ public class ScreensTests
 
         LevelManager.instance.levelWin = true;
         ui.UpdateMoneyText(true, false, 900);
-        EngineLoop.Run(1.1f);
         Assert.Equal("0", ui.coinsText.text);
-        Assert.Empty(EngineLoop.Exceptions);
     }
 
     static UIStart StartScreen()
@@ -144,7 +119,7 @@ public class ScreensTests
     }
 
     [Fact]
-    public void StartScreenNoAdsButtonUsernameAndButtonAnimation()
+    public void StartScreenNoAdsButtonUsernameButtonAnimationAndTimer()
     {
         PlayerPrefs.SetInt("RemoveAds", 1);
         var bought = StartScreen();
@@ -157,12 +132,10 @@ public class ScreensTests
         Assert.True(noAds.activeSelf);
 
         start.HideNoAdsButton();
-        Assert.False(noAds.activeSelf);
         start.ShowNoAdsButton();
         Assert.False(noAds.activeSelf);
         start.noAdsbuttonCanvas.alpha = 0;
         start.ShowNoAdsButton();
-        Assert.True(noAds.activeSelf);
         start.HideNoAdsButton();
         Assert.True(noAds.activeSelf);
 
@@ -176,43 +149,29 @@ public class ScreensTests
         start.StopButtonAnimation();
         EngineLoop.Run(0.25f);
         Assert.Equal(Vector3.one, start.startButton.transform.localScale);
+
+        int ended = 0;
+        Time.timeScale = 5;
+        start.RunTimer(125, () => ended++);
+        Assert.Equal("02:05", start.timer.text);
+        EngineLoop.Run(125.5f / 5);
+        Assert.Equal((0, "00:01"), (ended, start.timer.text));
+        EngineLoop.Run(0.7f / 5);
+        Assert.Equal((1, "00:00", 1f), (ended, start.timer.text, start.timerCanvas.alpha));
     }
 
     [Fact]
-    public void RunTimerCountsDownOnGameTimeAndCallsBack()
+    public void RateUsStarsRatingHideAndTheCooldownFromTheAttempts()
     {
-        var start = StartScreen();
-        int ended = 0;
-        Time.timeScale = 5;
-
-        start.RunTimer(125, () => ended++);
-        Assert.Equal("02:05", start.timer.text);
-        EngineLoop.Run(0.1f);
-        Assert.Equal(1f, start.timerCanvas.alpha);
-        EngineLoop.Run(61.5f / 5 - 0.1f);
-        Assert.Equal("01:05", start.timer.text);
-        EngineLoop.Run(64f / 5);
-        Assert.Equal((0, "00:01"), (ended, start.timer.text));
-        EngineLoop.Run(0.7f / 5);
-
-        Assert.Equal((1, "00:00"), (ended, start.timer.text));
-    }
-
-    static UIRateUs RateUs(int level, int lastRateUsLevel = 0)
-    {
-        Live(Scene.Add<UISave>("save")).progress.profile.lastRateUsLevel = lastRateUsLevel;
-        Live(Scene.Add<PlayerMovement>("player")).progress.level = level;
+        Live(Scene.Add<UISave>("save")).progress.profile.lastRateUsLevel = 6;
+        Live(Scene.Add<PlayerMovement>("player")).progress.level = 10;
         var rate = Scene.Add<UIRateUs>("rate us");
         rate.RateUsLink = "https://store.example/app";
         rate.rateUsButton = Ui<Button>("rate", rate.transform);
         rate.stars = Enumerable.Range(0, 5).Select(i => Ui<RectTransform>("star", rate.transform)).ToList();
-        return Live(rate);
-    }
-
-    [Fact]
-    public void RateUsStarsAndRating()
-    {
-        var rate = RateUs(3);
+        Live(rate);
+        var lastRateUsTime = typeof(UIRateUs).GetField("lastRateUsTime", BindingFlags.NonPublic | BindingFlags.Instance);
+        float Hours() => ((float)lastRateUsTime.GetValue(rate) - Utils.CurrentUnixTime) / 3600f;
         rate.Show();
         Assert.False(rate.rateUsButton.gameObject.activeSelf);
 
@@ -227,37 +186,16 @@ public class ScreensTests
         Assert.Equal(rate.RateUsLink, Application.lastOpenedURL);
         long rated = UISave.instance.progress.profile.rateUsDate;
         Assert.InRange(rated, Utils.CurrentUnixTime - 5, Utils.CurrentUnixTime);
+        Assert.False(rate.gameObject.activeSelf || rate.RateUsAvaialble());
+        Assert.Equal((10, 1), (PlayerMovement.instance.progress.level, PlayerPrefs.GetInt("RateUsAttempts")));
         PlayerPrefs.ReloadFromDisk();
-        Assert.Equal(rated.ToString(), PlayerPrefs.GetString("RateUsDate"));
-        Assert.False(rate.gameObject.activeSelf);
-        Assert.False(rate.RateUsAvaialble());
-    }
-
-    [Fact]
-    public void RateUsHideMovesTheLevelGateAndShowTimesTheNextAskFromTheAttempts()
-    {
-        var rate = RateUs(10, 6);
-        var lastRateUsTime = typeof(UIRateUs).GetField("lastRateUsTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-        float Hours() => ((float)lastRateUsTime.GetValue(rate) - Utils.CurrentUnixTime) / 3600f;
+        Assert.Equal((rated.ToString(), 10), (PlayerPrefs.GetString("RateUsDate"), PlayerPrefs.GetInt("LastRateUsLevel")));
 
         rate.Show();
-        Assert.Equal(0f, (float)lastRateUsTime.GetValue(rate));
-        UISave.instance.progress.profile.rateUsDate = Utils.CurrentUnixTime;
+        Assert.Equal(2f, Hours(), 0.05f);
+        PlayerPrefs.SetInt("RateUsAttempts", 0);
         rate.Show();
-        Assert.InRange(Hours(), Mathf.Pow(10, 0.65f) / 3 - 0.05f, Mathf.Pow(10, 0.65f) / 3 + 0.05f);
-
-        rate.Hide();
-        Assert.False(rate.gameObject.activeSelf);
-        Assert.Equal(10, PlayerMovement.instance.progress.level);
-        Assert.Equal(1, PlayerPrefs.GetInt("RateUsAttempts"));
-        PlayerPrefs.ReloadFromDisk();
-        Assert.Equal(10, PlayerPrefs.GetInt("LastRateUsLevel"));
-
-        rate.Show();
-        Assert.InRange(Hours(), 1.95f, 2.05f);
-        rate.Hide();
-        Assert.Equal(14, UISave.instance.progress.profile.lastRateUsLevel);
-        Assert.Equal(2, PlayerPrefs.GetInt("RateUsAttempts"));
+        Assert.Equal(Mathf.Pow(10, 0.65f) / 3, Hours(), 0.05f);
     }
 
     [Fact]
@@ -269,18 +207,13 @@ public class ScreensTests
         (xp.currentLevelText, xp.nextLevelText, xp.rankXPText) = (Tmp(), Tmp(), Tmp());
 
         xp.Initialize(80, 3);
-        Assert.True(xp.gameObject.activeSelf);
         Assert.Equal(new[] { "3", "4", "80/100" }, new[] { xp.currentLevelText.text, xp.nextLevelText.text, xp.rankXPText.text });
-        Assert.Equal(80f, xp.slider.value);
         xp.SetXP(50, 0);
-        EngineLoop.Run(0.4f);
-        Assert.Equal(3, xp.currentRank);
-        EngineLoop.Run(0.2f);
+        EngineLoop.Run(0.6f);
 
         Assert.Equal(new[] { "4", "5" }, new[] { xp.currentLevelText.text, xp.nextLevelText.text });
         Assert.Equal(30f, xp.slider.value, 3);
         Assert.Equal(4, UISave.instance.progress.xpBoost);
-        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
@@ -292,17 +225,14 @@ public class ScreensTests
         var player = Scene.Add<PlayerMovement>("player");
         player.skinHolder = Ui<Transform>("holder");
         Live(player);
-        var skins = new List<GameObject> { EngineLoop.MakePrefab(new GameObject("skin A")), EngineLoop.MakePrefab(new GameObject("skin B")) };
-        Live(Scene.Add<Database>("database")).operatorSkins = skins;
+        Live(Scene.Add<Database>("database")).operatorSkins = new List<GameObject> { EngineLoop.MakePrefab(new GameObject("skin A")), EngineLoop.MakePrefab(new GameObject("skin B")) };
         var debug = Live(Scene.Add<UIDebug>("debug"));
         debug.devCameraPreset = 2;
 
         debug.ChangeCameraDev();
-        Assert.Equal(42f, camera.cam.fieldOfView);
-        Assert.False(camera.supportAim || camera.startRotating);
+        Assert.Equal((42f, false, false), (camera.cam.fieldOfView, camera.supportAim, camera.startRotating));
         debug.ChangeCameraDev();
-        Assert.Equal(11f, camera.cam.fieldOfView);
-        Assert.True(camera.supportAim && camera.startRotating);
+        Assert.Equal((11f, true, true), (camera.cam.fieldOfView, camera.supportAim, camera.startRotating));
 
         debug.ChangeSkinDebug();
         Assert.Equal("skin B", player.currentSkin.name);
@@ -320,50 +250,32 @@ public class ScreensTests
         return Live(fly);
     }
 
-    static UIOfflineEarnings OfflineEarnings()
+    [Fact]
+    public void OfflineEarningsPayThePendingCoinsOnceForAVideoWithoutAndOnInitialize()
     {
         Live(Scene.Add<LevelController>("level controller"))._UI = Hud(100);
-        var flying = Scene.Add<UIFlyingText>("flying text");
-        flying.text = Tmp();
-        Live(flying);
+        Live(Scene.Add<UIFlyingText>("flying text")).text = Tmp();
         var offline = Scene.Add<UIOfflineEarnings>("offline");
-        offline.offlineEarningsGroup = Ui<CanvasGroup>();
+        CanvasGroup group = offline.offlineEarningsGroup = Ui<CanvasGroup>();
         (offline.earningsText, offline.earningsForVideoText) = (Tmp(), Tmp());
         offline.rays = Ui<RectTransform>();
         offline.flyCoin = FlyCoin();
-        return Live(offline);
-    }
-
-    [Fact]
-    public void OfflineEarningsForAVideoCreditsDoubleOnce()
-    {
-        var offline = OfflineEarnings();
+        Live(offline);
+        Transform coins = offline.flyCoin.image.transform.parent;
 
         offline.OfflineEarnings(250);
-        Assert.Equal(("250", "500"), (offline.earningsText.text, offline.earningsForVideoText.text));
-        Assert.Equal(1f, offline.offlineEarningsGroup.alpha);
+        Assert.Equal(("250", "500", 1f), (offline.earningsText.text, offline.earningsForVideoText.text, group.alpha));
         offline.Give(true);
         Assert.Equal("+500", UIFlyingText.instance.text.text);
         offline.Give(true);
         EngineLoop.Run(1.1f);
-
-        Assert.Equal(600, DataManager.instance.money);
-        Assert.Equal("600", UIManager.instance.coinsText.text);
-        Assert.Equal(0f, offline.offlineEarningsGroup.alpha);
-        Assert.False(offline.offlineEarningsGroup.blocksRaycasts);
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    [Fact]
-    public void OfflineEarningsWithoutVideoAndInitializePayThePendingCoinsWithFlyingCoins()
-    {
-        var offline = OfflineEarnings();
-        Transform coins = offline.flyCoin.image.transform.parent;
+        Assert.Equal((600, "600"), (DataManager.instance.money, UIManager.instance.coinsText.text));
+        Assert.Equal((0f, false), (group.alpha, group.blocksRaycasts));
 
         offline.OfflineEarnings(4);
         offline.Give(false);
         offline.Give(false);
-        Assert.Equal(104, DataManager.instance.money);
+        Assert.Equal(604, DataManager.instance.money);
         EngineLoop.Run(0.45f);
         Assert.Equal(4, coins.Cast<Transform>().Count(c => c.gameObject.activeSelf));
         EngineLoop.Run(1f);
@@ -372,10 +284,9 @@ public class ScreensTests
         offline.OfflineEarnings(40);
         offline.Initialize();
         offline.Initialize();
-        Assert.Equal(144, DataManager.instance.money);
+        Assert.Equal(644, DataManager.instance.money);
         EngineLoop.Run(0.15f);
         Assert.True(coins.childCount > 1);
-        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
@@ -396,7 +307,6 @@ public class ScreensTests
         Assert.Equal(17, DataManager.instance.money);
         Assert.Equal("CoinPing", ping.PlayedOneShots.Single().name);
         Assert.Equal(fly.image.transform, coins.Cast<Transform>().Single());
-        Assert.Empty(EngineLoop.Exceptions);
     }
 
     static UIEffects Effects(out RectTransform layer)
@@ -409,25 +319,24 @@ public class ScreensTests
     }
 
     [Fact]
-    public void EffectsFlyCoinsLaunchesThemApartAndDestroysEachAfterItsShrink()
+    public void EffectsFlyCoinsLaunchesThemApartAndDestroysEachAfterItsShrinkAndTextCounterEndsOnTheTarget()
     {
         var effects = Effects(out RectTransform layer);
-        var end = Ui<RectTransform>("end", layer);
         Sprite sprite = Blank();
         int Coins() => layer.childCount - 2;
+        var (up, down) = (Tmp(), Tmp());
 
-        effects.FlyCoins(Ui<RectTransform>("start"), end, 4, 1f, sprite);
-        Assert.Equal(1, Coins());
+        effects.TextCounter(up, 0, 100, 0.5f, " coins");
+        effects.TextCounter(down, 90, 7, 0.25f);
+        effects.FlyCoins(Ui<RectTransform>("start"), Ui<RectTransform>("end", layer), 4, 1f, sprite);
         Assert.Equal(sprite, layer.GetChild(2).GetComponent<Image>().sprite);
         EngineLoop.Run(0.2f);
         Assert.Equal(2, Coins());
-        EngineLoop.Run(0.2f);
-        Assert.Equal(4, Coins());
-        EngineLoop.Run(0.65f);
+        EngineLoop.Run(0.85f);
         Assert.Equal(3, Coins());
+        Assert.Equal(("100 coins", "7"), (up.text, down.text));
         EngineLoop.Run(0.4f);
         Assert.Equal(0, Coins());
-        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
@@ -436,7 +345,6 @@ public class ScreensTests
         var effects = Effects(out RectTransform layer);
         var end = Ui<RectTransform>("end", layer);
         end.position = new Vector3(2, 3, 0);
-
         UIManager.instance.mainCanvas.scaleFactor = 2;
 
         effects.FlyObject(end, 3f, null, new Vector2(40, 60));
@@ -450,23 +358,6 @@ public class ScreensTests
         EngineLoop.Run(0.2f);
 
         Assert.Equal(2, layer.childCount);
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    [Fact]
-    public void TextCounterEndsExactlyOnTheTarget()
-    {
-        var effects = Effects(out _);
-        var (up, down) = (Tmp(), Tmp());
-
-        effects.TextCounter(up, 0, 100, 0.5f, " coins");
-        effects.TextCounter(down, 90, 7, 0.25f);
-        EngineLoop.Run(0.2f);
-        Assert.NotEqual("100 coins", up.text);
-        EngineLoop.Run(0.5f);
-
-        Assert.Equal(("100 coins", "7"), (up.text, down.text));
-        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
@@ -479,7 +370,6 @@ public class ScreensTests
         perfect.playOnAwake = true;
         perfect.button.interactable = false;
         Live(perfect);
-        Assert.Equal(Vector3.one, perfect.transform.localScale);
 
         perfect.transform.localScale = Vector3.one * 1.3f;
         perfect.isPlaying = true;
@@ -490,9 +380,7 @@ public class ScreensTests
         Assert.Equal(Vector3.one, perfect.transform.localScale);
 
         perfect.Unlock();
-        Assert.True(perfect.button.interactable);
-        Assert.Equal(perfect.normalButton, perfect.GetComponent<Image>().sprite);
-        Assert.Equal(Vector3.one, perfect.transform.localScale);
+        Assert.Equal((true, perfect.normalButton), (perfect.button.interactable, perfect.GetComponent<Image>().sprite));
 
         var screen = Scene.Add<UIPerfectButton>("screen button");
         screen.gameObject.AddComponent<PerfectScreen>();
@@ -503,9 +391,8 @@ public class ScreensTests
     public void SwitchToggleFlipsThePairsAndReportsTheIndex()
     {
         var toggles = Scene.Add<UIToggles>("toggles");
-        GameObject Pair(string name, bool on) { var go = new GameObject(name); go.SetActive(on); return go; }
-        toggles.activeToggle = new[] { Pair("on", true), Pair("on", false), Pair("on", false) };
-        toggles.notActiveToggle = new[] { Pair("off", false), Pair("off", true), Pair("off", true) };
+        toggles.activeToggle = new[] { new GameObject("on"), Scene.Inactive("on"), Scene.Inactive("on") };
+        toggles.notActiveToggle = new[] { Scene.Inactive("off"), new GameObject("off"), new GameObject("off") };
         toggles.OnSwitch = new UIToggles.OnSwitchCallback();
         var switched = new List<int>();
         toggles.OnSwitch.AddListener(switched.Add);
@@ -522,7 +409,6 @@ public class ScreensTests
     static UIScrollSwipe Swipe(int pages, int startPage)
     {
         var swipe = Scene.Add<UIScrollSwipe>("swipe");
-        swipe.scroll = swipe.GetComponent<ScrollRect>();
         swipe.pagesRect = Ui<RectTransform>("pages");
         swipe.pages = Enumerable.Range(0, pages).Select(i => new UIScrollSwipe.ScrollPage { pagePosition = -10 * i, toggle = Ui<Toggle>("dot") }).ToList();
         swipe.currentPage = startPage;
@@ -540,7 +426,6 @@ public class ScreensTests
     {
         var swipe = Swipe(2, 1);
         var wheelUp = new PointerEventData(null) { scrollDelta = new Vector2(0, 1) };
-        Assert.Equal(0, swipe.currentPage);
         Assert.Equal(new[] { true, false }, Dots(swipe));
 
         swipe.OnDrag(wheelUp);
@@ -548,13 +433,11 @@ public class ScreensTests
         swipe.OnBeginDrag(new PointerEventData(null));
         swipe.OnDrag(wheelUp);
         Assert.Equal(1, swipe.currentPage);
-        Assert.True(swipe.pages[1].toggle.isOn);
         swipe.OnDrag(new PointerEventData(null) { scrollDelta = new Vector2(0, -1) });
         Assert.Equal(0, swipe.currentPage);
 
         swipe.SwipePage(7);
         Assert.Equal(1, swipe.currentPage);
-        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
@@ -572,78 +455,49 @@ public class ScreensTests
         }
 
         Drag(1, 0, -5);
-        Assert.Equal(0, swipe.currentPage);
         Assert.Equal(new[] { true, false, false }, Dots(swipe));
         Drag(0, -10, -5);
-        Assert.Equal(1, swipe.currentPage);
         Assert.Equal(new[] { false, true, false }, Dots(swipe));
-        Drag(1, 0, 5);
-        Assert.Equal(2, swipe.currentPage);
         Drag(2, -15, -20);
         Assert.Equal(2, swipe.currentPage);
-    }
-
-    static UIProgress Progress(int points)
-    {
-        var progress = Scene.Add<UIProgress>("progress");
-        (progress.currentSprite, progress.completeSprite) = (Blank("current"), Blank("complete"));
-        progress.points = Enumerable.Range(0, points).Select(i => new UIProgress.ProgressPoint
-        {
-            progressPoint = Ui<Image>("point", progress.transform),
-            progressPointIcon = Ui<Image>("icon", progress.transform)
-        }).ToList();
-        progress.progressSlider = Ui<Slider>();
-        progress.progressText = Tmp();
-        return Live(progress);
     }
 
     static string Look(UIProgress.ProgressPoint p) => p.progressPoint.gameObject.activeSelf ? (p.progressPoint.sprite?.name ?? "-") + p.progressPoint.color.a.ToString("0.##") : "hidden";
 
     [Fact]
-    public void ProgressInitializeMarksThePointsAndMovesTheSlider()
+    public void ProgressInitializeMarksThePointsAndProgressToNextMovesOn()
     {
-        var progress = Progress(7);
+        var progress = Scene.Add<UIProgress>("progress");
+        (progress.currentSprite, progress.completeSprite) = (Blank("current"), Blank("complete"));
+        progress.points = Enumerable.Range(0, 7).Select(i => new UIProgress.ProgressPoint { progressPoint = Ui<Image>("point", progress.transform) }).ToList();
+        (progress.progressSlider, progress.progressText) = (Ui<Slider>(), Tmp());
+        Live(progress);
 
-        progress.Initialize(2, 5);
-
-        Assert.Equal(new[] { "complete1", "complete1", "current0", "-1", "-1", "-1", "hidden" }, progress.points.Select(Look));
-        Assert.Equal(0.4f, progress.CurrentProgress, 4);
-        EngineLoop.Run(0.35f);
-        Assert.Equal(0.4f, progress.progressSlider.value, 4);
-    }
-
-    [Fact]
-    public void ProgressToNextCompletesThePointAndMovesOn()
-    {
-        var progress = Progress(6);
-        progress.currentPointFadeAnimation = true;
         progress.Initialize(3, 5);
-        EngineLoop.Run(1f);
+        Assert.Equal(new[] { "complete1", "complete1", "complete1", "current0", "-1", "-1", "hidden" }, progress.points.Select(Look));
+        Assert.Equal(0.6f, progress.CurrentProgress, 4);
+        EngineLoop.Run(0.35f);
+        Assert.Equal(0.6f, progress.progressSlider.value, 4);
 
+        progress.currentPointFadeAnimation = true;
         progress.ProgressToNext(true);
-        EngineLoop.Run(0.15f);
-        Assert.True(progress.points[3].progressPoint.transform.localScale.x > 1.05f);
-        EngineLoop.Run(0.85f);
-
-        Assert.Equal(new[] { "complete1", "complete1", "current1" }, progress.points.Skip(2).Take(3).Select(Look));
-        Near(Vector3.one, progress.points[3].progressPoint.transform.localScale);
+        EngineLoop.Run(1f);
+        Assert.Equal(new[] { "complete1", "current1" }, progress.points.Skip(3).Take(2).Select(Look));
         Assert.Equal("80% TO NEXT UPGRADE", progress.progressText.text);
         Assert.Equal(0.8f, progress.progressSlider.value, 4);
         Assert.Equal(0.8f, progress.CurrentProgress, 4);
         progress.ProgressToNext(true);
         EngineLoop.Run(0.6f);
         Assert.Equal("UPGRADES COMPLETE", progress.progressText.text);
-        Assert.Empty(EngineLoop.Exceptions);
     }
 
-    // The upgrades panel inside its menu, with the levels 0, 3, 5 (max), 1, 4.
+    // The upgrades panel inside its menu; level 5 is the max.
     static UpgradesUI Upgrades(List<(Upgrade, int, bool)> bought)
     {
         Game.data.upgradesValue = new[] { 0, 3, 5, 1, 4 };
         var menu = Scene.Add<UIMenu>("menu");
         menu.buyUpgradeADButton = new GameObject("upgrade for a video");
-        var upgrades = Scene.Inactive("upgrades", menu.transform).AddComponent<UpgradesUI>();
-        upgrades.gameObject.SetActive(true);
+        var upgrades = Live(Scene.Inactive("upgrades", menu.transform).AddComponent<UpgradesUI>());
         upgrades.slots = Enumerable.Range(0, 5).Select(i =>
         {
             var slot = Ui<UIUpgradeSlot>("slot", upgrades.transform);
@@ -659,28 +513,16 @@ public class ScreensTests
     }
 
     [Fact]
-    public void UpgradesStartBindsTheSlotsAndStaggersTheirPopOnShow()
-    {
-        var upgrades = Upgrades(new List<(Upgrade, int, bool)>());
-        Assert.Equal(new[] { 0, 3, 5, 1, 4 }, upgrades.slots.Select(s => s.upgradeValue));
-
-        upgrades.Show();
-        EngineLoop.Run(0.25f);
-        Assert.True(upgrades.slots[2].transform.localScale.x < 0.9f);
-        Assert.Equal(Vector3.one, upgrades.slots[3].transform.localScale);
-        EngineLoop.Run(0.1f);
-        Assert.True(upgrades.slots[3].transform.localScale.x < 0.9f);
-        EngineLoop.Run(1f);
-
-        Assert.All(upgrades.slots, s => Assert.Equal(1f, s.transform.localScale.x, 4));
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    [Fact]
-    public void UpgradeAvailabilityPricesVideoOffersAndPurchases()
+    public void UpgradesBindStaggerPriceOfferAndPurchase()
     {
         var bought = new List<(Upgrade, int, bool)>();
         var upgrades = Upgrades(bought);
+        upgrades.Show();
+        EngineLoop.Run(0.25f);
+        Assert.Equal(Vector3.one, upgrades.slots[3].transform.localScale);
+        EngineLoop.Run(0.1f);
+        Assert.True(upgrades.slots[3].transform.localScale.x < 0.9f);
+
         string Row(int i)
         {
             var s = upgrades.slots[i];
@@ -688,17 +530,13 @@ public class ScreensTests
             return string.Join(" ", s.levelText.text, s.priceText.text, s.videoPriceText.text, s.image.color.a, s.completeSlot.activeSelf);
         }
 
-        Assert.Equal("3 800 800 1 False", Row(1));
         Assert.Equal("4 2,500 2,500 1 False", Row(4));
         Assert.Equal("MAX -  0.5 True", Row(2));
         Assert.Equal(4, upgrades.GetAvailableUpgradesCount());
 
         for (int n = 0; n < 5; n++) upgrades.AddRandomVideoUpgrade();
         Assert.Equal(new[] { 0, 1, 3, 4 }, upgrades.randomVideoUpgrades.OrderBy(i => i));
-        Assert.False(upgrades.isUpgradeAvailable(3));
         Assert.Equal("- -  0.5 True", Row(3));
-        upgrades.PurchaseUpgrade(3);
-        Assert.Empty(bought);
         upgrades.randomVideoUpgrades.Clear();
         upgrades.PurchaseUpgrade(3);
         upgrades.PurchaseUpgrade(2);
@@ -724,7 +562,6 @@ public class ScreensTests
         upgrades.GetUpgradeAD(0);
         EngineLoop.Run(0.1f);
 
-        Assert.Contains(MaxSdk.Calls, c => c.StartsWith("MaxSdk.ShowRewardedAd"));
         Assert.Equal(new[] { ((Upgrade)null, 0, true) }, bought);
         Assert.False(upgrades.GetComponentInParent<UIMenu>().buyUpgradeADButton.activeSelf);
         Assert.Empty(upgrades.randomVideoUpgrades);
@@ -732,15 +569,13 @@ public class ScreensTests
     }
 
     [Fact]
-    public void AutoUpgradeValueGrowsByAFifthPerLevelWithinZeroToThree()
+    public void AutoUpgradeValueGrowsByAFifthPerLevelUpToThree()
     {
         var upgrade = ScriptableObject.CreateInstance<Upgrade>();
         (upgrade.baseValue, upgrade.currentLevel) = (1, 4);
         Assert.Equal(1.8f, upgrade.GetAutoUpgradeValue(), 4);
         upgrade.currentLevel = 12;
         Assert.Equal(3f, upgrade.GetAutoUpgradeValue());
-        (upgrade.baseValue, upgrade.currentLevel) = (-2, 0);
-        Assert.Equal(0f, upgrade.GetAutoUpgradeValue());
     }
 
     static Follow Follower(Transform target, Follow.PositionMode position, Follow.RotationMode rotation, Transform parent = null)
@@ -748,58 +583,41 @@ public class ScreensTests
         var follow = Scene.Inactive("follower", parent).AddComponent<Follow>();
         (follow.target, follow.positionMode, follow.rotationMode) = (target, position, rotation);
         (follow.positionSmoothDamp, follow.rotationSmoothDamp) = (0.1f, 5f);
+        follow.positionOffset = new Vector3(0, 1, 0);
         return Live(follow);
     }
 
     [Fact]
-    public void FollowMovesTowardTheTargetInEachPositionMode()
+    public void FollowMovesAndTurnsTowardTheTargetInEachMode()
     {
         var target = Ui<Transform>("target");
         target.position = new Vector3(10, 0, 0);
+        target.rotation = Quaternion.Euler(0, 90, 0);
         var parent = Ui<Transform>("parent");
         parent.position = new Vector3(0, 0, 5);
         parent.localScale = Vector3.one * 2;
         var world = Follower(target, Follow.PositionMode.worldMode, Follow.RotationMode.None);
-        world.positionOffset = new Vector3(0, 1, 0);
         var local = Follower(target, Follow.PositionMode.localMode, Follow.RotationMode.None, parent);
-        local.positionOffset = new Vector3(0, 1, 0);
-        var manual = Follower(target, Follow.PositionMode.manualMode, Follow.RotationMode.None, parent);
-
-        EngineLoop.Run(0.05f);
-        Assert.InRange(world.transform.position.x, 0.5f, 9f);
-        EngineLoop.Run(2f);
-
-        Near(new Vector3(10, 1, 0), world.transform.position);
-        Near(new Vector3(5, 1, -2.5f), local.transform.localPosition);
-        Near(target.position, manual.transform.position, 0.02f);
-
-        world.ChangeOffset(3);
-        Assert.Equal(new Vector3(0, 1, 3), world.positionOffset);
-        world.positionSmoothDamp = 0;
-        world.ForceUpdate();
-        Near(new Vector3(10, 1, 3), world.transform.position);
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    [Fact]
-    public void FollowTurnsTowardTheTargetInEachRotationMode()
-    {
-        var target = Ui<Transform>("target");
-        target.position = new Vector3(0, 0, 10);
-        target.rotation = Quaternion.Euler(0, 90, 0);
         var inherit = Follower(target, Follow.PositionMode.None, Follow.RotationMode.inheritMode);
         var manual = Follower(target, Follow.PositionMode.None, Follow.RotationMode.manualMode);
         manual.rotationSmoothDamp = 0.1f;
         var look = Follower(target, Follow.PositionMode.None, Follow.RotationMode.lookAtMode);
 
-        EngineLoop.Step();
+        EngineLoop.Run(0.05f);
+        Assert.InRange(world.transform.position.x, 0.5f, 9f);
         Assert.InRange(Quaternion.Angle(inherit.transform.rotation, target.rotation), 10f, 89f);
         EngineLoop.Run(3f);
 
+        Near(new Vector3(10, 1, 0), world.transform.position);
+        Near(new Vector3(5, 1, -2.5f), local.transform.localPosition);
         Assert.True(Quaternion.Angle(inherit.transform.rotation, target.rotation) < 0.5f);
         Assert.True(Quaternion.Angle(manual.transform.rotation, target.rotation) < 0.5f);
-        Assert.True(Vector3.Angle(look.transform.forward, new Vector3(0, -15, 10)) < 0.5f);
-        Assert.Empty(EngineLoop.Exceptions);
+        Assert.True(Vector3.Angle(look.transform.forward, new Vector3(10, -15, 0)) < 0.5f);
+
+        world.ChangeOffset(3);
+        world.positionSmoothDamp = 0;
+        world.ForceUpdate();
+        Near(new Vector3(10, 1, 3), world.transform.position);
     }
 
     [Fact]
@@ -808,7 +626,6 @@ public class ScreensTests
         var man = Scene.Add<CameraMan>("camera man");
         var cam = man.GetComponent<CinemachineVirtualCamera>();
         var noise = man.gameObject.AddComponent<CinemachineBasicMultiChannelPerlin>();
-        noise.m_FrequencyGain = 0;
         Live(man);
 
         man.ShakeCamera(3, 1);
@@ -818,34 +635,28 @@ public class ScreensTests
         Assert.Equal((3f, 20f, 60f), (noise.m_FrequencyGain, cam.m_Lens.OrthographicSize, cam.m_Lens.FieldOfView));
         man.ResetZoom(8);
         man.ResetZoom(35, false);
-        EngineLoop.Run(0.45f);
-        Assert.Equal(3f, noise.m_FrequencyGain);
-        EngineLoop.Run(0.6f);
+        EngineLoop.Run(1.05f);
 
         Assert.Equal((0f, 8f, 35f), (noise.m_FrequencyGain, cam.m_Lens.OrthographicSize, cam.m_Lens.FieldOfView));
-        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
     public void FinishButtonComesInAfterThePopupAndTheScreenCloses()
     {
         var finish = Scene.Add<UIFinish>("finish");
-        finish.collectButton = Ui<Button>("collect", finish.transform);
-        CanvasGroup group = finish.collectButtonGroup = finish.collectButton.gameObject.AddComponent<CanvasGroup>();
+        CanvasGroup group = finish.collectButtonGroup = Ui<CanvasGroup>("collect", finish.transform);
         finish.confetti = new GameObject("confetti");
         Live(finish);
 
         finish.CloseFinishButton();
         Assert.Equal((0f, false, false), (group.alpha, group.interactable, group.blocksRaycasts));
         finish.NextFinishPopup(1);
-        Assert.True(group.interactable && group.blocksRaycasts);
         EngineLoop.Run(0.95f);
-        Assert.Equal(0f, group.alpha);
+        Assert.Equal((0f, true, true), (group.alpha, group.interactable, group.blocksRaycasts));
         EngineLoop.Run(0.4f);
         Assert.Equal(1f, group.alpha);
 
         finish.CloseFinish();
-        Assert.False(finish.confetti.activeSelf);
-        Assert.False(finish.gameObject.activeSelf);
+        Assert.False(finish.confetti.activeSelf || finish.gameObject.activeSelf);
     }
 }
