@@ -3,7 +3,6 @@ public class MaxSdkBase
 {
     public enum BannerPosition
     {
-        TopCenter,
         BottomCenter
     }
 

@@ -20,11 +20,5 @@ public static class NativeApi
         onRewardVideoFinished = null;
     }
 
-    public static void ShowRewardVideo(AdsPlacement placement, int rewardAmount)
-    {
-        ServiceStandIns.Record(Calls, $"NativeApi.ShowRewardVideo({placement}, {rewardAmount})");
-        ServiceStandIns.Later(() => onRewardVideoFinished?.Invoke(placement, true));
-    }
-
     public static void LogAF(string eventName, ASObject values) => ServiceStandIns.Record(Calls, $"NativeApi.LogAF({eventName}, {values})");
 }

@@ -65,9 +65,6 @@ namespace DG.Tweening
         public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
             => new Tweener(() => V(getter()), v => setter(V3(v)), V(endValue), duration, null);
 
-        public static Tweener To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration)
-            => new Tweener(() => V(getter()), v => setter(new Vector2(v.X, v.Y)), V(endValue), duration, null);
-
         public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
             => new Tweener(() => V(getter()), v => setter(new Color(v.X, v.Y, v.Z, v.W)), V(endValue), duration, null);
 
@@ -92,10 +89,8 @@ namespace DG.Tweening
         }
 
         public static int Kill(object targetOrId, bool complete = false) => targetOrId == null ? 0 : Each(targetOrId, t => t.Kill(complete));
-        public static int KillAll(bool complete = false) => Each(null, t => t.Kill(complete));
         public static int Complete(object targetOrId, bool withCallbacks = false) => Each(targetOrId, t => t.Complete());
         public static int Play(object targetOrId) => Each(targetOrId, t => t.Play());
-        public static int Pause(object targetOrId) => Each(targetOrId, t => t.Pause());
         public static int Restart(object targetOrId, bool includeDelay = true) => Each(targetOrId, t => t.Restart(includeDelay));
     }
 

@@ -173,6 +173,5 @@ namespace DG.Tweening
         public static int DOComplete(this Component target, bool withCallbacks = false) => DOTween.Complete(target, withCallbacks);
         public static int DORestart(this Component target, bool includeDelay = true) => DOTween.Restart(target, includeDelay);
         public static int DOPlay(this Component target) => DOTween.Play(target);
-        public static int DOPause(this Component target) => DOTween.Pause(target);
     }
 }

@@ -18,7 +18,7 @@ namespace DG.Tweening
         internal bool startupDone, started, complete, keepAlive;
         internal object id, target;
         internal Sequence parent;
-        internal TweenCallback onStart, onPlay, onUpdate, onStepComplete, onComplete, onKill;
+        internal TweenCallback onStart, onUpdate, onStepComplete, onComplete;
 
         // Float time sums drift: an end, delay or sequence position within Eps seconds counts as reached.
         internal const float Eps = 1e-4f;
@@ -100,7 +100,6 @@ namespace DG.Tweening
             if (completeFirst && LoopCount >= 0) Goto(FullDuration);
             if (!active) return;
             active = false;
-            DOTween.Fire(onKill);
             OnKilled();
         }
 
@@ -151,9 +150,7 @@ namespace DG.Tweening
 
         public Sequence Append(Tween t) => Insert(duration, t);
         public Sequence Join(Tween t) => Insert(lastInsert, t);
-        public Sequence Prepend(Tween t) { if (CanNest(t)) { Shift(t.delay + t.duration * Math.Max(1, t.LoopCount)); Insert(0f, t); } return this; }
         public Sequence AppendInterval(float interval) { duration += interval; return this; }
-        public Sequence PrependInterval(float interval) { Shift(interval); return this; }
         public Sequence AppendCallback(TweenCallback callback) => InsertCallback(duration, callback);
 
         public Sequence InsertCallback(float atPosition, TweenCallback callback)
@@ -188,12 +185,6 @@ namespace DG.Tweening
             if (t != null && t.active && t != this && (t.parent == null || !t.parent.active)) return true;
             Debug.LogWarning("DOTween: a null, killed or already nested tween can't be added to a Sequence");
             return false;
-        }
-
-        private void Shift(float by)
-        {
-            foreach (Item i in items) i.at += by;
-            duration += by;
         }
 
         internal override void Startup() { items = items.OrderBy(i => i.at).ToList(); }

@@ -16,18 +16,15 @@ namespace DG.Tweening
         public static T SetId<T>(this T t, object id) where T : Tween { t.id = id; return t; }
         public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
         public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.onStart = action; return t; }
-        public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween { t.onPlay = action; return t; }
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { t.onStepComplete = action; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { t.onKill = action; return t; }
     }
 
     public static class TweenExtensions
     {
         public static T Play<T>(this T t) where T : Tween
         {
-            if (t.active && !t.playing) { t.playing = true; DOTween.Fire(t.onPlay); }
+            if (t.active && !t.playing) t.playing = true;
             return t;
         }
 
@@ -47,18 +44,6 @@ namespace DG.Tweening
             t.Play();
         }
 
-        public static void Rewind(this Tween t, bool includeDelay = true)
-        {
-            if (!t.active) return;
-            t.Rewind(includeDelay);
-            t.playing = false;
-        }
-
-        public static bool IsActive(this Tween t) => t != null && t.active;
         public static bool IsPlaying(this Tween t) => t.active && t.playing;
-        public static bool IsComplete(this Tween t) => t.active && t.complete;
-        public static float Duration(this Tween t, bool includeLoops = true) => includeLoops ? t.FullDuration : t.duration;
-        public static float Elapsed(this Tween t, bool includeLoops = true) => includeLoops || t.duration <= 0f ? t.position : t.position - t.completedLoops * t.duration;
-        public static float Delay(this Tween t) => t.delay;
     }
 }

@@ -2,7 +2,7 @@
 using DG.Tweening;
 using UnityEngine;
 
-public enum LeanTweenType { notUsed, linear, easeInCirc, animationCurve }
+public enum LeanTweenType { easeInCirc, animationCurve }
 
 public class LTDescr
 {

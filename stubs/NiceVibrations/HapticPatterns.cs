@@ -9,19 +9,11 @@ namespace Lofelt.NiceVibrations
     {
         public enum PresetType
         {
-            Selection,
-            Success,
-            Warning,
-            Failure,
             LightImpact,
-            MediumImpact,
-            HeavyImpact,
-            RigidImpact,
-            SoftImpact,
-            None
+            SoftImpact
         }
 
-        // Entries: "PlayPreset SoftImpact", "PlayEmphasis 0.5 0.3", "PlayConstant 0.5 0.3 0.2" (invariant culture).
+        // Entries: "PlayPreset SoftImpact", "PlayConstant 0.5 0.3 0.2" (invariant culture).
         public static readonly List<string> Calls = new List<string>();
 
         [System.Runtime.CompilerServices.ModuleInitializer]
@@ -33,11 +25,6 @@ namespace Lofelt.NiceVibrations
         public static void PlayPreset(PresetType presetType)
         {
             Calls.Add("PlayPreset " + presetType);
-        }
-
-        public static void PlayEmphasis(float amplitude, float frequency)
-        {
-            Calls.Add(string.Format(CultureInfo.InvariantCulture, "PlayEmphasis {0} {1}", amplitude, frequency));
         }
 
         public static void PlayConstant(float amplitude, float frequency, float duration)

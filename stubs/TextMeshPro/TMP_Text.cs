@@ -7,11 +7,9 @@ namespace TMPro
     public abstract class TMP_Text : MaskableGraphic
     {
         [SerializeField] protected string m_text = "";
-        [SerializeField] protected float m_fontSize = 36f;
         [SerializeField] protected bool m_overrideHtmlColors;
 
         public virtual string text { get => m_text; set => m_text = value; }
-        public float fontSize { get => m_fontSize; set => m_fontSize = value; }
         public bool overrideColorTags { get => m_overrideHtmlColors; set => m_overrideHtmlColors = value; }
 
         // The alpha of the text colour.
@@ -21,17 +19,11 @@ namespace TMPro
             set { Color c = color; c.a = value; color = c; }
         }
 
-        public void SetText(string sourceText) => text = sourceText;
-
         // No mesh to rebuild.
         public virtual void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false) { }
     }
 
     public class TextMeshProUGUI : TMP_Text
-    {
-    }
-
-    public class TextMeshPro : TMP_Text
     {
     }
 }

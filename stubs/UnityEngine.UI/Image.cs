@@ -1,4 +1,4 @@
-// Stand-in for Unity UI's Image and RawImage (UnityEngine.UI): sprite/texture and fill values, no drawing.
+// Stand-in for Unity UI's Image and RawImage (UnityEngine.UI): sprite and fill values, no drawing.
 namespace UnityEngine.UI
 {
     public class Image : MaskableGraphic
@@ -17,10 +17,5 @@ namespace UnityEngine.UI
 
     public class RawImage : MaskableGraphic
     {
-        [SerializeField] private Texture m_Texture;
-        [SerializeField] private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
-
-        public Texture texture { get => m_Texture; set => m_Texture = value; }
-        public Rect uvRect { get => m_UVRect; set => m_UVRect = value; }
     }
 }

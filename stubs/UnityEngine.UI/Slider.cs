@@ -9,34 +9,24 @@ namespace UnityEngine.UI
 
         [SerializeField] private float m_MinValue = 0f;
         [SerializeField] private float m_MaxValue = 1f;
-        [SerializeField] private bool m_WholeNumbers;
         [SerializeField] protected float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
-        // Changing the range or wholeNumbers re-clamps the current value (firing onValueChanged if it moves).
+        // Changing the range re-clamps the current value (firing onValueChanged if it moves).
         public float minValue { get => m_MinValue; set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value); } } }
         public float maxValue { get => m_MaxValue; set { if (m_MaxValue != value) { m_MaxValue = value; Set(m_Value); } } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { if (m_WholeNumbers != value) { m_WholeNumbers = value; Set(m_Value); } } }
 
         public virtual float value
         {
-            get => m_WholeNumbers ? (float)System.Math.Round(m_Value) : m_Value;
+            get => m_Value;
             set => Set(value);
-        }
-
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
         }
 
         protected virtual void Set(float input, bool sendCallback = true)
         {
             float newValue = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            if (m_WholeNumbers)
-                newValue = (float)System.Math.Round(newValue);
             if (m_Value == newValue)
                 return;
             m_Value = newValue;

@@ -1,20 +1,11 @@
-// Stand-in for the Unity engine's Animator, AnimatorStateInfo, RuntimeAnimatorController and AnimationClip (UnityEngine): holds the state played and the parameters, animates nothing.
+// Stand-in for the Unity engine's Animator, AnimatorStateInfo and AnimationClip (UnityEngine): holds the state played and the parameters, animates nothing.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class RuntimeAnimatorController : Object
-    {
-        // Stand-in only: public so a host can make one.
-        public RuntimeAnimatorController() { }
-    }
-
     public class AnimationClip : Object
     {
         public AnimationClip() { }
-
-        // Settable here (stand-in only) so a host can give a clip its length in seconds.
-        public float length { get; set; }
     }
 
     public struct AnimatorStateInfo
@@ -32,21 +23,17 @@ namespace UnityEngine
 
     // The current state is the last one played ("" before any Play and after Rebind). Its normalizedTime
     // advances with game time (Time.time) times speed while the animator is active and enabled, every state
-    // lasting 1 s unless the host sets otherwise (SetStateLength). A state's tag is its name unless the host
-    // sets one (SetStateTag). Parameters hold what they are set to; triggers stay set until ResetTrigger.
+    // lasting 1 s. A state's tag is its name unless the host sets one (SetStateTag). Parameters hold what
+    // they are set to; triggers stay set.
     public class Animator : Behaviour
     {
         Dictionary<string, object> m_Params;
         Dictionary<string, string> m_Tags;
-        Dictionary<string, float> m_Lengths;
         string m_State = "";
         float m_Time;
         float m_Clock;
 
         float m_Speed = 1f;
-
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public bool applyRootMotion { get; set; }
 
         Dictionary<string, object> Params => m_Params ??= new Dictionary<string, object>();
 
@@ -73,18 +60,11 @@ namespace UnityEngine
             m_Time = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * StateLength(stateName);
         }
 
-        // Switches at once, without a transition.
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity)
-            => Play(stateName, layer, normalizedTimeOffset);
-
         public void SetTrigger(string name) => Params[name] = true;
-        public void ResetTrigger(string name) => Params[name] = false;
         public void SetBool(string name, bool value) => Params[name] = value;
         public bool GetBool(string name) => Params.TryGetValue(name, out object v) && v is bool b && b;
         public void SetInteger(string name, int value) => Params[name] = value;
         public int GetInteger(string name) => Params.TryGetValue(name, out object v) && v is int i ? i : 0;
-        public void SetFloat(string name, float value) => Params[name] = value;
-        public float GetFloat(string name) => Params.TryGetValue(name, out object v) && v is float f ? f : 0f;
 
         // Stand-in only: whether SetTrigger was called for name and not reset since.
         public bool IsTriggerSet(string name) => GetBool(name);
@@ -116,10 +96,7 @@ namespace UnityEngine
         // Stand-in only: the tag a state reports (the controller asset is not here).
         public void SetStateTag(string stateName, string tag) => (m_Tags ??= new Dictionary<string, string>())[stateName] = tag;
 
-        // Stand-in only: a state's length in seconds (default 1).
-        public void SetStateLength(string stateName, float seconds) => (m_Lengths ??= new Dictionary<string, float>())[stateName] = seconds;
-
-        float StateLength(string state) => m_Lengths != null && m_Lengths.TryGetValue(state, out float l) ? l : 1f;
+        float StateLength(string state) => 1f;
 
         void Advance()
         {

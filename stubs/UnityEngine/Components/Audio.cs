@@ -24,7 +24,6 @@ namespace UnityEngine
     {
         float m_Volume = 1f;
         bool m_Playing;
-        bool m_Paused;
         float m_Offset;
         float m_Start;
         [NonSerialized] List<AudioClip> m_OneShots;
@@ -64,35 +63,14 @@ namespace UnityEngine
         public void Play()
         {
             m_Playing = true;
-            m_Paused = false;
             m_Offset = 0f;
             m_Start = Time.unscaledTime;
         }
 
         public void Stop()
         {
-            m_Playing = m_Paused = false;
+            m_Playing = false;
             m_Offset = 0f;
-        }
-
-        public void Pause()
-        {
-            if (m_Playing)
-            {
-                m_Offset = Elapsed;
-                m_Playing = false;
-                m_Paused = true;
-            }
-        }
-
-        public void UnPause()
-        {
-            if (m_Paused)
-            {
-                m_Paused = false;
-                m_Playing = true;
-                m_Start = Time.unscaledTime;
-            }
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
@@ -123,10 +101,5 @@ namespace UnityEngine.Audio
             Values[name] = value;
             return true;
         }
-
-        // False for a parameter never set.
-        public bool GetFloat(string name, out float value) => Values.TryGetValue(name, out value);
-
-        public bool ClearFloat(string name) => Values.Remove(name);
     }
 }

@@ -3,10 +3,10 @@ using System;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3 }
 
     [Flags]
-    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
+    public enum DepthTextureMode { DepthNormals = 2 }
 
     public class Camera : Behaviour
     {
@@ -18,7 +18,6 @@ namespace UnityEngine
         public float nearClipPlane { get; set; } = 0.3f;
         public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public int cullingMask { get; set; } = -1;
         public RenderTexture targetTexture { get; set; }
         public DepthTextureMode depthTextureMode { get; set; }
         // Normalized viewport rectangle on the target.
@@ -112,7 +111,6 @@ namespace UnityEngine
 
     public sealed class Light : Behaviour
     {
-        public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
     }
 }

@@ -5,34 +5,10 @@ namespace UnityEngine
 {
     public sealed class Shader : Object
     {
-        static readonly Dictionary<string, int> s_Ids = new Dictionary<string, int>();
-        static readonly List<string> s_Names = new List<string>();
-
         Shader() { }
 
         // Any name gives a shader of that name (no shader files here).
         public static Shader Find(string name) => new Shader { name = name };
-
-        public static int PropertyToID(string name)
-        {
-            lock (s_Ids)
-            {
-                if (!s_Ids.TryGetValue(name, out int id))
-                {
-                    s_Ids[name] = id = s_Names.Count;
-                    s_Names.Add(name);
-                }
-                return id;
-            }
-        }
-
-        internal static string IdToName(int id)
-        {
-            lock (s_Ids)
-            {
-                return id >= 0 && id < s_Names.Count ? s_Names[id] : "";
-            }
-        }
     }
 
     // Property table shared by Material and MaterialPropertyBlock.
@@ -86,26 +62,12 @@ namespace UnityEngine
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 
-        public bool HasProperty(string name) => Store.values.ContainsKey(name);
         public void SetColor(string name, Color value) => Store.values[name] = value;
         public Color GetColor(string name) => Store.Get(name, Color.white);
-        public void SetFloat(string name, float value) => Store.values[name] = value;
-        public float GetFloat(string name) => Store.Get(name, 0f);
-        public void SetInt(string name, int value) => SetFloat(name, value);
-        public int GetInt(string name) => (int)GetFloat(name);
         public void SetTexture(string name, Texture value) => Store.values[name] = value;
         public Texture GetTexture(string name) => Store.Get<Texture>(name, null);
 
-        public void SetColor(int nameID, Color value) => SetColor(Shader.IdToName(nameID), value);
-        public Color GetColor(int nameID) => GetColor(Shader.IdToName(nameID));
-        public void SetFloat(int nameID, float value) => SetFloat(Shader.IdToName(nameID), value);
-        public float GetFloat(int nameID) => GetFloat(Shader.IdToName(nameID));
-        public void SetTexture(int nameID, Texture value) => SetTexture(Shader.IdToName(nameID), value);
-        public Texture GetTexture(int nameID) => GetTexture(Shader.IdToName(nameID));
-
         public void EnableKeyword(string keyword) => Keywords.Add(keyword);
-        public void DisableKeyword(string keyword) => Keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => Keywords.Contains(keyword);
     }
 
     public sealed class MaterialPropertyBlock
@@ -113,12 +75,7 @@ namespace UnityEngine
         internal readonly ShaderPropertyStore store = new ShaderPropertyStore();
 
         public bool isEmpty => store.values.Count == 0;
-        public void Clear() => store.values.Clear();
         public void SetColor(string name, Color value) => store.values[name] = value;
         public Color GetColor(string name) => store.Get(name, Color.clear);
-        public void SetFloat(string name, float value) => store.values[name] = value;
-        public float GetFloat(string name) => store.Get(name, 0f);
-        public void SetTexture(string name, Texture value) => store.values[name] = value;
-        public Texture GetTexture(string name) => store.Get<Texture>(name, null);
     }
 }

@@ -61,7 +61,6 @@ namespace UnityEngine
         }
 
         public Vector2[] uv { get => (Vector2[])m_Uv.Clone(); set => Channel(ref m_Uv, value, "uv"); }
-        public Vector3[] normals { get => (Vector3[])m_Normals.Clone(); set => Channel(ref m_Normals, value, "normals"); }
         public Color[] colors { get => (Color[])m_Colors.Clone(); set => Channel(ref m_Colors, value, "colors"); }
 
         void Channel<T>(ref T[] field, T[] value, string what)

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace Unity.Collections
 {
-    public enum Allocator { Invalid = 0, None = 1, Temp = 2, TempJob = 3, Persistent = 4 }
-
     public struct NativeArray<T> : IDisposable, IEnumerable<T> where T : struct
     {
         T[] m_Array;
@@ -19,13 +17,6 @@ namespace Unity.Collections
             m_Start = start;
             m_Length = length;
         }
-
-        public NativeArray(int length, Allocator allocator) : this(new T[length], 0, length) { }
-
-        public NativeArray(T[] array, Allocator allocator) : this((T[])array.Clone(), 0, array.Length) { }
-
-        public int Length => m_Length;
-        public bool IsCreated => m_Array != null;
 
         public T this[int index]
         {
@@ -44,16 +35,6 @@ namespace Unity.Collections
 
         // Views share their owner's memory; disposing only forgets the array.
         public void Dispose() => m_Array = null;
-
-        public T[] ToArray()
-        {
-            var result = new T[m_Length];
-            Array.Copy(m_Array, m_Start, result, 0, m_Length);
-            return result;
-        }
-
-        public void CopyFrom(T[] array) => Array.Copy(array, 0, m_Array, m_Start, m_Length);
-        public void CopyTo(T[] array) => Array.Copy(m_Array, m_Start, array, 0, m_Length);
 
         public IEnumerator<T> GetEnumerator()
         {

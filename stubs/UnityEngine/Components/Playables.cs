@@ -7,8 +7,6 @@ namespace UnityEngine.Playables
     {
         sealed class State
         {
-            internal string name;
-            internal bool valid = true;
             internal bool playing;
             internal readonly List<AnimationClip> clips = new List<AnimationClip>();
         }
@@ -16,11 +14,10 @@ namespace UnityEngine.Playables
         State m_State;
 
         public static PlayableGraph Create() => Create(null);
-        public static PlayableGraph Create(string name) => new PlayableGraph { m_State = new State { name = name } };
+        public static PlayableGraph Create(string name) => new PlayableGraph { m_State = new State() };
 
-        public bool IsValid() => m_State != null && m_State.valid;
+        public bool IsValid() => m_State != null;
         public bool IsPlaying() => IsValid() && m_State.playing;
-        public string GetEditorName() => m_State?.name;
 
         // Stand-in only: the clips given to AnimationClipPlayable.Create on this graph, in order.
         public List<AnimationClip> Clips => m_State?.clips;
@@ -28,16 +25,6 @@ namespace UnityEngine.Playables
         public void Play()
         {
             if (IsValid()) m_State.playing = true;
-        }
-
-        public void Stop()
-        {
-            if (IsValid()) m_State.playing = false;
-        }
-
-        public void Destroy()
-        {
-            if (m_State != null) m_State.valid = m_State.playing = false;
         }
     }
 }

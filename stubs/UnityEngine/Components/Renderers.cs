@@ -1,9 +1,12 @@
 // Stand-in for the Unity engine's renderers (UnityEngine): Renderer, MeshRenderer, SkinnedMeshRenderer, SpriteRenderer, LineRenderer hold materials and data; nothing is drawn.
 using System.Collections.Generic;
 
+// src only imports this namespace; it needs one type to exist.
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
+    internal static class RenderingNamespace
+    {
+    }
 }
 
 namespace UnityEngine
@@ -147,7 +150,6 @@ namespace UnityEngine
     public sealed class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
 
         internal override Bounds LocalBounds()
         {
@@ -165,11 +167,8 @@ namespace UnityEngine
     {
         List<Vector3> m_Positions = new List<Vector3>();
 
-        public bool useWorldSpace { get; set; } = true;
-        public bool loop { get; set; }
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
 
@@ -187,20 +186,5 @@ namespace UnityEngine
 
         public void SetPosition(int index, Vector3 position) => Points[index] = position;
         public Vector3 GetPosition(int index) => Points[index];
-
-        public void SetPositions(Vector3[] positions)
-        {
-            for (int i = 0; i < positions.Length && i < Points.Count; i++)
-            {
-                Points[i] = positions[i];
-            }
-        }
-
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = System.Math.Min(positions.Length, Points.Count);
-            Points.CopyTo(0, positions, 0, n);
-            return n;
-        }
     }
 }

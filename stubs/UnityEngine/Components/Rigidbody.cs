@@ -1,16 +1,7 @@
 // Stand-in for the Unity engine's Rigidbody (UnityEngine): holds its values; forces change velocity at once, nothing is simulated.
-using System;
-
 namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-
-    [Flags]
-    public enum RigidbodyConstraints
-    {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
-        FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
-    }
 
     public class Rigidbody : Component
     {
@@ -19,11 +10,9 @@ namespace UnityEngine
         public Vector3 linearVelocity { get => velocity; set => velocity = value; }
         public Vector3 angularVelocity { get; set; }
         public float mass { get; set; } = 1f;
-        public float drag { get; set; }
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
         public bool detectCollisions { get; set; } = true;
-        public RigidbodyConstraints constraints { get; set; }
 
         // Force and Acceleration count as one fixed step (Time.fixedDeltaTime). Kinematic bodies ignore forces.
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -51,8 +40,6 @@ namespace UnityEngine
         }
 
         public void MovePosition(Vector3 position) => transform.position = position;
-
-        public void MoveRotation(Quaternion rot) => transform.rotation = rot;
 
         Vector3 Change(Vector3 f, ForceMode mode)
         {

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
     public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+    public enum TextureWrapMode { Clamp = 1 }
 
     // Pixels are 8 bits a channel (Color32), row by row from the bottom-left, index y * width + x.
     public class Texture : Object
@@ -126,17 +126,6 @@ namespace UnityEngine
                     m_Pixels[(y + j) * width + x + i] = Convert(colors[j * blockWidth + i]);
                 }
             }
-        }
-
-        public Color32[] GetPixels32(int miplevel = 0) => (Color32[])m_Pixels.Clone();
-
-        public void SetPixels32(Color32[] colors, int miplevel = 0)
-        {
-            if (colors == null || colors.Length < m_Pixels.Length)
-            {
-                throw new ArgumentException("SetPixels32: size of data to be filled was larger than array");
-            }
-            Array.Copy(colors, m_Pixels, m_Pixels.Length);
         }
 
         // The pixels held here are the texture; there is no GPU copy to upload.

@@ -6,8 +6,7 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-        LinuxPlayer = 13, LinuxEditor = 16
+        OSXEditor = 0, OSXPlayer = 1, IPhonePlayer = 8, Android = 11
     }
 
     public static class Application
@@ -15,9 +14,7 @@ namespace UnityEngine
         // Stand-in only setter; Android by default (a phone build).
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static bool isPlaying => true;
-        public static bool isEditor => false;
         public static int targetFrameRate { get; set; } = -1;
-        public static string version { get; set; } = "1.0";
         // Stand-in only: the last address OpenURL was given.
         public static string lastOpenedURL { get; private set; }
 
@@ -38,7 +35,6 @@ namespace UnityEngine
             lastOpenedURL = url;
             Debug.Log("Application.OpenURL: " + url);
         }
-        public static void Quit() => Debug.Log("Application.Quit");
 
         internal static void ResetState()
         {

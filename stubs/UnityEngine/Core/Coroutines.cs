@@ -53,7 +53,6 @@ namespace UnityEngine
     {
         internal enum Wait { NextFrame, Seconds, EndOfFrame, Routine }
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator root;
         internal readonly string method;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal Wait wait;
@@ -65,7 +64,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine, string method)
         {
             this.owner = owner;
-            root = routine;
             this.method = method;
             stack.Push(routine);
         }

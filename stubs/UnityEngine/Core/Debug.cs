@@ -6,19 +6,11 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void Log(object message, Object context) => Log(message);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
-        public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
-        public static void LogException(Exception exception, Object context) => LogException(exception);
-        public static void Assert(bool condition, object message = null) { if (!condition) LogError("Assertion failed " + message); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) { }   // nothing is drawn
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f) { }
     }
 }
 
@@ -27,7 +19,6 @@ namespace UnityEngine.Profiling
     public static class Profiler
     {
         public static void BeginSample(string name) { }
-        public static void BeginSample(string name, Object targetObject) { }
         public static void EndSample() { }
     }
 }

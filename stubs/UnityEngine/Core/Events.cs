@@ -15,14 +15,12 @@ namespace UnityEngine.Events
         [NonSerialized] internal List<Delegate> calls = new List<Delegate>();
         internal List<Delegate> Calls => calls ??= new List<Delegate>();
         public void RemoveAllListeners() => Calls.Clear();
-        public int GetPersistentEventCount() => 0;
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Calls.Add(call);
-        public void RemoveListener(UnityAction call) => Calls.Remove(call);
         public void Invoke() { foreach (Delegate d in Calls.ToArray()) ((UnityAction)d)(); }
     }
 
@@ -30,7 +28,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Calls.Remove(call);
         public void Invoke(T0 arg0) { foreach (Delegate d in Calls.ToArray()) ((UnityAction<T0>)d)(arg0); }
     }
 }

@@ -48,8 +48,6 @@ namespace UnityEngine
             EngineLoop.RefreshTree(this);
         }
 
-        public bool CompareTag(string t) => tag == t;
-
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
@@ -61,8 +59,7 @@ namespace UnityEngine
                 return tr;
             }
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && GetComponent(req) == null) AddComponent(req);
+                if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             Component c = AddRaw(type);
             EngineLoop.Added(c);
             return c;
@@ -175,7 +172,6 @@ namespace UnityEngine
             return !path.StartsWith("/") || t == null;
         }
 
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (GameObject go in EngineLoop.objects) if (go.activeInHierarchy && go.tag == tag) return go;

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Escape = 27, Space = 32, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+        Mouse0 = 323
     }
 
     public static class Input
@@ -30,7 +30,6 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
         internal static void EndFrame() { down.Clear(); up.Clear(); }
         internal static void ResetState()

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's MonoBehaviour (UnityEngine): coroutines, Invoke by name, print.
+// Stand-in for the Unity engine's MonoBehaviour (UnityEngine): coroutines, Invoke by name.
 using System;
 using System.Collections;
 using System.Reflection;
@@ -30,7 +30,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(Coroutine routine) { routine?.Stop(); }
-        public void StopCoroutine(IEnumerator routine) { EngineLoop.StopCoroutines(this, co => co.root == routine); }
         public void StopCoroutine(string methodName) { EngineLoop.StopCoroutines(this, co => co.method == methodName); }
         public void StopAllCoroutines() { EngineLoop.StopCoroutines(this, co => true); }
 
@@ -38,9 +37,5 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.AddInvoke(this, methodName, time, repeatRate); }
         public void CancelInvoke() { EngineLoop.invokes.RemoveAll(i => i.owner == this); }
         public void CancelInvoke(string methodName) { EngineLoop.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-        public bool IsInvoking() => EngineLoop.invokes.Exists(i => i.owner == this);
-        public bool IsInvoking(string methodName) => EngineLoop.invokes.Exists(i => i.owner == this && i.method == methodName);
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

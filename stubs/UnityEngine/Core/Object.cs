@@ -14,7 +14,6 @@ namespace UnityEngine
         public string name { get { return GetName(); } set { SetName(value); } }
         internal virtual string GetName() => objName;
         internal virtual void SetName(string value) { objName = value; }
-        public int GetInstanceID() => id;
 
         // Clone hook: fills this fresh object (same runtime type, made by its parameterless ctor) from source.
         // remap maps an object inside the cloned hierarchy to its copy (others map to themselves).
@@ -49,7 +48,6 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectOfType<T>(false);
         public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)FindObjectOfType(typeof(T), includeInactive);
-        public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
         public static Object FindObjectOfType(Type type, bool includeInactive)
         {
             foreach (Object o in FindAll(type, includeInactive)) return o;

@@ -5,14 +5,11 @@ namespace UnityEngine
 {
     public sealed class RectTransform : Transform
     {
-        public enum Axis { Horizontal = 0, Vertical = 1 }
-
         Vector2 aMin = new Vector2(0.5f, 0.5f), aMax = new Vector2(0.5f, 0.5f), aPos, size = new Vector2(100f, 100f), piv = new Vector2(0.5f, 0.5f);
 
         public Vector2 anchorMin { get { return aMin; } set { aMin = value; } }
         public Vector2 anchorMax { get { return aMax; } set { aMax = value; } }
         public Vector2 anchoredPosition { get { return aPos; } set { aPos = value; } }
-        public Vector3 anchoredPosition3D { get { return new Vector3(aPos.x, aPos.y, lp.z); } set { aPos = value; lp.z = value.z; } }
         public Vector2 sizeDelta { get { return size; } set { size = value; } }
         public Vector2 pivot { get { return piv; } set { piv = value; } }
 
@@ -72,23 +69,6 @@ namespace UnityEngine
                 size += d;
                 aPos += Vector2.Scale(d, piv);
             }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float s)
-        {
-            Rect pr = ParentRect;
-            if (axis == Axis.Horizontal) size.x = s - pr.width * (aMax.x - aMin.x);
-            else size.y = s - pr.height * (aMax.y - aMin.y);
-        }
-
-        // Bottom-left, top-left, top-right, bottom-right, in world space.
-        public void GetWorldCorners(Vector3[] fourCornersArray)
-        {
-            Rect r = rect;
-            fourCornersArray[0] = TransformPoint(new Vector3(r.xMin, r.yMin, 0f));
-            fourCornersArray[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0f));
-            fourCornersArray[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0f));
-            fourCornersArray[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0f));
         }
     }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         internal static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
 
-        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
         public static Object Load(string path) => Load(path, typeof(GameObject));
         // A GameObject (or component) placeholder is a prefab asset: Instantiate gives live copies.
         public static Object Load(string path, Type type)

@@ -8,7 +8,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(int index, string name) { buildIndex = index; this.name = name; }
         public int buildIndex { get; }
         public string name { get; }
-        public bool IsValid() => name != null;
     }
 
     public static class SceneManager

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's ScriptableObject and TextAsset (UnityEngine): plain data assets.
 using System;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -22,7 +21,6 @@ namespace UnityEngine
         public TextAsset() : this("") { }
         public TextAsset(string text) { content = text ?? ""; }
         public string text => content;
-        public byte[] bytes => Encoding.UTF8.GetBytes(content);
         public override string ToString() => content;
     }
 }

@@ -14,8 +14,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime => (float)EngineLoop.FrameTime;
         public static float time => (float)(inFixed ? fixedNow : now);
         public static float unscaledTime => (float)unscaledNow;
-        public static float realtimeSinceStartup => (float)unscaledNow;
-        public static float fixedTime => (float)fixedNow;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; internal set; }
         public static float timeSinceLevelLoad => (float)(now - levelLoadAt);

@@ -12,8 +12,6 @@ namespace UnityEngine
         public float inTangent;
         public float outTangent;
 
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-
         public Keyframe(float time, float value, float inTangent, float outTangent)
         {
             this.time = time;
@@ -49,35 +47,6 @@ namespace UnityEngine
         public int length => m_Keys.Count;
 
         public Keyframe this[int index] => m_Keys[index];
-
-        // Returns the new key's index, or -1 when a key already sits at that time.
-        public int AddKey(Keyframe key)
-        {
-            int i = 0;
-            while (i < m_Keys.Count && m_Keys[i].time < key.time)
-            {
-                i++;
-            }
-            if (i < m_Keys.Count && m_Keys[i].time == key.time)
-            {
-                return -1;
-            }
-            m_Keys.Insert(i, key);
-            return i;
-        }
-
-        // A key with a smooth tangent: the slope between its neighbours (flat at the ends).
-        public int AddKey(float time, float value)
-        {
-            int i = AddKey(new Keyframe(time, value));
-            if (i > 0 && i < m_Keys.Count - 1)
-            {
-                Keyframe prev = m_Keys[i - 1], next = m_Keys[i + 1];
-                float slope = (next.value - prev.value) / (next.time - prev.time);
-                m_Keys[i] = new Keyframe(time, value, slope, slope);
-            }
-            return i;
-        }
 
         // Clamped before the first and after the last key.
         public float Evaluate(float time)
@@ -115,12 +84,6 @@ namespace UnityEngine
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float tangent = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, tangent, tangent), new Keyframe(timeEnd, valueEnd, tangent, tangent));
         }
     }
 }

@@ -27,8 +27,6 @@ namespace UnityEngine
             names[layer] = layerName ?? "";
         }
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] : "";
-
         public static int NameToLayer(string layerName)
         {
             if (string.IsNullOrEmpty(layerName))
