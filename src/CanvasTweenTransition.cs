@@ -25,7 +25,7 @@ public class CanvasTweenTransition : MonoBehaviour
         foreach (Image image in colorTween.imageTweens.Values)
         {
             image.DOKill();
-            image.color = new Color(image.color.r, image.color.g, image.color.b, 0f);
+            Images.SetImageAlpha(image, 0f);
             image.DOFade(1f, colorTween.duration).Pause();
         }
 

@@ -142,4 +142,9 @@ public class Follow : MonoBehaviour
     public void Shake(float strength, float time)
     {
     }
+
+    public Transform GetTarget()
+    {
+        return target;
+    }
 }

@@ -1,10 +1,8 @@
-using System.Globalization;
-
 public static class FormatTexts
 {
     // The whole number with thousands separators, e.g. 1,250.
     public static string FormatExact(int value)
     {
-        return value.ToString("#,0", CultureInfo.InvariantCulture);
+        return value.CommaSperated();
     }
 }

@@ -8,16 +8,11 @@ public static class GeneralUtils
     public static IEnumerator ChangeAlpha(Graphic graphic, float alpha, float duration)
     {
         float start = graphic.color.a;
-        Color color;
         for (float time = 0; time < duration; time += Time.deltaTime)
         {
-            color = graphic.color;
-            color.a = Mathf.Lerp(start, alpha, time / duration);
-            graphic.color = color;
+            Images.SetImageAlpha(graphic, Mathf.Lerp(start, alpha, time / duration));
             yield return null;
         }
-        color = graphic.color;
-        color.a = alpha;
-        graphic.color = color;
+        Images.SetImageAlpha(graphic, alpha);
     }
 }

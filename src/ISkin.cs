@@ -7,5 +7,4 @@ public interface ISkin
     string GetSkinName();
     Sprite GetSkinIcon();
     GameObject GetSkinPreview();
-    void UnlockSkin(bool unlocked);
 }

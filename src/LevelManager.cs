@@ -4,17 +4,6 @@ using UnityEngine;
 
 public class LevelManager : MonoBehaviour
 {
-    [Serializable]
-    public class FollowTarget
-    {
-        public Transform target;
-
-        public Transform GetTarget()
-        {
-            return target;
-        }
-    }
-
     public static LevelManager instance;
     public static int level;
     public static float levelProgress;
@@ -26,8 +15,8 @@ public class LevelManager : MonoBehaviour
     public int currentFeverPoints = 40;
 
     public PlayerController playerController;
-    public FollowTarget playerFollow;
-    public FollowTarget dogFollow;
+    public Follow playerFollow;
+    public Follow dogFollow;
     public Transform pigTransform;
     public DogController dog;
     public TransferTarget levelComplete;

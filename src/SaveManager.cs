@@ -6,8 +6,7 @@ public class SaveManager
 
     public void SaveBool(string key, bool value)
     {
-        PlayerPrefs.SetInt(key, value ? 1 : 0);
-        PlayerPrefs.Save();
+        SaveInt(key, value ? 1 : 0);
     }
 
     public void SaveInt(string key, int value)

@@ -22,7 +22,7 @@ public class TimeLimitedOfferManager : MonoBehaviour
     public List<Offer> offers;
 
     // Offer time in whole minutes.
-    public int counter => (int)(System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() / 60);
+    public int counter => (int)(Utils.CurrentUnixTime / 60);
 
     void Awake()
     {

@@ -61,15 +61,6 @@ public class UIGift : MonoBehaviour
     /// </summary>
     public virtual void InitializeGift(string headerText = "")
     {
-        // An empty header keeps the one set in the scene.
-        if (headerText != "") header.text = headerText;
-
-        group.DOKill();
-        group.alpha = 0;
-        group.interactable = true;
-        group.blocksRaycasts = true;
-        gameObject.SetActive(true);
-        group.DOFade(1, 0.3f).SetDelay(showDelay);
     }
 
     public virtual void TreasureLogic()
@@ -89,6 +80,26 @@ public class UIGift : MonoBehaviour
     }
 
     public virtual void Close()
+    {
+    }
+
+    /// <summary>
+    /// Shows the gift with a copy of preview; an empty header keeps the one set in the scene.
+    /// </summary>
+    public void Initialize(GameObject preview, string headerText)
+    {
+        temporalTreasurePreview = Instantiate(preview, treasurePreviewHolder);
+        if (headerText != "") header.text = headerText;
+
+        group.DOKill();
+        group.alpha = 0;
+        group.interactable = true;
+        group.blocksRaycasts = true;
+        gameObject.SetActive(true);
+        group.DOFade(1, 0.3f).SetDelay(showDelay);
+    }
+
+    public void Hide()
     {
         group.DOKill();
         group.alpha = 0;

@@ -448,7 +448,7 @@ public class UIManager : MonoBehaviour
     // Times are saved as Unix seconds.
     public void SaveChestRoomTime()
     {
-        PlayerPrefs.SetString("ChestRoomTime", System.DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString());
+        PlayerPrefs.SetString("ChestRoomTime", Utils.CurrentUnixTime.ToString());
         PlayerPrefs.Save();
     }
 
@@ -459,7 +459,7 @@ public class UIManager : MonoBehaviour
 
     public void SaveAdsOpenChestTime()
     {
-        PlayerPrefs.SetString("AdsOpenChestTime", System.DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString());
+        PlayerPrefs.SetString("AdsOpenChestTime", Utils.CurrentUnixTime.ToString());
         PlayerPrefs.Save();
     }
 

@@ -30,9 +30,8 @@ public class UIPerfectButton : MonoBehaviour
 
     public string itemId = "-1"; //The store product the button sells, "-1" for none
     public int categoryId; //The shop category of that product
-    public bool purchased { get; set; }
+    public bool purchased; //Set once that product is owned
     public bool interactable { get => button.interactable; set => button.interactable = value; }
-
 
     /// <summary>
     /// Without playOnAwake, the object is deactivated if it carries a PerfectScreen.

@@ -36,7 +36,7 @@ public class UIPig : UIGift
 
     public void Disable(bool instant)
     {
-        Close();
+        Hide();
     }
 
     public void LetPigPlayWithBall()

@@ -157,5 +157,4 @@ public class UIShopSlot : MonoBehaviour, IPointerDownHandler, ISkin
     public string GetSkinName() => item.GetSkinName();
     public Sprite GetSkinIcon() => item.GetSkinIcon();
     public GameObject GetSkinPreview() => preview;
-    public void UnlockSkin(bool unlocked) => item.UnlockSkin(unlocked);
 }

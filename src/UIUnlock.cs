@@ -23,8 +23,7 @@ public class UIUnlock : UIGift
 
     public void InitializeGift(GameObject unlockPreview, string itemName, string headerText = "")
     {
-        temporalTreasurePreview = Instantiate(unlockPreview, treasurePreviewHolder);
-        base.InitializeGift(headerText);
+        base.Initialize(unlockPreview, headerText);
 
         giftName.text = itemName;
 
@@ -37,7 +36,7 @@ public class UIUnlock : UIGift
             if (onGiftClose != null)
                 onGiftClose.Invoke();
 
-            base.Close();
+            Hide();
 
     }
 }

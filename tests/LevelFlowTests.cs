@@ -101,8 +101,8 @@ public class LevelFlowTests : IDisposable
             part.belt = belt;
             player.meshController.currentPlayerParts.Add(part);
         }
-        lm.playerFollow.target = player.transform;
-        lm.dogFollow.target = Add<Transform>();
+        (lm.playerFollow = Add<Follow>()).target = player.transform;
+        (lm.dogFollow = Add<Follow>()).target = Add<Transform>();
         lm.pigTransform = Add<Transform>();
         lm.dog = Add<DogController>();
         lm.dog.pen = Add<Transform>();
