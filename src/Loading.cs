@@ -47,7 +47,7 @@ public class Loading : MonoBehaviour
 
 	private void ReadRemoteValue(OpenGameData.Parameter parameter, string key)
 	{
-		if (parameter != null && PlayerPrefs.HasKey(key))
+		if (PlayerPrefs.HasKey(key))
 			parameter.value = PlayerPrefs.GetString(key);
 	}
 

@@ -55,7 +55,6 @@ public class UIFinish : UIScreen
 
     public void CloseFinish()
     {
-        sequence?.Kill();
         confetti.SetActive(false);
         Hide();
     }

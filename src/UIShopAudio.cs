@@ -3,11 +3,11 @@ public class UIShopAudio
 {
     public void Slot(int variant)
     {
-        if (AudioManager.instance) AudioManager.instance.PlaySFX("SLOT_" + variant);
+        AudioManager.instance.PlaySFX("SLOT_" + variant);
     }
 
     public void SlotLocked(int variant)
     {
-        if (AudioManager.instance) AudioManager.instance.PlaySFX("SLOT_LOCKED_" + variant);
+        AudioManager.instance.PlaySFX("SLOT_LOCKED_" + variant);
     }
 }

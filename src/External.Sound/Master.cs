@@ -5,8 +5,7 @@ namespace External.Sound
         // The current loop is the one AudioHandler.PlayClipLoop started.
         public static void StopCurrentSoundLoop()
         {
-            if (AudioHandler.instance != null)
-                AudioHandler.instance.soundLoopSource.Stop();
+            AudioHandler.instance.soundLoopSource.Stop();
         }
     }
 }
