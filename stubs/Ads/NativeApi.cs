@@ -1,5 +1,4 @@
-// Stand-in for the native ads/attribution bridge NativeApi and its AdsPlacement enum: rewarded video plays at once.
-using System;
+// Stand-in for the native ads/attribution bridge NativeApi and its AdsPlacement enum: records the attribution events.
 using System.Collections.Generic;
 
 public enum AdsPlacement
@@ -10,15 +9,6 @@ public enum AdsPlacement
 public static class NativeApi
 {
     public static readonly List<string> Calls = new List<string>();
-
-    // Raised when the video closes: (placement, rewarded). The stand-in always rewards.
-    public static event Action<AdsPlacement, bool> onRewardVideoFinished;
-
-    internal static void ResetStandIn()
-    {
-        Calls.Clear();
-        onRewardVideoFinished = null;
-    }
 
     public static void LogAF(string eventName, ASObject values) => ServiceStandIns.Record(Calls, $"NativeApi.LogAF({eventName}, {values})");
 }

@@ -58,7 +58,7 @@ internal static class ServiceStandIns
         MaxSdkCallbacks.ResetStandIn();
         AudienceNetwork.AudienceNetworkAds.Calls.Clear();
         IronSourceManager.ResetStandIn();
-        NativeApi.ResetStandIn();
+        NativeApi.Calls.Clear();
         FirebaseAnalytics.ResetStandIn();
         AD_analytics.Calls.Clear();
         Adjust.Calls.Clear();

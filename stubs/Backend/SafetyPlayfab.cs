@@ -14,11 +14,11 @@ public class SafetyPlayfab
         instance = null;
     }
 
-    // The server accepts every collection: a completed task with true.
+    // The server grants a collection of something (count > 0) and refuses an empty one: a completed task.
     public Task<bool> CollectTreasure(int count, bool keys)
     {
         ServiceStandIns.Record(Calls, $"SafetyPlayfab.CollectTreasure({count}, {keys})");
-        return Task.FromResult(true);
+        return Task.FromResult(count > 0);
     }
 
     public static void ChestEvent(string eventName, ASObject values) => ServiceStandIns.Record(Calls, $"SafetyPlayfab.ChestEvent({eventName}, {values})");

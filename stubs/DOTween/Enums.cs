@@ -12,7 +12,7 @@ namespace DG.Tweening
         InBounce, OutBounce, InOutBounce
     }
 
-    public enum LoopType { Restart, Yoyo, Incremental }
+    public enum LoopType { Restart, Yoyo }
 
     // Fast: shortest path per axis; FastBeyond360: the full euler difference; *AxisAdd: end is added around the axes.
     public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }

@@ -132,7 +132,7 @@ namespace DG.Tweening
         internal override void Apply(int loop, float t)
         {
             if (loopType == LoopType.Yoyo && loop % 2 == 1) t = duration - t;
-            float e = Eased(t) + (loopType == LoopType.Incremental ? loop : 0);
+            float e = Eased(t);
             set(e == 1f ? to : e == 0f ? start : start + change * e);
         }
     }

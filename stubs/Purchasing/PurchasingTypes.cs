@@ -16,7 +16,6 @@ namespace UnityEngine.Purchasing
 
     public enum PurchaseFailureReason
     {
-        ProductUnavailable,
         PaymentDeclined
     }
 

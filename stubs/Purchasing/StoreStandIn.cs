@@ -40,10 +40,16 @@ namespace UnityEngine.Purchasing
 
             public T GetExtension<T>() where T : IStoreExtension => this is T extension ? extension : default;
 
+            // As Unity IAP: a null product is refused with a warning and no callback.
             public void InitiatePurchase(Product product)
             {
-                Record($"InitiatePurchase({product?.definition.id})");
-                if (product != null && payNext)
+                if (product == null)
+                {
+                    Debug.LogWarning("Trying to purchase null Product");
+                    return;
+                }
+                Record($"InitiatePurchase({product.definition.id})");
+                if (payNext)
                 {
                     payNext = false;
                     product.transactionID = "standin-" + ++transactions;
@@ -55,11 +61,10 @@ namespace UnityEngine.Purchasing
                 }
                 else
                 {
-                    var reason = product == null ? PurchaseFailureReason.ProductUnavailable : PurchaseFailureReason.PaymentDeclined;
                     ServiceStandIns.Later(() =>
                     {
-                        Record($"OnPurchaseFailed({product?.definition.id}, {reason})");
-                        listener.OnPurchaseFailed(product, reason);
+                        Record($"OnPurchaseFailed({product.definition.id}, PaymentDeclined)");
+                        listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
                     });
                 }
             }

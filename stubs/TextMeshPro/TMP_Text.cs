@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro's text components (TMPro): TMP_Text, TextMeshProUGUI, TextMeshPro hold text and colour, no mesh.
+// Stand-in for TextMesh Pro's text components (TMPro): TMP_Text and TextMeshProUGUI hold text and colour, no mesh.
 using UnityEngine;
 using UnityEngine.UI;
 

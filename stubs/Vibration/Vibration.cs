@@ -7,12 +7,10 @@ public static class Vibration
     public class Pattern
     {
         public readonly string name;
-        public readonly long[] timings;
 
-        public Pattern(string name, params long[] timings)
+        public Pattern(string name)
         {
             this.name = name;
-            this.timings = timings;
         }
 
         public void Vibrate()
@@ -24,7 +22,7 @@ public static class Vibration
     // Entries: "Vibrate 150" for Vibrate(150), the pattern's name (e.g. "VibrateSuccess") for a pattern.
     public static readonly List<string> Calls = new List<string>();
 
-    public static readonly Pattern VibrateSuccess = new Pattern("VibrateSuccess", 0, 50, 80, 50);
+    public static readonly Pattern VibrateSuccess = new Pattern("VibrateSuccess");
 
     [System.Runtime.CompilerServices.ModuleInitializer]
     internal static void Init()

@@ -14,7 +14,6 @@ namespace UnityEngine
 
         // Stand-in only setter.
         public static Vector3 mousePosition { get; set; }
-        public static int touchCount { get; set; }
 
         // Stand-in only: press or release a key; a mouse button i is KeyCode.Mouse0 + i.
         // A press (release) makes GetKeyDown (GetKeyUp) true until the end of the next EngineLoop.Step.
@@ -37,7 +36,6 @@ namespace UnityEngine
             held.Clear();
             EndFrame();
             mousePosition = Vector3.zero;
-            touchCount = 0;
         }
     }
 }
