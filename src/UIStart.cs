@@ -25,7 +25,7 @@ public class UIStart : UIScreen
     {
         // Only a stored value of exactly 1 hides the no-ads button; a missing key defaults to 0
         // and leaves it visible.
-        if (PlayerPrefs.GetInt("RemoveAds", 0) == 1)
+        if (PlayerPrefs.GetInt("noAds", 0) == 1)
             noAdsbuttonCanvas.gameObject.SetActive(false);
     }
 

@@ -121,11 +121,11 @@ public class ScreensTests
     [Fact]
     public void StartScreenNoAdsButtonUsernameButtonAnimationAndTimer()
     {
-        PlayerPrefs.SetInt("RemoveAds", 1);
+        PlayerPrefs.SetInt("noAds", 1);
         var bought = StartScreen();
         EngineLoop.Step();
         Assert.False(bought.noAdsbuttonCanvas.gameObject.activeSelf);
-        PlayerPrefs.SetInt("RemoveAds", 0);
+        PlayerPrefs.SetInt("noAds", 0);
         var start = StartScreen();
         EngineLoop.Step();
         GameObject noAds = start.noAdsbuttonCanvas.gameObject;
