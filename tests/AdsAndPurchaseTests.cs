@@ -23,7 +23,7 @@ public class AdsAndPurchaseTests
         ClearStatics(typeof(IAPManager), "m_StoreController", "m_StoreExtensionProvider", "IAPCustomManager");
     }
 
-    static void ClearStatics(System.Type type, params string[] names)
+    internal static void ClearStatics(System.Type type, params string[] names)
     {
         foreach (string name in names)
             type.GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, null);
