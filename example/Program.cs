@@ -61,7 +61,7 @@ public static class Program
     static void Tap(string call, string[] args)
     {
         int dot = call.LastIndexOf('.');
-        System.Type type = game.GetTypes().Concat(typeof(GameObject).Assembly.GetTypes()).FirstOrDefault(t => t.Name == call.Substring(0, dot))
+        System.Type type = game.GetTypes().FirstOrDefault(t => t.Name == call.Substring(0, dot))
             ?? throw new ArgumentException("no type " + call.Substring(0, dot));
         MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
             .FirstOrDefault(m => m.Name == call.Substring(dot + 1) && m.GetParameters().Length == args.Length)
