@@ -18,7 +18,6 @@ public class IAPHandler: MonoBehaviour
 	{
 		Debug.Log("buy noAds");
 		FindObjectOfType<IAPManager>().BuyProductID(noadsID);
-		ADManager.BuyNoAds();
 	}
 
 	public void CancelNoAds()

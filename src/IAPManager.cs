@@ -102,6 +102,7 @@ public class IAPManager: MonoBehaviour, IStoreListener
 			Debug.Log("Purchase completed Success");
 			FirebaseAnalytics.Instance.LogBuy(noadsProductID, 1);
 			ADManager.SendPurchaseEvent(args.purchasedProduct);
+			ADManager.BuyNoAds();
 
 			Destroy(IAPCustomManager.gameObject);
 		}

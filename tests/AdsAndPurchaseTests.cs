@@ -266,7 +266,7 @@ public class AdsAndPurchaseTests
         iap.BuyProductID("noAds");
         EngineLoop.Step();
 
-        Assert.Equal(new[] { "LogPurchase(noAds, 0.99, USD)", "LogBuy(noAds, 1)", "LogInAppPurchase(0.693, USD, noAds, noAds, standin-1, 0.99)" },
+        Assert.Equal(new[] { "LogPurchase(noAds, 0.99, USD)", "LogBuy(noAds, 1)", "LogInAppPurchase(0.693, USD, noAds, noAds, standin-1, 0.99)", "LogBoughtNoAds(success)" },
             FirebaseAnalytics.Calls.Select(c => c.Substring("FirebaseAnalytics.".Length)));
         Assert.Contains("Store.ProcessPurchase(noAds) -> Complete", StoreStandIn.Calls);
         Assert.False(iap);
@@ -312,9 +312,15 @@ public class AdsAndPurchaseTests
         EngineLoop.Step();
 
         Assert.Contains("Store.OnPurchaseFailed(noAds, PaymentDeclined)", StoreStandIn.Calls);
+        Assert.False(ADManager.noadsEnabled || PlayerPrefs.HasKey("noAds"));
+        var canvas = handler.noAdsbuttonCanvas;
+        Assert.Equal((1f, true, true), (canvas.alpha, canvas.blocksRaycasts, canvas.interactable));
+
+        StoreStandIn.PayNextPurchase();
+        handler.BuyNoAds("noAds");
+        EngineLoop.Step();
         Assert.True(ADManager.noadsEnabled);
         Assert.Equal(1, PlayerPrefs.GetInt("noAds"));
-        var canvas = handler.noAdsbuttonCanvas;
         Assert.Equal((0f, false, false), (canvas.alpha, canvas.blocksRaycasts, canvas.interactable));
         Assert.Empty(EngineLoop.Exceptions);
     }
