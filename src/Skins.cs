@@ -1,14 +1,5 @@
-using UnityEngine;
-
 public static class Skins
 {
-    [System.Serializable]
-    public class Skin
-    {
-        public GameObject regionHeart;
-        public GameObject regionHeartShield;
-    }
-
     public static int Price;
-    public static Skin PlayerSkin = new Skin();
+    public static Skin PlayerSkin;
 }

@@ -27,7 +27,7 @@ public class StageManager : MonoBehaviour
         // banned is ignored. number must be a valid index into stages or the list throws.
         this.currentStage = this.stages[number];
         // LoadScene replaces all open scenes.
-        SceneManager.LoadScene(SceneManager.GetSceneByBuildIndex(this.stages[number].targetScene).name);
+        SceneManager.LoadScene(this.stages[number].targetScene);
     }
 
     /// <summary>

@@ -419,8 +419,8 @@ public class LevelFlowTests : IDisposable
                 field.SetValue(revive, Add<RectTransform>(Add<RectTransform>(revive), field.Name).gameObject.AddComponent(field.FieldType));
         revive.reviveButton.button = On<Button>(revive.reviveButton);
         On<Image>(revive.reviveButton);
-        Skins.PlayerSkin.regionHeart = new GameObject();
-        Skins.PlayerSkin.regionHeartShield = new GameObject();
+        var skin = On<Skin>(player);
+        (skin.regionHeart, skin.regionHeartShield) = (new GameObject(), new GameObject());
         LevelManager.level = 3;
     }
 
@@ -438,6 +438,9 @@ public class LevelFlowTests : IDisposable
         Assert.True(revive.group.alpha == 1f && revive.reviveButton.button.interactable && !Shown(revive.noThanks));
         Run(4.4f);
         Assert.True(Shown(revive.noThanks) && revive.noThanks.alpha == 1f);
+        revive.CloseReviveScreen(true);
+        Run(0.5f);
+        Assert.Equal((0f, 2), (revive.group.alpha, LevelManager.level));
 
         Inventory.Coins = 300;
         revive.ShowReviveScreen();
@@ -451,7 +454,7 @@ public class LevelFlowTests : IDisposable
         revive.Revive_Callback(false);
         Run(1.4f);
         Near(Vector3.zero, revive.heart.localScale);
-        Assert.Equal((0f, 1f, 2), (revive.group.alpha, Time.timeScale, LevelManager.level));
+        Assert.Equal((0f, 1f, 1), (revive.group.alpha, Time.timeScale, LevelManager.level));
     }
 
     [Fact]

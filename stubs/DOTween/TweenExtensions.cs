@@ -28,8 +28,8 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T Pause<T>(this T t) where T : Tween { t.playing = false; return t; }
-        public static void Kill(this Tween t, bool complete = false) => t.Kill(complete);
+        public static T Pause<T>(this T t) where T : Tween { if (t != null) t.playing = false; return t; }
+        public static void Kill(this Tween t, bool complete = false) => t?.Kill(complete);
 
         // To the end (no effect with infinite loops): OnComplete fires, auto-kill applies.
         public static void Complete(this Tween t)

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's SceneManagement (UnityEngine.SceneManagement): records the scene asked for.
+// Stand-in for the Unity engine's SceneManagement (UnityEngine.SceneManagement): records the scene asked for; only the loaded scene is valid.
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
@@ -21,7 +21,8 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         public static Scene GetActiveScene() => active;
-        public static Scene GetSceneByBuildIndex(int buildIndex) => Named(buildIndex);
+        // As in Unity, a scene not loaded is invalid: no name, build index -1.
+        public static Scene GetSceneByBuildIndex(int buildIndex) => buildIndex == active.buildIndex ? active : new Scene(-1, null);
 
         public static void LoadScene(int sceneBuildIndex) => Load(Named(sceneBuildIndex));
         public static void LoadScene(string sceneName) => Load(new Scene(System.Array.IndexOf(scenesInBuild, sceneName), sceneName));
