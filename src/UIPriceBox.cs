@@ -8,6 +8,7 @@ public class UIPriceBox : MonoBehaviour
 
     public void Setup()
     {
+        shop.selectedItemObject = shop.selectedSlot.item;
         shop.Previews(shop.selectedSlot);
     }
 

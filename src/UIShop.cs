@@ -202,7 +202,6 @@ public class UIShop : MonoBehaviour
         for (int x = 0; x < splitSkins.Length; x++)
         {
             string[] modificationSplit = splitSkins[x].Split(new char[] {'.'}, System.StringSplitOptions.RemoveEmptyEntries);
-            if (modificationSplit.Length != 3) continue;
             for (int i = 0; i < modificationSplit.Length; i++) 
             { 
                 modifications.Add(modificationSplit[i]);
@@ -210,6 +209,7 @@ public class UIShop : MonoBehaviour
         }
         for (int x = 2; x < modifications.Count; x += 3)
         {
+            if (modifications[x - 2] != $"{categoryIndex}") continue;
             categories[categoryIndex].pages[int.Parse(modifications[x - 1]) - 1].items[int.Parse(modifications[x])].UnlockSkin(true);
             if (modifications[0] == "ALL") 
             {
@@ -727,6 +727,7 @@ public class UIShop : MonoBehaviour
         enabledTabs[currentCategory].GetComponent<CanvasGroup>().DOFade(0, 0.5f);
         enabledTabs[currentCategory].transform.DOScale(0.9f, 0.5f);
         currentCategory = newIndex;
+        currentPage = 0;
 
         disabledTabs[currentCategory].GetComponent<CanvasGroup>().DOFade(0, 0.5f);
         disabledTabs[currentCategory].transform.DOScale(0.9f, 0.5f);
@@ -736,7 +737,7 @@ public class UIShop : MonoBehaviour
     IEnumerator PopCategory() 
     {
         yield return new WaitForSecondsRealtime(0.5f);
-        SwipePage(0);
+        SwipePage(currentPage);
         disabledTabs[currentCategory].SetActive(false);
         enabledTabs[currentCategory].SetActive(true);
         enabledTabs[currentCategory].GetComponent<CanvasGroup>().alpha = 0;

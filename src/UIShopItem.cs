@@ -16,12 +16,13 @@ public class UIShopItem : ScriptableObject, ISkin
     public bool itemSelected => usedSlot.shop.selectedItemObject == this;
 
     /// <summary>
-    /// Also swaps the slot icon to match the lock state.
+    /// Also shows the lock state on the slot: its icon, background and lock cross.
     /// </summary>
     public void UnlockSkin(bool _unlocked) 
     {
         unlocked = _unlocked;
         usedSlot.icon.sprite = _unlocked ? unlockedIcon : lockedIcon;
+        usedSlot.VizualizeUnlock();
         // Adds the name only once. Locking never removes it from the list.
         if(_unlocked && _unlocked != PlayerRecord.unlockedItems.Contains(name))
         {

@@ -46,6 +46,7 @@ public class UIToolHandler : MonoBehaviour, IPointerClickHandler
                 toolInfo.unlocked = value;
             else
                 toolInfo.toolUpgrades[skinIndex].UnlockSkin(value);
+            RefreshUI();
         }
     }
 

@@ -186,9 +186,7 @@ public partial class UITools : UIScreen
 			skinUnlocked[i] = new bool[this.allTools[i].toolUpgrades.Count];
 			for (int j = 0; j < this.allTools[i].toolUpgrades.Count; j++)
 			{
-				// Reads slot tool index × 10 + skin, so tool index 2, skin 3 reads slot 23. The
-				// list must hold ten slots per tool, in index order.
-				skinUnlocked[i][j] = this.toolSkinHandlers[toolIndexes[i] * 10 + j].unlocked;
+				skinUnlocked[i][j] = this.allTools[i].toolUpgrades[j].unlocked;
 			}
 		}
 		SaveHandler.manager.data.toolIndex = toolIndexes;

@@ -129,8 +129,11 @@ public class ShopTests : IDisposable
     public void OnEnableLoadsOwnedSkinsAndStampsTheOfferOnceAndSavedDataLoadsBack()
     {
         PlayerPrefs.SetString("SHOP_CATEGORY_0", "LOCK!0!1!1.UNLOCK!0!2!4.");
-        var shop = Shop(setup: () => TimeLimitedOfferManager.Instance.realBuyButtonEnabled = true);
+        PlayerPrefs.SetString("SHOP_CATEGORY_1", "UNLOCK!1!3!1.");
+        var shop = Shop(2, setup: () => TimeLimitedOfferManager.Instance.realBuyButtonEnabled = true);
         Assert.Equal(new[] { 7 }, Unlocked(shop));
+        var owned = Slot(shop, 1, 3);
+        Assert.True(owned.background.sprite == shop.normalSlot && !owned.lockedImage.gameObject.activeSelf);
         Assert.Equal("LOADINGSCREEN+", popups[0]);
         Assert.Equal("LOADINGSCREEN-", popups.Last());
         Assert.Equal("offer3", shop.buyButton.itemId);
@@ -300,12 +303,20 @@ public class ShopTests : IDisposable
         Assert.Equal(24, Unlocked(shop, 1).Length);
         Assert.Empty(Unlocked(shop));
         Assert.Equal(40, PlayerRecord.Rubies);
+
+        Slot(shop, 4, 0).OnPointerDown(new PointerEventData(null));
+        EngineLoop.Run(1.1f);
+        Assert.Equal(-4600f, PageX(shop), 3);
+        shop.ChangeCategory(1);
+        EngineLoop.Run(1.1f);
+        Assert.Equal(0f, PageX(shop), 3);
     }
 
     [Fact]
-    public void LockedSlotOpensPriceBoxWithTheAdButtonOnlyWhenGemsCoverThePrice()
+    public void LockedSlotOpensPriceBoxWithTheAdButtonOnlyWhenGemsCoverThePriceAndBuyTakesThatItem()
     {
         var shop = Shop(rubies: 1000);
+        Choose(shop, 0, 0);
         var slot = Slot(shop, 3, 1);
         shop.categories[0].pages[3].price[0] = 1250;
         slot.OnPointerDown(new PointerEventData(null));
@@ -321,6 +332,8 @@ public class ShopTests : IDisposable
         shop.categories[0].pages[3].locked = false;
         shop.UpdateButtons();
         Assert.False(shop.watchADButton.interactable || shop.buyButton.interactable || shop.priceText.gameObject.activeSelf);
+        shop.Buy();
+        Assert.Equal(new[] { 13 }, Unlocked(shop));
     }
 
     [Fact]
@@ -432,6 +445,7 @@ public class ShopTests : IDisposable
         Assert.Equal(new[] { 10, 1 }, tools.pages.Select(p => p.childCount));
         Assert.Equal(new[] { 10, 1 }, tools.skinPages.Take(2).Select(p => p.childCount));
         Assert.Equal(new[] { "tool10" }, tools.allTools.Where(x => x.unlocked).Select(x => x.name));
+        Assert.False(Tile(10).procedureLocked.enabled);
         Assert.Equal(new[] { "tool3" }, tools.allTools.Where(x => x.toolUpgrades[0].unlocked).Select(x => x.name));
 
         var extra = Tool("extra", 0);
@@ -460,6 +474,7 @@ public class ShopTests : IDisposable
         Assert.True(tools.newToolMarker.gameObject.activeSelf);
 
         tools.UnlockTool("tool1");
+        Assert.False(Tile(1).procedureLocked.enabled);
         Assert.Equal("0,1;01;0010000000|0000110000", PlayerPrefs.GetString("Tools"));
         Assert.Same(tools.allTools[1], tools.GetTool("tool1"));
 
@@ -495,6 +510,9 @@ public class ShopTests : IDisposable
         tools.BackToTools();
         EngineLoop.Run(0.4f);
         Assert.Equal(new Vector3(10, 120), tools.panel.position);
+        tools.UnlockSkin(tools.allTools[1].toolUpgrades[2]);
+        tools.UnlockTool("tool1");
+        Assert.Equal("0,1;01;000|001", PlayerPrefs.GetString("Tools"));
     }
 
     [Fact]
