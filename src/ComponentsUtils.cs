@@ -9,7 +9,6 @@ public static class ComponentsUtils
         foreach (T target in to)
         {
             T source = from.Find(x => x.name == target.name);
-            if (source == null) continue;
             if (position) target.transform.position = source.transform.position;
             if (rotation) target.transform.rotation = source.transform.rotation;
         }

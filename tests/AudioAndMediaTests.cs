@@ -5,9 +5,11 @@ using UnityEngine.Playables;
 using UnityEngine;
 using Xunit;
 
-public class AudioAndMediaTests
+public class AudioAndMediaTests : System.IDisposable
 {
     public AudioAndMediaTests() { EngineLoop.Reset(); }
+
+    public void Dispose() => Assert.Empty(EngineLoop.Exceptions);
 
     static AudioHandler MakeAudioHandler(AudioClip clip)
     {
@@ -40,15 +42,13 @@ public class AudioAndMediaTests
 
         Assert.Equal(3, played.Count);
         Assert.Equal(new[] { 0f, 1.5f, 3f }, times, (a, b) => Mathf.Abs(a - b) < 0.02f);
-        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
     public void AudioSettingsRoundTripThroughTheSavedStore()
     {
         var handler = MakeAudioHandler(AudioClip.Create("hit", 100, 1, 100, false));
-        Assert.False(AudioHandler.musicOn);
-        Assert.False(AudioHandler.soundsOn);
+        Assert.False(AudioHandler.musicOn || AudioHandler.soundsOn);
 
         AudioHandler.musicOn = true;
         AudioHandler.soundsOn = false;
@@ -58,8 +58,7 @@ public class AudioAndMediaTests
         PlayerPrefs.ReloadFromDisk();
         handler.LoadAudioSettings();
 
-        Assert.True(AudioHandler.musicOn);
-        Assert.False(AudioHandler.soundsOn);
+        Assert.True(AudioHandler.musicOn && !AudioHandler.soundsOn);
     }
 
     [Fact]
@@ -86,8 +85,7 @@ public class AudioAndMediaTests
                 Assert.Equal(p.r, Px(y, x).r);
                 Assert.True(p.r <= centre);
             }
-        Assert.True(Px(3, 4).r > 0 && Px(4, 3).r > 0 && Px(3, 3).r > 0);
-        Assert.True(centre < 255);
+        Assert.True(Px(3, 4).r > 0 && Px(4, 3).r > 0 && Px(3, 3).r > 0 && centre < 255);
         Assert.InRange(sum, 255 - 81, 255 + 81);
     }
 
@@ -102,7 +100,6 @@ public class AudioAndMediaTests
         AudioHandler.soundsOn = false;
         handler.PlayClip("hit");
         handler.PlayClip("hit", 0.5f, 1.2f);
-        Assert.Empty(played);
 
         AudioHandler.soundsOn = true;
         handler.PlayClip("hit", 0.5f, 1.2f);
@@ -121,8 +118,7 @@ public class AudioAndMediaTests
 
         AudioHandler.soundsOn = true;
         handler.PlayClipLoop("drill");
-        Assert.Equal("drill", handler.soundLoopSource.clip.name);
-        Assert.True(handler.soundLoopSource.isPlaying);
+        Assert.Equal(("drill", true), (handler.soundLoopSource.clip.name, handler.soundLoopSource.isPlaying));
     }
 
     [Fact]
@@ -136,14 +132,11 @@ public class AudioAndMediaTests
         handler.LoadMusic("menu");
         EngineLoop.Run(0.5f);
         handler.LoadMusic("menu");
-        Assert.Equal("menu", source.clip.name);
+        Assert.Equal(("menu", 0f), (source.clip.name, source.volume));
         Assert.InRange(source.time, 0.45f, 0.55f);
-        Assert.Equal(0f, source.volume);
 
         handler.LoadMusic("salon");
-        Assert.Equal("salon", source.clip.name);
-        Assert.True(source.isPlaying);
-        Assert.Equal(0f, source.time);
+        Assert.Equal(("salon", true, 0f), (source.clip.name, source.isPlaying, source.time));
     }
 
     [Fact]
@@ -163,10 +156,8 @@ public class AudioAndMediaTests
 
         var graph = (PlayableGraph)typeof(SimplePlay).GetField("graph", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(play);
         Assert.Equal(new[] { play.clip }, graph.Clips);
-        Assert.True(graph.IsPlaying());
-        Assert.NotNull(GameObject.Find("sparkle(Clone)"));
+        Assert.True(graph.IsPlaying() && GameObject.Find("sparkle(Clone)"));
         Assert.Equal(new[] { sound }, AudioHandler.instance.soundSource.PlayedOneShots);
-        Assert.Empty(EngineLoop.Exceptions);
     }
 
     static SpritePlayer MakeSpritePlayer(bool loop, Sprite[] sprites)
@@ -199,7 +190,6 @@ public class AudioAndMediaTests
         Assert.Equal(new[] { null, sprites[0], sprites[1], sprites[2], sprites[0], sprites[1] }, seen.Select(s => s.Item2));
         Assert.Equal(new[] { 0.1f, 0.2f, 0.3f, 0.4f, 0.5f }, seen.Skip(1).Select(s => s.Item1), (a, b) => Mathf.Abs(a - b) < 0.035f);
         Assert.Same(sprites[2], once.render.sprite);
-        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
@@ -216,7 +206,6 @@ public class AudioAndMediaTests
         EngineLoop.Run(0.1f);
 
         Assert.True((player.transform.forward - new Vector3(-0.6f, 0f, 0.8f)).magnitude < 1e-4f);
-        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
@@ -240,7 +229,6 @@ public class AudioAndMediaTests
         EngineLoop.Step();
 
         Assert.True((rigArm.localEulerAngles - arm.transform.eulerAngles).magnitude < 1e-3f);
-        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]

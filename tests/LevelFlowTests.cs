@@ -140,7 +140,8 @@ public class LevelFlowTests : IDisposable
         lm.ChangeTarget(1);
         int starts = 0;
         lm.OnLevelStart += () => starts++;
-        var label = ui.finishModule.collectButton.GetComponentInChildren<TMP_Text>();
+        var finish = ui.finishModule;
+        var label = finish.collectButton.GetComponentInChildren<TMP_Text>();
 
         ui.Restart(0.5f);
         Run(0.68f);
@@ -160,7 +161,8 @@ public class LevelFlowTests : IDisposable
         Near(lm.dog.pen.position, lm.dog.transform.position);
         Near(new Vector3(0, 0.7f, 4), lm.dogFollow.target.localPosition);
         Assert.Equal((true, false, true, false), (lm.levels[0].activeSelf, lm.levels[1].activeSelf, lm.targets[0].activeSelf, lm.targets[1].activeSelf));
-        Assert.Equal((false, false, 0f, 1, "REVIVE"), (Shown(ui.pigModule), Shown(ui.finishModule), ui.finishModule.collectButtonGroup.alpha, starts, label.text));
+        var group = finish.collectButtonGroup;
+        Assert.Equal((false, false, false, 0f, false, false, 1, "REVIVE"), (Shown(ui.pigModule), Shown(finish), finish.confetti.activeSelf, group.alpha, group.interactable, group.blocksRaycasts, starts, label.text));
 
         lm.levelWin = true;
         ui.Restart(0f);
@@ -235,7 +237,8 @@ public class LevelFlowTests : IDisposable
         BuildPopups();
         var button = Field<Button>("popupButton");
         var next = ui.finishModule.collectButtonGroup;
-        next.interactable = false;
+        next.interactable = next.blocksRaycasts = false;
+        next.alpha = 0;
         int clicks = 0, ignored = 0;
 
         popups.PopupButton(() => clicks++);
@@ -248,8 +251,8 @@ public class LevelFlowTests : IDisposable
         Assert.False(next.interactable);
         Run(0.1f);
         Assert.True(next.interactable);
-        Run(0.2f);
-        Assert.True(!Shown(button) && button.interactable);
+        Run(0.3f);
+        Assert.True(!Shown(button) && button.interactable && next.blocksRaycasts && next.alpha == 1);
 
         next.interactable = false;
         popups.PopupButton(() => clicks++);

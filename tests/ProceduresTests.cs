@@ -503,6 +503,7 @@ public class ProceduresTests : System.IDisposable
         paint.SetPixel(1, 1, Color.red);
         wax.paintInfo.blobContainer.AddRange(new[] { new GameObject(), new GameObject(), new GameObject() });
         ProgressBarHandler bar = wax.canvas.progressBarHandler;
+        var brush = wax.paintInfo.brush;
 
         wax.CheckProgress();
         wax.paintInfo.blobContainer.RemoveAt(0);
@@ -519,7 +520,7 @@ public class ProceduresTests : System.IDisposable
         Assert.False(wax.activeSkin.Boobs.activeSelf);
         Assert.Equal(3, wax.activeSkin.characterAnimator.GetInteger("WinId"));
         Assert.True(wax.waxAnimator.GetCurrentAnimatorStateInfo(0).IsName("WaxFadeOut"));
-        Assert.Equal(0f, paint.GetPixel(1, 1).a);
+        Assert.True(paint.GetPixel(1, 1).a == 0f && wax.paintInfo.brush != brush);
         Assert.Equal(new[] { bell }, audio.soundSource.PlayedOneShots);
         Assert.Equal(new[] { "finished" }, log);
         EngineLoop.Run(1f);

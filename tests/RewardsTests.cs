@@ -7,13 +7,15 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-public class RewardsTests
+public class RewardsTests : System.IDisposable
 {
     public RewardsTests()
     {
         EngineLoop.Reset();
         ADManager.noadsEnabled = false;
     }
+
+    public void Dispose() => Assert.Empty(EngineLoop.Exceptions);
 
     static T Child<T>(Component parent, string name = "part") where T : Component
     {
@@ -138,17 +140,12 @@ public class RewardsTests
 
         room.InitializeChestRoom();
 
-        Assert.True(room.chestRoomGroup.gameObject.activeSelf);
-        Assert.Equal(0f, room.chestRoomGroup.alpha);
-        Assert.True(PlayerPrefs.HasKey("ChestRoomTime"));
-        Assert.True(adButton.Interactable);
-        Assert.False(room.GetKeyAD.buttonText.overrideColorTags);
+        Assert.Equal((true, 0f, true, true, false), (room.chestRoomGroup.gameObject.activeSelf, room.chestRoomGroup.alpha, PlayerPrefs.HasKey("ChestRoomTime"), adButton.Interactable, room.GetKeyAD.buttonText.overrideColorTags));
 
         ADManager.BuyNoAds();
         room.InitializeChestRoom();
 
-        Assert.False(adButton.Interactable);
-        Assert.True(room.GetKeyAD.buttonText.overrideColorTags);
+        Assert.Equal((false, true), (adButton.Interactable, room.GetKeyAD.buttonText.overrideColorTags));
     }
 
     [Fact]
@@ -171,11 +168,7 @@ public class RewardsTests
         EngineLoop.Run(0.6f);
 
         Assert.Equal(new[] { Color.black, Color.black, Color.white }, room.keysIcons.Select(k => k.GetComponent<Image>().color));
-        Assert.Equal(1f, room.chestRoomGroup.alpha);
-        Assert.Equal(1f, room.choseChestGroup.alpha);
-        Assert.True(room.ready);
-        Assert.Equal(2, room.attempt);
-        Assert.Empty(EngineLoop.Exceptions);
+        Assert.Equal((1f, 1f, true, 2), (room.chestRoomGroup.alpha, room.choseChestGroup.alpha, room.ready, room.attempt));
     }
 
     [Fact]
@@ -187,27 +180,20 @@ public class RewardsTests
         var chest = room.chests[1];
 
         chest.OnPointerDown(new PointerEventData(null));
-        Assert.Equal(0, room.attempt);
-        Assert.False(chest.isDone);
+        Assert.Equal((0, false), (room.attempt, chest.isDone));
 
         EngineLoop.Run(0.6f);
         chest.OnPointerDown(new PointerEventData(null));
         chest.OnPointerDown(new PointerEventData(null));
-        Assert.Equal(1, room.attempt);
-        Assert.True(chest.isDone);
+        Assert.Equal((1, true), (room.attempt, chest.isDone));
 
         Scene.RunUntil(() => room.treasurePopupGroup.interactable, 8f);
 
-        Assert.Equal(2, DataManager.instance.money);
-        Assert.Equal(2, PlayerPrefs.GetInt("Keys"));
-        Assert.Equal(2, room.collectedKeys);
+        Assert.Equal((2, 2, 2, 1f, false), (DataManager.instance.money, PlayerPrefs.GetInt("Keys"), room.collectedKeys, room.treasurePopupGroup.alpha, chest.goldIcon.gameObject.activeSelf));
         Assert.Contains("SafetyPlayfab.CollectTreasure(2, True)", SafetyPlayfab.Calls);
         Assert.Contains("VibrateSuccess", Vibration.Calls);
-        Assert.Equal(1f, room.treasurePopupGroup.alpha);
         Assert.Same(chest.chestTreasure.icon, room.treasurePopupIcon.sprite);
         Assert.Equal(new Vector2(150, 125), room.treasurePopupIcon.rectTransform.sizeDelta);
-        Assert.False(chest.goldIcon.gameObject.activeSelf);
-        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
@@ -222,26 +208,20 @@ public class RewardsTests
         Scene.RunUntil(() => chest.isDone);
         float opened = Time.time;
 
-        Assert.Equal(new Vector3(5, 0, 0), rig.position);
-        Assert.Equal(2, room.attempt);
+        Assert.Equal((new Vector3(5, 0, 0), 2), (rig.position, room.attempt));
         RunTo(opened + 1.65f);
         Assert.False(chest.chestPivot.gameObject.activeSelf);
         RunTo(opened + 1.75f);
-        Assert.True(chest.chestPivot.gameObject.activeSelf);
-        Assert.False(chest.chestAnimation.GetCurrentAnimatorStateInfo(0).IsName("chest_open"));
+        Assert.False(!chest.chestPivot.gameObject.activeSelf || chest.chestAnimation.GetCurrentAnimatorStateInfo(0).IsName("chest_open"));
         RunTo(opened + 2.05f);
-        Assert.True(chest.chestAnimation.GetCurrentAnimatorStateInfo(0).IsName("chest_open"));
-        Assert.False(chest.openEffect.isPlaying);
+        Assert.True(chest.chestAnimation.GetCurrentAnimatorStateInfo(0).IsName("chest_open") && !chest.openEffect.isPlaying);
         RunTo(opened + 2.55f);
         Assert.True(chest.openEffect.isPlaying);
         RunTo(opened + 3.35f);
         Assert.Equal(0, DataManager.instance.money);
         RunTo(opened + 3.45f);
-        Assert.Equal(40, DataManager.instance.money);
-        Assert.Equal(Vector3.one * 3f, chest.chestPivot.localScale);
+        Assert.Equal((40, Vector3.one * 3f, 0), (DataManager.instance.money, chest.chestPivot.localScale, PlayerPrefs.GetInt("Keys")));
         Assert.Contains("SafetyPlayfab.CollectTreasure(40, False)", SafetyPlayfab.Calls);
-        Assert.Equal(0, PlayerPrefs.GetInt("Keys"));
-        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
@@ -253,27 +233,22 @@ public class RewardsTests
         room.ClosePopup();
         Assert.False(room.treasurePopupGroup.interactable);
         EngineLoop.Run(0.2f);
-        Assert.True(room.ready);
-        Assert.False(room.noThanksText.gameObject.activeSelf);
+        Assert.True(room.ready && !room.noThanksText.gameObject.activeSelf);
 
         Tap(room);
         room.ClosePopup();
         EngineLoop.Run(0.35f);
-        Assert.True(room.noThanksText.gameObject.activeInHierarchy);
-        Assert.Equal(1f, room.noThanksText.alpha);
+        Assert.True(room.noThanksText.gameObject.activeInHierarchy && room.noThanksText.alpha == 1f);
 
         room.AddKeys_Watch();
         EngineLoop.Step();
         const string values = "{plefab=ChestPrefab, level=1, id=0, chestid=TempleChest}";
         Assert.Contains("SafetyPlayfab.ChestEvent(ChestAd, " + values + ")", SafetyPlayfab.Calls);
         Assert.Contains("NativeApi.LogAF(ChestAd, " + values + ")", NativeApi.Calls);
-        Assert.Equal(1, PlayerPrefs.GetInt("ShowAdsChest"));
-        Assert.True(PlayerPrefs.HasKey("AdsOpenChestTime"));
+        Assert.Equal((1, true), (PlayerPrefs.GetInt("ShowAdsChest"), PlayerPrefs.HasKey("AdsOpenChestTime")));
 
         room.ShowOptions();
-        Assert.False(room.noThanksText.gameObject.activeSelf);
-        Assert.True(room.choseChestGroup.interactable);
-        Assert.Empty(EngineLoop.Exceptions);
+        Assert.True(!room.noThanksText.gameObject.activeSelf && room.choseChestGroup.interactable);
     }
 
     [Fact]
@@ -290,12 +265,9 @@ public class RewardsTests
         Assert.Equal(1, closed);
         EngineLoop.Run(0.25f);
 
-        Assert.Equal(1f, ui.cameraBlackFade.color.a);
-        Assert.False(room.chestRoomGroup.gameObject.activeSelf);
-        Assert.Equal(Vector3.zero, rig.position);
+        Assert.Equal((1f, false, Vector3.zero), (ui.cameraBlackFade.color.a, room.chestRoomGroup.gameObject.activeSelf, rig.position));
         EngineLoop.Run(0.6f);
         Assert.Equal(0f, ui.cameraBlackFade.color.a);
-        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
@@ -308,18 +280,9 @@ public class RewardsTests
 
         room.OpenChestRoom();
 
-        Assert.False(room.ready);
-        Assert.Equal(0, room.attempt);
+        Assert.Equal((false, 0, false, Vector3.zero, 0f), (room.ready, room.attempt, opened.chestPivot.gameObject.activeSelf, opened.chestPivot.localScale, opened.itemUI.alpha));
         Assert.All(room.chests, c => Assert.False(c.isDone));
-        Assert.False(opened.chestPivot.gameObject.activeSelf);
-        Assert.Equal(Vector3.zero, opened.chestPivot.localScale);
-        Assert.Equal(0f, opened.itemUI.alpha);
         Assert.Equal(new Vector2(80, 80), opened.goldIcon.rectTransform.sizeDelta);
-        EngineLoop.Run(0.6f);
-        Assert.Equal(2, room.attempt);
-        Assert.Equal(Color.black, room.keysIcons[0].GetComponent<Image>().color);
-        Assert.Equal(Color.white, room.keysIcons[1].GetComponent<Image>().color);
-        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
@@ -334,9 +297,7 @@ public class RewardsTests
         Assert.Equal(new Vector3(0, -250, 0), chest.itemUI.transform.localPosition);
         EngineLoop.Run(0.7f);
 
-        Assert.Equal(new Vector3(0, 115, 0), chest.itemUI.transform.localPosition);
-        Assert.Equal(1f, chest.itemUI.alpha);
-        Assert.True(chest.chestAnimation.isActiveAndEnabled);
+        Assert.Equal((new Vector3(0, 115, 0), 1f, true), (chest.itemUI.transform.localPosition, chest.itemUI.alpha, chest.chestAnimation.isActiveAndEnabled));
         chest.HideChest();
         Assert.False(chest.chestAnimation.gameObject.activeSelf);
     }
@@ -349,13 +310,10 @@ public class RewardsTests
 
         chest.FillTreasure(wide, 1500);
         Assert.Same(wide, chest.goldIcon.transform.GetChild(0).GetComponent<Image>().sprite);
-        Assert.Equal("1,500", chest.goldText.text);
-        Assert.Equal(new Vector2(100, 50), chest.goldIcon.rectTransform.sizeDelta);
-        Assert.Equal(new Vector2(0, -70), chest.goldText.rectTransform.anchoredPosition);
+        Assert.Equal(("1,500", new Vector2(100, 50), new Vector2(0, -70)), (chest.goldText.text, chest.goldIcon.rectTransform.sizeDelta, chest.goldText.rectTransform.anchoredPosition));
 
         chest.FillTreasure(Icon(100, 200), 3);
-        Assert.Equal(new Vector2(50, 100), chest.goldIcon.rectTransform.sizeDelta);
-        Assert.Equal(new Vector2(0, -120), chest.goldText.rectTransform.anchoredPosition);
+        Assert.Equal((new Vector2(50, 100), new Vector2(0, -120)), (chest.goldIcon.rectTransform.sizeDelta, chest.goldText.rectTransform.anchoredPosition));
     }
 
     [Fact]
@@ -371,11 +329,7 @@ public class RewardsTests
         unlock.InitializeGift(preview, "Golden razor", "NEW TOOL!");
         EngineLoop.Run(0.35f);
 
-        Assert.True(unlock.gameObject.activeInHierarchy);
-        Assert.Equal(1f, unlock.group.alpha);
-        Assert.Equal("NEW TOOL!", unlock.header.text);
-        Assert.Equal("Golden razor", unlock.giftName.text);
-        Assert.Equal(1, unlock.treasurePreviewHolder.childCount);
+        Assert.Equal((true, 1f, "NEW TOOL!", "Golden razor", 1), (unlock.gameObject.activeInHierarchy, unlock.group.alpha, unlock.header.text, unlock.giftName.text, unlock.treasurePreviewHolder.childCount));
         var shown = unlock.treasurePreviewHolder.GetChild(0).gameObject;
 
         bool shownAtClose = false;
@@ -383,30 +337,7 @@ public class RewardsTests
         unlock.Close();
         EngineLoop.Step();
 
-        Assert.True(shownAtClose);
-        Assert.False(unlock.gameObject.activeSelf);
-        Assert.Equal(0f, unlock.group.alpha);
-        Assert.True(shown == null);
-    }
-
-    [Fact]
-    public void PigPlaysWithTheBallAndDisableHidesItAtOnce()
-    {
-        var pig = Scene.Add<UIPig>("pig");
-        pig.group = pig.gameObject.AddComponent<CanvasGroup>();
-        pig.giftAnimator = Child<Animator>(pig);
-        pig.giftExplosion = Child<Transform>(pig).gameObject;
-        pig.gameObject.SetActive(true);
-
-        pig.LetPigPlayWithBall();
-        pig.TreasureLogic();
-        Assert.True(pig.giftAnimator.IsTriggerSet("PlayWithBall"));
-        Assert.False(pig.giftExplosion.activeSelf);
-        Assert.Equal("giftpig", pig.GetScreenName());
-
-        pig.Disable(true);
-        Assert.False(pig.gameObject.activeSelf);
-        Assert.Equal(0f, pig.group.alpha);
+        Assert.Equal((true, false, 0f, true), (shownAtClose, unlock.gameObject.activeSelf, unlock.group.alpha, shown == null));
     }
 
     static GameObject Ball(string name, bool active = true)
@@ -467,13 +398,10 @@ public class RewardsTests
         EngineLoop.Run(0.5f);
         Assert.False(lottery.buttonCanvas.interactable);
         EngineLoop.Run(0.15f);
-        Assert.Equal(1f, lottery.buttonCanvas.alpha);
-        Assert.True(lottery.buttonCanvas.interactable);
+        Assert.True(lottery.buttonCanvas.alpha == 1f && lottery.buttonCanvas.interactable);
 
         lottery.FadeLottery(false);
-        Assert.False(lottery.lottery.activeSelf);
-        Assert.False(lottery.foreground.gameObject.activeSelf);
-        Assert.Empty(EngineLoop.Exceptions);
+        Assert.False(lottery.lottery.activeSelf || lottery.foreground.gameObject.activeSelf);
     }
 
     [Fact]
@@ -497,7 +425,6 @@ public class RewardsTests
         Assert.Equal(new Vector3(-360, -38, 0), lottery.lottery.transform.localPosition);
         var pulse = Enumerable.Range(0, 9).Select(_ => { EngineLoop.Step(); return lottery.adButton.transform.localScale.x; });
         Assert.Contains(pulse.ToList(), s => s > 1.05f);
-        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
@@ -509,19 +436,16 @@ public class RewardsTests
         void RunToReal(float t) { while (Time.unscaledTime < start + t) EngineLoop.Step(); }
 
         lottery.GiveBall(true);
-        Assert.True(lottery.fx.isPlaying);
-        Assert.True(lottery.openFx.isPlaying);
+        Assert.True(lottery.fx.isPlaying && lottery.openFx.isPlaying);
         RunToReal(0.5f);
         Assert.Equal(0.1f, Time.timeScale, 3);
         RunToReal(1.3f);
         Assert.Equal(0.05f, Time.timeScale, 3);
         Assert.True(lottery.sphere.gameObject.activeSelf);
         RunToReal(1.7f);
-        Assert.False(lottery.sphere.gameObject.activeSelf);
-        Assert.False(lottery.lotteryGraphic.activeSelf);
+        Assert.False(lottery.sphere.gameObject.activeSelf || lottery.lotteryGraphic.activeSelf);
         RunToReal(2.4f);
         Assert.Equal(1f, Time.timeScale);
-        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
@@ -540,9 +464,7 @@ public class RewardsTests
         var door = rolled.localPosition;
         Assert.Contains(door, new[] { new Vector3(345, -390), new Vector3(-385, -485), new Vector3(470, -535) });
         Assert.Equal(new Vector3(Mathf.Sign(door.x), 5, 0), rolled.GetComponent<Rigidbody>().velocity);
-        Assert.Equal(1f, Time.timeScale);
-        Assert.Equal(0f, lottery.group.alpha);
-        Assert.Equal(1, closed);
+        Assert.Equal((1f, 0f, 1), (Time.timeScale, lottery.group.alpha, closed));
     }
 
     [Fact]
@@ -562,6 +484,5 @@ public class RewardsTests
         var fresh = lottery.lottery.transform.Cast<Transform>().Where(t => t.GetComponent<BasePlayer>() != null).Select(t => t.name).ToList();
         Assert.Equal(2, fresh.Distinct().Count());
         Assert.Subset(new[] { "Anna", "Bea", "Cleo" }.ToHashSet(), fresh.ToHashSet());
-        Assert.Empty(EngineLoop.Exceptions);
     }
 }

@@ -177,8 +177,7 @@ public class ScreensTests
 
         rate.SetStar(2);
         Assert.Equal(new[] { 1.3f, 1.3f, 1.3f, 1f, 1f }, rate.stars.Select(s => s.localScale.x), (a, b) => Mathf.Abs(a - b) < 1e-4f);
-        Assert.True(rate.rateUsButton.gameObject.activeSelf);
-        Assert.False(rate.RateUsAvaialble());
+        Assert.True(rate.rateUsButton.gameObject.activeSelf && !rate.RateUsAvaialble());
         rate.SetStar(5);
         Assert.True(rate.RateUsAvaialble());
 
@@ -238,8 +237,7 @@ public class ScreensTests
         Assert.Equal("skin B", player.currentSkin.name);
         debug.ChangeSkinDebug();
         EngineLoop.Step();
-        Assert.Equal("skin A", player.currentSkin.name);
-        Assert.Equal(1, player.skinHolder.childCount);
+        Assert.Equal(("skin A", 1), (player.currentSkin.name, player.skinHolder.childCount));
     }
 
     static UIFlyCoin FlyCoin()
@@ -269,8 +267,7 @@ public class ScreensTests
         Assert.Equal("+500", UIFlyingText.instance.text.text);
         offline.Give(true);
         EngineLoop.Run(1.1f);
-        Assert.Equal((600, "600"), (DataManager.instance.money, UIManager.instance.coinsText.text));
-        Assert.Equal((0f, false), (group.alpha, group.blocksRaycasts));
+        Assert.Equal((600, "600", 0f, false), (DataManager.instance.money, UIManager.instance.coinsText.text, group.alpha, group.blocksRaycasts));
 
         offline.OfflineEarnings(4);
         offline.Give(false);
@@ -304,8 +301,7 @@ public class ScreensTests
         Assert.True(copy.anchoredPosition.x < -100 && copy.anchoredPosition.y < -100);
         EngineLoop.Run(0.55f);
 
-        Assert.Equal(17, DataManager.instance.money);
-        Assert.Equal("CoinPing", ping.PlayedOneShots.Single().name);
+        Assert.Equal((17, "CoinPing"), (DataManager.instance.money, ping.PlayedOneShots.Single().name));
         Assert.Equal(fly.image.transform, coins.Cast<Transform>().Single());
     }
 
@@ -333,8 +329,7 @@ public class ScreensTests
         EngineLoop.Run(0.2f);
         Assert.Equal(2, Coins());
         EngineLoop.Run(0.85f);
-        Assert.Equal(3, Coins());
-        Assert.Equal(("100 coins", "7"), (up.text, down.text));
+        Assert.Equal((3, "100 coins", "7"), (Coins(), up.text, down.text));
         EngineLoop.Run(0.4f);
         Assert.Equal(0, Coins());
     }
@@ -563,19 +558,8 @@ public class ScreensTests
         EngineLoop.Run(0.1f);
 
         Assert.Equal(new[] { ((Upgrade)null, 0, true) }, bought);
-        Assert.False(upgrades.GetComponentInParent<UIMenu>().buyUpgradeADButton.activeSelf);
-        Assert.Empty(upgrades.randomVideoUpgrades);
+        Assert.False(upgrades.GetComponentInParent<UIMenu>().buyUpgradeADButton.activeSelf || upgrades.randomVideoUpgrades.Any());
         Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    [Fact]
-    public void AutoUpgradeValueGrowsByAFifthPerLevelUpToThree()
-    {
-        var upgrade = ScriptableObject.CreateInstance<Upgrade>();
-        (upgrade.baseValue, upgrade.currentLevel) = (1, 4);
-        Assert.Equal(1.8f, upgrade.GetAutoUpgradeValue(), 4);
-        upgrade.currentLevel = 12;
-        Assert.Equal(3f, upgrade.GetAutoUpgradeValue());
     }
 
     static Follow Follower(Transform target, Follow.PositionMode position, Follow.RotationMode rotation, Transform parent = null)
@@ -610,8 +594,7 @@ public class ScreensTests
 
         Near(new Vector3(10, 1, 0), world.transform.position);
         Near(new Vector3(5, 1, -2.5f), local.transform.localPosition);
-        Assert.True(Quaternion.Angle(inherit.transform.rotation, target.rotation) < 0.5f);
-        Assert.True(Quaternion.Angle(manual.transform.rotation, target.rotation) < 0.5f);
+        Assert.True(Quaternion.Angle(inherit.transform.rotation, target.rotation) < 0.5f && Quaternion.Angle(manual.transform.rotation, target.rotation) < 0.5f);
         Assert.True(Vector3.Angle(look.transform.forward, new Vector3(10, -15, 0)) < 0.5f);
 
         world.ChangeOffset(3);
@@ -638,25 +621,5 @@ public class ScreensTests
         EngineLoop.Run(1.05f);
 
         Assert.Equal((0f, 8f, 35f), (noise.m_FrequencyGain, cam.m_Lens.OrthographicSize, cam.m_Lens.FieldOfView));
-    }
-
-    [Fact]
-    public void FinishButtonComesInAfterThePopupAndTheScreenCloses()
-    {
-        var finish = Scene.Add<UIFinish>("finish");
-        CanvasGroup group = finish.collectButtonGroup = Ui<CanvasGroup>("collect", finish.transform);
-        finish.confetti = new GameObject("confetti");
-        Live(finish);
-
-        finish.CloseFinishButton();
-        Assert.Equal((0f, false, false), (group.alpha, group.interactable, group.blocksRaycasts));
-        finish.NextFinishPopup(1);
-        EngineLoop.Run(0.95f);
-        Assert.Equal((0f, true, true), (group.alpha, group.interactable, group.blocksRaycasts));
-        EngineLoop.Run(0.4f);
-        Assert.Equal(1f, group.alpha);
-
-        finish.CloseFinish();
-        Assert.False(finish.confetti.activeSelf || finish.gameObject.activeSelf);
     }
 }

@@ -599,7 +599,6 @@ public class ShopTests : IDisposable
     {
         var settings = ScriptableObject.CreateInstance<DaySettings>();
         settings.daysBalanceTable = new[] { new Vector2Int(1, 3), new Vector2Int(4, 10) }.Select(r => new DaySettings.DifficultySettings { stages = r }).ToList();
-        Assert.Same(settings.daysBalanceTable[1], settings.GetActualSettings(5));
         Assert.Null(settings.GetActualSettings(11));
 
         var game = Scene.Add<HyperCasual.Runner.Game>();

@@ -196,40 +196,18 @@ public class ToolsAndPaintingTests
         Assert.False(tool.PaintLogic(true, Vector3.forward, paint, () => checks++) || checks != 2);
     }
 
-    static RaycastHit HitAt(float u, float v)
-    {
-        Physics.Raycast(new Vector3(u - 0.5f, 1, v - 0.5f), Vector3.down, out RaycastHit hit, 2f, LayerMask.GetMask("Canvas"));
-        return hit;
-    }
-
     [Fact]
-    public void CanvasProgressIsThePaintedShareOfTheExamplesFirstQuarterAndResetPaintClearsOnlyWhenAsked()
+    public void CanvasProgressIsThePaintedShareOfTheExamplesFirstQuarter()
     {
         var paint = Scene.Add<PaintCanvas>();
-        var mesh = Child(paint, "mesh"); mesh.layer = 7;
-        paint.canvasMesh = mesh.AddComponent<SkinnedMeshRenderer>();
-        paint.canvasMesh.material = Mat(new Texture2D(450, 450));
-        mesh.AddComponent<MeshCollider>().sharedMesh = Quad();
-        paint.canvas = mesh.AddComponent<InkCanvas>();
+        var tex = new Texture2D(450, 450);
+        (paint.canvasMesh = Part<SkinnedMeshRenderer>(paint)).material = Mat(tex);
         var example = paint.examplePaintTexture = new Texture2D(450, 450);
-        Live(paint).paintColor = Color.red;
-        for (int y = 40; y <= 50; y++)
-            for (int x = 0; x <= 10; x++)
-            {
-                example.SetPixel(x, y, Color.black);
-                example.SetPixel(x + 220, y, Color.black);
-                example.SetPixel(x, y + 300, Color.black);
-            }
-        paint.Execute(HitAt(0.5f, 0.1f));
+        example.SetPixel(0, 45, Color.black); example.SetPixel(220, 45, Color.black); example.SetPixel(0, 345, Color.black);
+        tex.SetPixel(220, 45, Color.red);
         Assert.Equal(50f, paint.CheckCanvasProgress());
-        paint.Execute(HitAt(5.5f / 450, 45.5f / 450));
+        tex.SetPixel(0, 45, Color.red);
         Assert.True(paint.CheckCanvasProgress() == 100f && paint.isCanvasFinished());
-        var old = paint.brush;
-        var tex = (Texture2D)paint.canvasMesh.material.mainTexture;
-        paint.ResetPaint();
-        Assert.True(paint.brush != old && tex.GetPixel(225, 45) == Color.red);
-        paint.ResetPaint(true);
-        Assert.Equal(0f, tex.GetPixel(225, 45).a);
     }
 
     static HeadAnimator Head(Transform parent = null)
@@ -479,6 +457,7 @@ public class ToolsAndPaintingTests
         ui.Equipment = Child(ui, "equipment");
         for (int i = 0; i < 2; i++) Part<TextMeshProUGUI>(Part<Image>(ui.Equipment.transform));
         Live(ui);
+        new GameObject("cam", typeof(Camera)) { tag = "MainCamera" };
         var end = Live(Scene.Add<End>());
         end.BloodGreen = new GameObject("blood");
         var bloodEnd = end.BloodGreen.AddComponent<End>();

@@ -6,16 +6,13 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-        InQuart, OutQuart, InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo,
-        InCirc, OutCirc, InOutCirc, InElastic, OutElastic, InOutElastic, InBack, OutBack, InOutBack,
-        InBounce, OutBounce, InOutBounce
+        Linear, OutSine, InOutSine, InQuad, OutQuad, InQuint, InCirc, OutCirc, InBack, OutBack
     }
 
     public enum LoopType { Restart, Yoyo }
 
-    // Fast: shortest path per axis; FastBeyond360: the full euler difference; *AxisAdd: end is added around the axes.
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    // Fast: shortest path per axis; FastBeyond360: the full euler difference; LocalAxisAdd: end is added around the local axes.
+    public enum RotateMode { Fast, FastBeyond360, LocalAxisAdd }
 }
 
 namespace DG.Tweening.Core

@@ -49,17 +49,16 @@ namespace DG.Tweening
             => Rotate(t, endValue, duration, mode, true);
 
         // Euler angles are tweened and applied with Quaternion.Euler. Fast takes the shortest way on each
-        // axis (unless relative); the AxisAdd modes turn the start rotation by the tweened angles.
+        // axis (unless relative); LocalAxisAdd turns the start rotation by the tweened angles.
         private static Tweener Rotate(Transform t, Vector3 endValue, float duration, RotateMode mode, bool local)
         {
-            bool add = mode == RotateMode.WorldAxisAdd || mode == RotateMode.LocalAxisAdd;
+            bool add = mode == RotateMode.LocalAxisAdd;
             Quaternion from = Quaternion.identity;
             Tweener tw = null;
             tw = Make(t, () => add ? V4.Zero : V(local ? t.localEulerAngles : t.eulerAngles), v =>
             {
                 Quaternion q = Quaternion.Euler(V3(v));
-                if (mode == RotateMode.WorldAxisAdd) q = q * from;
-                else if (mode == RotateMode.LocalAxisAdd) q = from * q;
+                if (add) q = from * q;
                 if (local) t.localRotation = q; else t.rotation = q;
             }, V(endValue), duration);
             tw.startupHook = () =>

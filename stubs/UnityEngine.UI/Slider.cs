@@ -14,8 +14,8 @@ namespace UnityEngine.UI
 
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
-        // Changing the range re-clamps the current value (firing onValueChanged if it moves).
-        public float minValue { get => m_MinValue; set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value); } } }
+        public float minValue => m_MinValue;
+        // Changing the maximum re-clamps the current value (firing onValueChanged if it moves).
         public float maxValue { get => m_MaxValue; set { if (m_MaxValue != value) { m_MaxValue = value; Set(m_Value); } } }
 
         public virtual float value

@@ -13,8 +13,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -51,7 +49,7 @@ namespace UnityEngine
     // A running coroutine: a stack of nested enumerators and what its top is waiting for.
     public sealed class Coroutine : YieldInstruction
     {
-        internal enum Wait { NextFrame, Seconds, EndOfFrame, Routine }
+        internal enum Wait { NextFrame, Seconds, Routine }
         internal readonly MonoBehaviour owner;
         internal readonly string method;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -68,11 +66,9 @@ namespace UnityEngine
             stack.Push(routine);
         }
 
-        internal bool Ready(bool endOfFrame)
+        internal bool Ready()
         {
-            if (done) return false;
-            if (endOfFrame) return wait == Wait.EndOfFrame;
-            if (frame == Time.frameCount) return false;
+            if (done || frame == Time.frameCount) return false;
             return wait == Wait.NextFrame || (wait == Wait.Seconds && Time.now >= resumeAt - EngineLoop.Epsilon);
         }
 
@@ -102,7 +98,7 @@ namespace UnityEngine
                     return;
                 }
                 if (y is WaitForSeconds ws) { wait = Wait.Seconds; resumeAt = Time.now + ws.seconds; return; }
-                wait = y is WaitForEndOfFrame ? Wait.EndOfFrame : Wait.NextFrame;
+                wait = Wait.NextFrame;
                 return;
             }
         }

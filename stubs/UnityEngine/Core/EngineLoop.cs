@@ -41,12 +41,11 @@ namespace UnityEngine
                 }
             StartPending();
             Broadcast(Msg.Update);
-            foreach (Coroutine co in coroutines.ToArray()) if (co.Ready(false)) co.Advance();
+            foreach (Coroutine co in coroutines.ToArray()) if (co.Ready()) co.Advance();
             RunInvokes();
             Broadcast(Msg.LateUpdate);
             try { TweenStep?.Invoke(Time.deltaTime, Time.unscaledDeltaTime); }
             catch (Exception e) { Report(e); }
-            foreach (Coroutine co in coroutines.ToArray()) if (co.Ready(true)) co.Advance();
             Input.EndFrame();
             RunDestroys();
         }
@@ -200,11 +199,11 @@ namespace UnityEngine
         {
             internal MonoBehaviour owner;
             internal string method;
-            internal double due, rate;
+            internal double due;
         }
 
-        internal static void AddInvoke(MonoBehaviour mb, string method, float time, float rate)
-            => invokes.Add(new InvokeEntry { owner = mb, method = method, due = Time.now + time, rate = rate });
+        internal static void AddInvoke(MonoBehaviour mb, string method, float time)
+            => invokes.Add(new InvokeEntry { owner = mb, method = method, due = Time.now + time });
 
         static void RunInvokes()
         {
@@ -213,7 +212,7 @@ namespace UnityEngine
                 if (!invokes.Contains(e)) continue;
                 if (e.owner.destroyed) { invokes.Remove(e); continue; }
                 if (Time.now < e.due - Epsilon) continue;
-                if (e.rate >= 0) e.due = Math.Max(e.due + e.rate, Time.now); else invokes.Remove(e);
+                invokes.Remove(e);
                 CallByName(e.owner, e.method, null);
             }
         }

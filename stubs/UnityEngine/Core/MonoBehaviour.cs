@@ -33,8 +33,7 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) { EngineLoop.StopCoroutines(this, co => co.method == methodName); }
         public void StopAllCoroutines() { EngineLoop.StopCoroutines(this, co => true); }
 
-        public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.AddInvoke(this, methodName, time, repeatRate); }
+        public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time); }
         public void CancelInvoke() { EngineLoop.invokes.RemoveAll(i => i.owner == this); }
         public void CancelInvoke(string methodName) { EngineLoop.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
     }

@@ -33,8 +33,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0f) => Store.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Store.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => Store.ContainsKey(key);
-        public static void DeleteKey(string key) { Store.Remove(key); }
-        public static void DeleteAll() { Store.Clear(); }
 
         public static void Save()
         {
