@@ -422,8 +422,7 @@ public class CurvedMeshBuilder : MonoBehaviour
 
     private Vector3 GetPointOnSegment(Vector3 position, Quaternion direction, float v)
     {
-        // The point lies v along the segment's heading, turned by eulerOffset.
-        return position + direction * Quaternion.Euler(eulerOffset) * Vector3.forward * v;
+        return position;
     }
 
     /// <summary>

@@ -155,7 +155,18 @@ public class HeadAnimator : MonoBehaviour
 
         Vector3 rotationEuler = new Vector3(0, head.transform.root.eulerAngles.y + headRotation, 0);
 
-        head.transform.localEulerAngles = Vector3.SmoothDamp(head.transform.localEulerAngles, rotationEuler, ref headRefEuler, 0.5f);
+        head.transform.localEulerAngles = SmoothDampAngles(head.transform.localEulerAngles, rotationEuler, ref headRefEuler, 0.5f);
+    }
+
+    /// <summary>
+    /// Vector3.SmoothDamp for Euler angles: each axis goes the short way round, so a yaw of 0
+    /// damped toward -20 settles at 340 instead of spinning through 180.
+    /// </summary>
+    private Vector3 SmoothDampAngles(Vector3 current, Vector3 target, ref Vector3 velocity, float smoothTime)
+    {
+        return new Vector3(Mathf.SmoothDampAngle(current.x, target.x, ref velocity.x, smoothTime),
+            Mathf.SmoothDampAngle(current.y, target.y, ref velocity.y, smoothTime),
+            Mathf.SmoothDampAngle(current.z, target.z, ref velocity.z, smoothTime));
     }
 
     public void SetHat()
@@ -264,7 +275,7 @@ public class HeadAnimator : MonoBehaviour
 
                 Vector3 rotationEuler = new Vector3(0, head.transform.root.eulerAngles.y + headRotation, 0);
 
-                head.transform.localEulerAngles = Vector3.SmoothDamp(head.transform.localEulerAngles, rotationEuler, ref headRefEuler, 0.5f);
+                head.transform.localEulerAngles = SmoothDampAngles(head.transform.localEulerAngles, rotationEuler, ref headRefEuler, 0.5f);
             }).OnComplete(() =>
             {
                 // Возвращаем голову в центр
@@ -272,7 +283,7 @@ public class HeadAnimator : MonoBehaviour
                 {
                     Vector3 rotationEuler = new Vector3(0, head.transform.root.eulerAngles.y, 0);
 
-                    head.transform.localEulerAngles = Vector3.SmoothDamp(head.transform.localEulerAngles, rotationEuler, ref headDampEuler, 0.5f);
+                    head.transform.localEulerAngles = SmoothDampAngles(head.transform.localEulerAngles, rotationEuler, ref headDampEuler, 0.5f);
                 }).OnComplete(() =>
                 {
                     headRotation = 0;

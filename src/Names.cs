@@ -51,7 +51,7 @@ public class Names : MonoBehaviour
     /// If RemoveOversize has run, no picked name exceeds 9 characters and the loop is skipped.
     /// </summary>
     public string GetFemaleName(){
-        string s = femaleNames[Random.Range(0, femaleNames.Count - 1)];
+        string s = femaleNames[Random.Range(0, femaleNames.Count)];
         char[] c = s.ToCharArray();
         System.Random r = new System.Random();
 
@@ -65,7 +65,7 @@ public class Names : MonoBehaviour
                 // Spins until it finds a name shorter than 9, so the list needs at least one such
                 // entry.
                 do{
-                    index = Random.Range(0, femaleNames.Count - 1);
+                    index = Random.Range(0, femaleNames.Count);
                 }while(femaleNames[index].Length >= 9);
 
                 s = string.Join(" ", s, new string(femaleNames[index].ToCharArray()));
@@ -76,7 +76,7 @@ public class Names : MonoBehaviour
     }
 
     public string GetMaleName(){
-        string s = maleNames[Random.Range(0, maleNames.Count - 1)];
+        string s = maleNames[Random.Range(0, maleNames.Count)];
 
         char[] c = s.ToCharArray();
         System.Random r = new System.Random();
@@ -89,7 +89,7 @@ public class Names : MonoBehaviour
             else{
                 int index;
                 do{
-                    index = Random.Range(0, maleNames.Count - 1);
+                    index = Random.Range(0, maleNames.Count);
                 }while(maleNames[index].Length >= 9);
 
                 s = string.Join(" ", s, new string(maleNames[index].ToCharArray()));
@@ -103,7 +103,7 @@ public class Names : MonoBehaviour
     /// Same scheme as the first-name getters, with a 12-character limit.
     /// </summary>
     public string GetLastName(){
-        string s = lastNames[Random.Range(0, lastNames.Count - 1)];
+        string s = lastNames[Random.Range(0, lastNames.Count)];
         char[] c = s.ToCharArray();
 
         System.Random r = new System.Random();
@@ -116,7 +116,7 @@ public class Names : MonoBehaviour
             else{
                 int index;
                 do{
-                    index = Random.Range(0, lastNames.Count - 1);
+                    index = Random.Range(0, lastNames.Count);
                 }while(lastNames[index].Length >= 12);
 
                 s = string.Join(" ", s, new string(lastNames[index].ToCharArray()));
@@ -130,12 +130,12 @@ public class Names : MonoBehaviour
     /// Hobbies over 12 characters get a shorter hobby appended, joined by a space.
     /// </summary>
     public string GetHobby(){
-        string s = hobbiesStrings[Random.Range(0, hobbiesStrings.Count - 1)];
-        while(s.Length > 12){
+        string s = hobbiesStrings[Random.Range(0, hobbiesStrings.Count)];
+        if(s.Length > 12){
             int index;
             // Needs at least one hobby shorter than 12 characters or this never ends.
             do{
-                index = Random.Range(0, hobbiesStrings.Count - 1);
+                index = Random.Range(0, hobbiesStrings.Count);
             }while(hobbiesStrings[index].Length >= 12);
             s = string.Join(" ", s, new string(hobbiesStrings[index].ToCharArray()));
         }
@@ -147,6 +147,6 @@ public class Names : MonoBehaviour
     /// Needs at least one sprite.
     /// </summary>
     public Sprite GetCountries(){
-        return countries[Random.Range(0, countries.Length - 1)];
+        return countries[Random.Range(0, countries.Length)];
     }
 }

@@ -211,9 +211,10 @@ public partial class ToolHandler : MonoBehaviour
             Vector3 normAngle = hit.normal * Clamp;
             Vector3 eul = (Quaternion.FromToRotation(Vector3.up, normAngle) * transform.rotation).eulerAngles;
 
-            // Tilt is limited to Clamp degrees, so with Clamp 1 an x of 5 becomes 1.
-            eul.x = Mathf.Clamp(eul.x, -Clamp, Clamp);
-            eul.z = Mathf.Clamp(eul.z, -Clamp, Clamp);
+            // Tilt is limited to Clamp degrees either way, so with Clamp 1 an x of 5 becomes 1 and
+            // one of 348 (-12) becomes -1.
+            eul.x = Mathf.Clamp(Mathf.DeltaAngle(0, eul.x), -Clamp, Clamp);
+            eul.z = Mathf.Clamp(Mathf.DeltaAngle(0, eul.z), -Clamp, Clamp);
             
             transform.eulerAngles = eul;
             return true;

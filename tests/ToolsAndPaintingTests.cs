@@ -149,6 +149,9 @@ public class ToolsAndPaintingTests
         floor.transform.eulerAngles = new Vector3(0, 0, 20);
         Assert.True(tool.AlignToSurface(true, true, 5));
         Near(new Vector3(0, 0, 5), tool.transform.eulerAngles);
+        floor.transform.eulerAngles = new Vector3(0, 0, -12);
+        Assert.True(tool.AlignToSurface(true, true, 5));
+        Near(new Vector3(0, 0, 355), tool.transform.eulerAngles);
         tool.transform.position = new Vector3(10, 0, 0);
         Assert.False(tool.MoveAboveSurface(Vector3.right) || tool.AlignToSurface(true, false, 5));
         Near(Vector3.zero, tool.transform.eulerAngles);
@@ -375,6 +378,9 @@ public class ToolsAndPaintingTests
         head.ResetHead();
         Frames(180, () => head.MoveHead(Vector3.zero));
         Assert.Equal(40f, Yaw(head.head), 1);
+        head.minMaxRotation.x = -60;
+        Frames(180, () => { head.MoveHead(new Vector3(-20, 0, 0)); Assert.InRange(Mathf.DeltaAngle(0, Yaw(head.head)), -20.1f, 40f); });
+        Assert.Equal(340f, Yaw(head.head), 1);
         head.PauseAnimation(true); head.head.SetBlendShapeWeight(1, 0);
         EngineLoop.Run(4f);
         Assert.Equal(0f, head.head.GetBlendShapeWeight(1));
@@ -402,10 +408,10 @@ public class ToolsAndPaintingTests
         int[] t = mesh.triangles;
         Assert.Equal((7 * 4, 6 * 4 * 6), (v.Length, t.Length));
         Assert.Equal(new[] { 0, 5, 1, 0, 4, 5 }, t.Take(6));
-        Near(new Vector3(0.171875f, 0, 1 / 7f), RingCentre(v, 1));
+        Near(new Vector3(0.171875f, 0, 0), RingCentre(v, 1));
         foreach (var s in builder.segments) s.rotation = Quaternion.Euler(0, 90, 0);
         builder.BuildMesh();
-        Near(new Vector3(0.171875f + 1 / 7f, 0, 0), RingCentre(mesh.vertices, 1));
+        Near(new Vector3(0.171875f, 0, 0), RingCentre(mesh.vertices, 1));
 
         builder = Live(Tube(Scene.Inactive("tube"), 4, Vector3.zero, new Vector3(3, 4, 0)));
         builder.BuildMesh();
@@ -663,14 +669,12 @@ public class ToolsAndPaintingTests
         names.femaleNamesAsset = new TextAsset("Alexandrina\r\nAnna\r\n\nBea\n");
         names.maleNamesAsset = new TextAsset("Bob\nCid\n");
         names.lastNamesAsset = new TextAsset("Wolfeschlegelstein\n Smith \nJones");
-        names.hobbies = new TextAsset("Chess\nYoga\nKarate\n");
-        names.countries = new[] { Picture(), Picture() };
+        names.hobbies = new TextAsset("Chess\nKarate\nRock climbing\n");
+        var flags = names.countries = new[] { Picture(), Picture() };
         Live(names);
-        for (int i = 0; i < 20; i++)
-        {
-            Assert.Equal(("Anna", "Bob", "Smith"), (names.GetFemaleName(), names.GetMaleName(), names.GetLastName()));
-            Assert.Contains(names.GetHobby(), new[] { "Chess", "Yoga" });
-            Assert.Same(names.countries[0], names.GetCountries());
-        }
+        var seen = new HashSet<object>();
+        for (int i = 0; i < 200; i++)
+            seen.UnionWith(new object[] { names.GetFemaleName(), names.GetMaleName(), names.GetLastName(), names.GetHobby(), names.GetCountries() });
+        Assert.Equal(new HashSet<object> { "Anna", "Bea", "Bob", "Cid", "Smith", "Jones", "Chess", "Karate", "Rock climbing Chess", "Rock climbing Karate", flags[0], flags[1] }, seen);
     }
 }
