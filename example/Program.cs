@@ -14,7 +14,11 @@ using Object = UnityEngine.Object;
 public static class Program
 {
     static readonly Assembly game = typeof(UIManager).Assembly;
-    static readonly System.Type[] firstScene = { typeof(OpenGameData), typeof(Loading), typeof(ADManager), typeof(IAPManager), typeof(AudioHandler), typeof(UIManager) };
+    static readonly System.Type[] firstScene = { typeof(OpenGameData), typeof(Loading), typeof(ADManager), typeof(IAPManager), typeof(AudioHandler), typeof(UIManager),
+        // The managers the screens read through their static instance.
+        typeof(DataManager), typeof(GameData), typeof(GameLogic), typeof(LevelManager), typeof(LevelController), typeof(PlayerMovement), typeof(GameplayCamera),
+        typeof(TimeLimitedOfferManager), typeof(EffectsManager), typeof(VFXManager), typeof(ColorsManager), typeof(AudioManager), typeof(UISave), typeof(Database),
+        typeof(UICells), typeof(UICustomization), typeof(UIPlayer), typeof(UITransition), typeof(UIFlyingText) };
 
     public static void Main()
     {
@@ -31,7 +35,7 @@ public static class Program
                 roots.Add(Inactive(field.Name, null).AddComponent(field.FieldType).gameObject);
         foreach (GameObject root in roots)
             foreach (MonoBehaviour mb in root.GetComponents<MonoBehaviour>())
-                Fill(mb);
+                Fill(mb, mb.transform);
         Dictionary<(Object, string), string> shown = Drawn();
         foreach (GameObject root in roots) root.SetActive(true);
         EngineLoop.Run(3f);
@@ -57,18 +61,18 @@ public static class Program
         }
     }
 
-    // What a button's click does: the public method on the scene's object of that type.
+    // What a button's click does: the public instance method on the scene's object of that type; trailing defaults may be left out.
     static void Tap(string call, string[] args)
     {
         int dot = call.LastIndexOf('.');
         System.Type type = game.GetTypes().FirstOrDefault(t => t.Name == call.Substring(0, dot))
             ?? throw new ArgumentException("no type " + call.Substring(0, dot));
-        MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-            .FirstOrDefault(m => m.Name == call.Substring(dot + 1) && m.GetParameters().Length == args.Length)
-            ?? throw new ArgumentException("no public " + call + " taking " + args.Length + " arguments");
-        object target = method.IsStatic ? null : Object.FindObjectOfType(type, true) ?? throw new ArgumentException("no " + type.Name + " in the scene");
+        MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
+            .FirstOrDefault(m => m.Name == call.Substring(dot + 1) && m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.HasDefaultValue))
+            ?? throw new ArgumentException("no public instance " + call + " taking " + args.Length + " arguments");
+        object target = Object.FindObjectOfType(type, true) ?? throw new ArgumentException("no " + type.Name + " in the scene");
         ParameterInfo[] parameters = method.GetParameters();
-        object[] values = new object[args.Length];
+        object[] values = parameters.Select(p => p.DefaultValue).ToArray();
         for (int i = 0; i < args.Length; i++)
         {
             System.Type p = parameters[i].ParameterType;
@@ -95,25 +99,34 @@ public static class Program
                     yield return f;
     }
 
-    // The references a scene would hold: the scene's object of a game type, else a new blank one; art a placeholder.
-    static void Fill(MonoBehaviour owner)
+    // The references a scene would hold, also inside its data classes: the scene's object of a game type, else a new blank one; art a placeholder.
+    static void Fill(object owner, Transform at)
     {
         foreach (FieldInfo field in Serialized(owner.GetType()))
         {
             System.Type type = field.FieldType;
-            if (field.GetValue(owner) != null || type.IsInterface) continue;
-            object value = null;
-            if (type == typeof(GameObject)) value = Inactive(field.Name, owner.transform);
+            object value = field.GetValue(owner);
+            if (value != null && type.IsClass && type.Assembly == game && !(value is Object)) Fill(value, at);
+            if (value != null || type.IsInterface) continue;
+            if (type == typeof(GameObject)) value = Inactive(field.Name, at);
             else if (typeof(Component).IsAssignableFrom(type))
             {
                 value = type.Assembly == game ? Object.FindObjectOfType(type, true) : null;
                 if (value == null)
                 {
                     System.Type concrete = type.IsAbstract ? type.Assembly.GetTypes().First(t => !t.IsAbstract && type.IsAssignableFrom(t)) : type;
-                    var component = Inactive(field.Name, owner.transform).AddComponent(concrete);
+                    GameObject go = Inactive(field.Name, at);
+                    // A button as the scene draws it: an Image, and a label MonkeyWrench sets.
+                    if (typeof(Selectable).IsAssignableFrom(concrete))
+                    {
+                        go.AddComponent<Image>();
+                        go.AddComponent<MonkeyWrench>();
+                        Inactive("label", go.transform).AddComponent<TextMeshProUGUI>().gameObject.SetActive(true);
+                    }
+                    var component = go.AddComponent(concrete);
                     component.gameObject.SetActive(true);
                     value = component;
-                    if (component is MonoBehaviour mb && concrete.Assembly == game) Fill(mb);
+                    if (component is MonoBehaviour mb && concrete.Assembly == game) Fill(mb, mb.transform);
                 }
             }
             else if (typeof(Object).IsAssignableFrom(type)) value = Resources.Load("placeholder/" + field.Name, type);

@@ -20,14 +20,18 @@ public class StartTests
         TextReader input = Console.In;
         TextWriter output = Console.Out;
         var printed = new StringWriter();
-        Console.SetIn(new StringReader("UIManager.FadeInAndOut 0.2 0.4\nwait 0.3\n"));
+        Console.SetIn(new StringReader("UIReviveScreen.ShowReviveScreen\nUIRateUs.Show\nUIManager.UpdateMoneyText true\nUIManager.Restart 0.1\nwait 2\nADManager.BuyNoAds\n"));
         Console.SetOut(printed);
         try { Program.Main(); }
         finally { Console.SetIn(input); Console.SetOut(output); }
 
         // The loader's remote config answer reached the ads SDK, and the store initialised the no-ads product.
-        Assert.Contains("MaxSdk.SetHasUserConsent(True)", printed.ToString());
-        Assert.Contains("Purchasing Initialaized succsessfull", printed.ToString());
-        Assert.Contains("> wait 0.3" + Environment.NewLine + "  colour UIManager/cameraBlackFade: RGBA(0.000, 0.000, 0.000, 1.000)", printed.ToString());
+        string text = printed.ToString();
+        Assert.Contains("MaxSdk.SetHasUserConsent(True)", text);
+        Assert.Contains("Purchasing Initialaized succsessfull", text);
+        Assert.Contains("text reviveScreen/progressText: \"MIN 0 / ", text);
+        Assert.Contains("> UIManager.UpdateMoneyText true" + Environment.NewLine + "  text UIManager/coinsText", text);
+        Assert.Contains("instance ADManager.BuyNoAds", text);
+        Assert.DoesNotContain("NullReferenceException", text);
     }
 }
