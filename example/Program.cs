@@ -36,6 +36,8 @@ public static class Program
         foreach (GameObject root in roots)
             foreach (MonoBehaviour mb in root.GetComponents<MonoBehaviour>())
                 Fill(mb, mb.transform);
+        // The level the scene holds, which a restart turns back on.
+        Object.FindObjectOfType<LevelManager>(true).levels.Add(Inactive("level", null));
         Dictionary<(Object, string), string> shown = Drawn();
         foreach (GameObject root in roots) root.SetActive(true);
         EngineLoop.Run(3f);
