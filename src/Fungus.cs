@@ -119,6 +119,7 @@ public class Fungus : Procedure
                     // The same hit also goes to the tool, even after the tapped object was removed
                     // above.
                     if (toolCanMove) MouseDown(hit);
+                    if (toolCanMove) (isOn ? sprayTool : fungusTool).MouseDown(true);
                 }
             }
 

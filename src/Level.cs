@@ -8,6 +8,7 @@ public class Level : MonoBehaviour
 {
 	private void Awake()
 	{
+		instance = this;
 	}
 
 	private void Start()

@@ -127,10 +127,13 @@ public class Makeup : Procedure
     private void Update()
     {
         isMoving = rightJoystick.isMoving;
+        moveDirection = rightJoystick.Direction;
         // The canvas spins 5 degrees on z per rendered frame while the tool is active, so the spin
         // speed follows the frame rate.
         if (!HeadCondition.Singleton.isComplete && isMoving && isOn)
             currentPaint.canvas.transform.localEulerAngles = new Vector3(currentPaint.canvas.transform.localEulerAngles.x, currentPaint.canvas.transform.localEulerAngles.y, currentPaint.canvas.transform.localEulerAngles.z + 5f);
+        if (isMoving && isOn)
+            currentPaint.paintTool.PaintLogic(isMoving, moveDirection, currentPaint, CheckProgress);
     }
     void CheckProgress()
     {

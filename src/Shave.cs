@@ -177,6 +177,7 @@ public class Shave : Procedure
         {
             isMoving = rightJoystick.isMoving;
             moveDirection = rightJoystick.Direction;
+            currentTool.OverlapBoxTool((hair) => RemoveHair(hair.transform));
 
             if (remainHairs.Count <= 0)
             {

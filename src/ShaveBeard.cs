@@ -38,6 +38,7 @@ public class ShaveBeard : Shave
                     currentBall.position = shavePoints[hit.triangleIndex];
                 }
                 currentBall.gameObject.SetActive(true);
+                if (isPlaying) currentTool.OverlapBoxTool((hair) => RemoveHair(hair.transform));
 
 
             }

@@ -37,6 +37,7 @@ public class ShaveBrows : Shave
                     currentBall.position = shavePoints[hit.triangleIndex];
                 }
                 currentBall.gameObject.SetActive(true);
+                if (isPlaying) currentTool.OverlapBoxTool((hair) => RemoveHair(hair.transform));
 
 
             }

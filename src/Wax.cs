@@ -115,7 +115,7 @@ public class Wax : Procedure
         paintInfo.paintTimes = 0;
         // While this total is 0, CheckProgress does nothing.
         paintInfo.pointsTotalCount = paintInfo.points.Count;
-        paintInfo.blobContainer.Clear();
+        paintInfo.blobContainer = new List<GameObject>(generatedWaxHairs);
 
         sprayTool.EnableMinigameMode();
     }
@@ -148,7 +148,15 @@ public class Wax : Procedure
     {
         if (isOn)
         {
+            isMoving = rightJoystick.isMoving;
+            moveDirection = rightJoystick.Direction;
             MoveSpray();
+            // A touched hair leaves the container once, so the progress check runs once per hair.
+            sprayTool.OverlapBoxTool((hair) =>
+            {
+                if (paintInfo.blobContainer.Remove(hair.gameObject))
+                    CheckProgress();
+            });
         }
 
         // The spray tool's local x divided by the wax bounds' half width goes through Map01, and

@@ -54,8 +54,9 @@ public class ProceduresTests : System.IDisposable
         audio.soundSource = Add<AudioSource>(audio);
         audio.soundLoopSource = Add<AudioSource>(audio);
         bell = AudioClip.Create("BELL", 1, 1, 1, false);
-        audio.clips = new Dictionary<string, AudioClip> { ["BELL"] = bell };
+        audio.clips = new Dictionary<string, AudioClip> { ["BELL"] = bell, ["ToolCollision"] = bell };
         Add<AudioManager>(audio);
+        Add<AudioController>(audio);
         On(audio);
         AudioHandler.soundsOn = true;
         log = new List<string>();
@@ -99,6 +100,7 @@ public class ProceduresTests : System.IDisposable
         tool.transform.SetParent(p.toolHolder.transform, false);
         tool.toolGraphic = Off(Child(tool, "graphic"));
         tool.toolSfx = new[] { Add<ParticleSystem>(tool) };
+        tool.toolPointer = tool.transform; tool.toolAnimation = Add<Animator>(tool); tool.collisionLayer = -1; tool.collisionRadius = 0.5f;
         p.procedureTools = new List<ToolHandler> { tool };
         CharacterSkin skin = p.activeSkin = Scene.Add<CharacterSkin>();
         skin.HandMoveObject = Child(skin, "hand", new Vector3(0, -3, 1));
@@ -127,6 +129,7 @@ public class ProceduresTests : System.IDisposable
         {
             var paint = Scene.Add<PaintCanvas>(t.ToString());
             paint.target = t;
+            paint.paintTool = m.procedureTools[0];
             paint.paintType = PaintCanvas.PaintType.Sticker;
             paint.canvas = Add<InkCanvas>(Child(paint, "ink"));
             paint.stencil = Child(paint, "stencil").gameObject;
@@ -178,8 +181,11 @@ public class ProceduresTests : System.IDisposable
         shave.hairSpawnPoints = Enumerable.Range(1, 3).Select(i => Child(level, "spawn", new Vector3(i, 2, 0))).ToList();
         shave.hairGroupsCount = 3;
         shave.rightJoystick = Joystick();
+        Level room = Scene.Add<Level>();
+        Light light = room.currentLight = Add<Light>(room);
+        On(room);
         On(shave).StartShaveProcedure();
-        Assert.Equal(40f, Camera.main.fieldOfView);
+        Assert.Equal((40f, 0f), (Camera.main.fieldOfView, light.intensity));
         Assert.True(shave.currentTool.toolGraphic.gameObject.activeInHierarchy);
         Assert.Equal(new[] { new Vector3(1, 2, 0), new Vector3(2, 2, 0), new Vector3(3, 2, 0) }, shave.hairGroups.Select(g => g.transform.position));
         Assert.Same(shave.activeSkin.transform, shave.hairGroups[1].transform.parent);
@@ -203,8 +209,12 @@ public class ProceduresTests : System.IDisposable
         EngineLoop.Run(0.7f);
         Settings.withHaptic = false;
         for (int i = 17; i < 32; i++) shave.RemoveHair(hairs[i]);
+        hairs[32].position = shave.toolHolder.transform.position + Vector3.right * 2;
+        hairs[32].gameObject.AddComponent<BoxCollider>();
+        EngineLoop.Step();
         Assert.Equal(1, sounds.childCount);
-        shave.RemoveHair(hairs[32]);
+        Drag(shave.rightJoystick, 100, 0);
+        EngineLoop.Run(0.6f);
         Assert.Equal(2, sounds.childCount);
         Assert.Equal(17, HapticPatterns.Calls.Count);
         Assert.Equal(new Vector3(0.01f, 0.01f, 0.01f), hairs[0].localScale);
@@ -217,6 +227,8 @@ public class ProceduresTests : System.IDisposable
         Assert.Equal(1f, shave.canvas.progressBarHandler.progressBar.value);
         Assert.Equal(new[] { bell }, audio.soundSource.PlayedOneShots);
         Assert.Equal(new[] { "finished" }, log);
+        shave.PreviousState();
+        Assert.Equal(1f, light.intensity);
 
         shave.ResetProcedure();
         EngineLoop.Run(0.6f);
@@ -259,17 +271,26 @@ public class ProceduresTests : System.IDisposable
         return States(shave.points);
     }
 
+    // A 2x2 quad in the XY plane facing -z, uv (0,0) at (-1, -1) to (1,1) at (1, 1).
+    static Mesh Quad() => new Mesh
+    {
+        vertices = new[] { new Vector3(-1, -1, 0), new Vector3(1, -1, 0), new Vector3(1, 1, 0), new Vector3(-1, 1, 0) },
+        triangles = new[] { 0, 2, 1, 0, 3, 2 },
+        uv = new[] { Vector2.zero, Vector2.right, Vector2.one, Vector2.up },
+    };
+
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
     public void TheJoystickMovesTheBallOverTheShaveMeshAndTurnsTheCanvas(bool brows)
     {
-        Shave shave = brows ? MakeShaver<ShaveBrows>(0) : MakeShaver<ShaveBeard>(0);
+        Shave shave = brows ? MakeShaver<ShaveBrows>(-1, 1) : MakeShaver<ShaveBeard>(-1, 1);
+        shave.beards[1].layer = 2;
+        shave.beards[1].AddComponent<BoxCollider>().size = Vector3.one * 2;
+        shave.procedureTools[0].toolPointer = shave.currentBall;
         Camera.main.orthographic = true;
         Camera.main.orthographicSize = 10;
-        var mesh = new Mesh { vertices = new[] { new Vector3(-1, -1, 0), new Vector3(1, -1, 0), new Vector3(1, 1, 0), new Vector3(-1, 1, 0) } };
-        mesh.triangles = new[] { 0, 2, 1, 0, 3, 2 };
-        new GameObject().AddComponent<MeshCollider>().sharedMesh = mesh;
+        new GameObject().AddComponent<MeshCollider>().sharedMesh = Quad();
         shave.shavePoints = new[] { Vector3.zero, new Vector3(-0.5f, 0.5f, -0.1f) };
         Joystick stick = shave.joyStick.joystick;
         stick.handleRange = 1000;
@@ -280,6 +301,7 @@ public class ProceduresTests : System.IDisposable
         Drag(stick, -100, 100);
         EngineLoop.Step();
         Assert.Equal(shave.shavePoints[1], shave.currentBall.position);
+        Assert.Equal(1, shave.currentCoveredPoint);
         EngineLoop.Run(0.05f);
         Vector3 look = Camera.main.ScreenToWorldPoint(stick.handleRect.position + shave.moveDirection * 2) - shave.shaveCanvas.position;
         Assert.True(Vector3.Angle(look, shave.shaveCanvas.forward) < 0.1f);
@@ -460,6 +482,8 @@ public class ProceduresTests : System.IDisposable
         w.wax = Add<SkinnedMeshRenderer>(w);
         w.waxAnimator = Add<Animator>(Child(w, "waxMesh"));
         w.waxHairsPrefab = Prefab(0);
+        w.waxHairsPrefab.AddComponent<SphereCollider>();
+        w.rightJoystick = Joystick();
         return On(w);
     }
 
@@ -481,7 +505,7 @@ public class ProceduresTests : System.IDisposable
         wax.paintInfo.examplePaintTexture = new Texture2D(1, 1);
         wax.paintInfo.examplePaintTexture.SetPixel(0, 0, Color.white);
         wax.paintInfo.canvasMesh = wax.wax;
-        wax.wax.sharedMesh = new Mesh { vertices = new[] { Vector3.up, Vector3.right, Vector3.forward }, uv = new Vector2[3] };
+        wax.wax.sharedMesh = new Mesh { vertices = new[] { new Vector3(2, -3, 1), new Vector3(6, -3, 1), new Vector3(10, -3, 1) }, uv = new Vector2[3] };
         wax.activeSkin.thumbUp.transform.localScale = Vector3.zero;
         wax.waxAnimator.speed = 0;
         wax.paintInfo.blobContainer.Add(new GameObject());
@@ -492,7 +516,7 @@ public class ProceduresTests : System.IDisposable
         Assert.Equal(Vector3.one, wax.activeSkin.thumbUp.transform.localScale);
         Assert.Equal(wax.paintInfo.points, Hairs(wax));
         Assert.Equal(0, wax.paintInfo.paintTimes);
-        Assert.Empty(wax.paintInfo.blobContainer);
+        Assert.Equal(Hairs(wax), wax.paintInfo.blobContainer.Select(b => b.transform.localPosition));
         Assert.True(Shown(wax.sprayTool.toolGraphic));
         EngineLoop.Step();
         Assert.True(Vector3.Distance(new Vector3(12, 0, 0), wax.sprayTool.transform.eulerAngles) < 0.01f);
@@ -501,18 +525,12 @@ public class ProceduresTests : System.IDisposable
         wax.activeSkin.Boobs = Child(wax.activeSkin, "boobs").gameObject;
         Texture2D paint = wax.paintInfo.canvas.InkPaint.texture;
         paint.SetPixel(1, 1, Color.red);
-        wax.paintInfo.blobContainer.AddRange(new[] { new GameObject(), new GameObject(), new GameObject() });
         ProgressBarHandler bar = wax.canvas.progressBarHandler;
-
-        wax.CheckProgress();
-        wax.paintInfo.blobContainer.RemoveAt(0);
-        wax.CheckProgress();
-        EngineLoop.Run(0.4f);
+        Drag(wax.rightJoystick, 100, 0);
+        EngineLoop.Run(0.5f);
         Assert.Equal(1 / 3f, bar.progressBar.value, 4);
-
-        wax.paintInfo.blobContainer.Clear();
-        wax.CheckProgress();
-        Assert.Equal("7", bar.remainText.text);
+        Scene.RunUntil(() => bar.remainText.text == "7");
+        Assert.Empty(wax.paintInfo.blobContainer);
         EngineLoop.Run(3.5f);
         Assert.Contains("PlayPreset SoftImpact", HapticPatterns.Calls);
         Assert.Empty(Hairs(wax));
@@ -581,13 +599,22 @@ public class ProceduresTests : System.IDisposable
         mask.OnFinish = () => log.Add("finish");
         Bare<ChinWaxing>();
         PlayLoop();
-        makeup.Invoke("CheckProgress", 0);
+        mask.paintType = PaintCanvas.PaintType.Brush;
+        mask.canvasMesh = Add<SkinnedMeshRenderer>(mask.canvas);
+        mask.canvasMesh.material = new Material((Shader)null) { mainTexture = new Texture2D(225, 225) };
+        (mask.examplePaintTexture = new Texture2D(225, 225)).SetPixel(112, 112, Color.red);
+        var spot = Add<PaintTarget>(Child(level, "spot", Vector3.forward * 0.4f));
+        spot.inkCanvas = mask.canvas;
+        spot.skipAudio = true;
+        spot.gameObject.layer = 7;
+        LayerMask.SetLayerName(7, "Canvas");
+        Add<MeshCollider>(spot).sharedMesh = Quad();
         EngineLoop.Step();
         Assert.Empty(log);
-        mask.executed = true;
-        makeup.Invoke("CheckProgress", 0);
+        Drag(makeup.rightJoystick, 50, 0);
         EngineLoop.Run(1.1f);
         Assert.Equal(new[] { "finish" }, log);
+        Assert.Equal(1f, Gley.MasterAudio.MasterAudio.GroupVolumes["ToolSFX"]);
         Assert.False(Shown(mask.canvas) || mask.stencil.activeSelf);
         Assert.Equal("Lips Brows FaceMask Wax Hair Lips", Shown(makeup));
         Assert.False(HeadCondition.Singleton.isComplete);

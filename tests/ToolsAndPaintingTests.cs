@@ -560,11 +560,14 @@ public class ToolsAndPaintingTests
         var customer = fungus.environmentSettings.character;
         Assert.True(fungus.isActive && customer.move);
         fungus.sprayTool.transform.localEulerAngles = new Vector3(0, 90, 0);
-        fungus.sprayTool.MouseDown(true);
+        Box(Vector3.zero, Vector3.one);
+        Input.mousePosition = Camera.main.WorldToScreenPoint(Vector3.zero);
+        Input.SetMouseButton(0, true); EngineLoop.Step();
         fungus.SwitchTools();
         Assert.False(customer.move || Shown(fungus.sprayTool.toolGraphic));
         EngineLoop.Run(0.3f);
         Assert.True(fungus.fungusTool.isMouseDown && Shown(fungus.fungusTool.toolGraphic));
+        Input.SetMouseButton(0, false);
         EngineLoop.Run(0.8f);
         Assert.True(customer.move);
         fungus.fungusTool.transform.localEulerAngles = new Vector3(0, 45, 0);
