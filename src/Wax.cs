@@ -115,7 +115,8 @@ public class Wax : Procedure
         paintInfo.paintTimes = 0;
         // While this total is 0, CheckProgress does nothing.
         paintInfo.pointsTotalCount = paintInfo.points.Count;
-        paintInfo.blobContainer = new List<GameObject>(generatedWaxHairs);
+        paintInfo.blobContainer.Clear();
+        paintInfo.blobContainer.AddRange(generatedWaxHairs);
 
         sprayTool.EnableMinigameMode();
     }
