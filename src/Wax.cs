@@ -116,6 +116,7 @@ public class Wax : Procedure
         // While this total is 0, CheckProgress does nothing.
         paintInfo.pointsTotalCount = paintInfo.points.Count;
         paintInfo.blobContainer.Clear();
+        paintInfo.blobContainer.AddRange(generatedWaxHairs);
 
         sprayTool.EnableMinigameMode();
     }
@@ -148,7 +149,15 @@ public class Wax : Procedure
     {
         if (isOn)
         {
+            isMoving = rightJoystick.isMoving;
+            moveDirection = rightJoystick.Direction;
             MoveSpray();
+            // A touched hair leaves the container once, so the progress check runs once per hair.
+            sprayTool.OverlapBoxTool((hair) =>
+            {
+                if (paintInfo.blobContainer.Remove(hair.gameObject))
+                    CheckProgress();
+            });
         }
 
         // The spray tool's local x divided by the wax bounds' half width goes through Map01, and
