@@ -3,6 +3,6 @@ public static class Inventory
     public static int Coins
     {
         get => DataManager.instance.money;
-        set => DataManager.instance.money = value;
+        set => DataManager.instance.AddMoney(value - DataManager.instance.money, false);
     }
 }

@@ -144,6 +144,8 @@ public class UIChestRoom : MonoBehaviour
 
     public void OpenChestRoom()
     {
+        Reset();
+
         // Values run from -20 to 59, so 60 of 80 outcomes, 75 percent, take this branch and show
         // the rubies badge.
         var indexBest = UnityEngine.Random.Range(-20, 60);
@@ -170,8 +172,6 @@ public class UIChestRoom : MonoBehaviour
         {
             keysIcons[i].GetComponent<Image>().DOColor(Color.black, 0.5f).SetEase(Ease.OutQuad);
         }
-
-        Reset();
 
         this.chestRoomGroup.gameObject.SetActive(true);
         this.chestRoomGroup.interactable = true;
@@ -259,7 +259,7 @@ public class UIChestRoom : MonoBehaviour
 
         Vibration.VibrateSuccess.Vibrate();
 
-        if (chest.chestTreasure == bestTreasure) bestRewardDone = true;
+        if (chest.chestTreasure == chestTreasures[0]) bestRewardDone = true;
         if (chest.chestTreasure.treasureName == "Keys")
         {
             EventManager.Instance.AddNewDuration(DurationIds.Keys, chest.chestTreasure.count);

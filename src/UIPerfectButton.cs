@@ -72,7 +72,14 @@ public class UIPerfectButton : MonoBehaviour
     {
         Stop();
 
+        // One blink: the flare fades in and out over blinkDuration, the flash and the scale rise and
+        // fall from their start times, then the button rests for delay before the next blink.
         sequence = DOTween.Sequence();
+        sequence.Append(flare.DOFade(1, blinkDuration / 2).SetLoops(2, LoopType.Yoyo));
+        sequence.Insert(flashStartTime, flash.DOFade(flashFade, flashDuration).SetLoops(2, LoopType.Yoyo));
+        sequence.Insert(scaleStartTime, transform.DOScale(lastScale * scale, scaleDuration).SetLoops(2, LoopType.Yoyo));
+        sequence.AppendInterval(delay);
+        sequence.SetLoops(-1);
     }
 
     //Make the button usable again, with its normal look and animation

@@ -28,7 +28,7 @@ public class UIRateUs : UIScreen
     /// </summary>
     public void SetStar(int index)
     {
-        rating = index;
+        rating = index + 1;
         rateUsButton.gameObject.SetActive(true);
         // Incremented so the post-decrement in the lambda counts index+1 stars before reaching
         // zero.

@@ -68,6 +68,15 @@ public class UpgradesUI : UIScreen
             };
         }
 
+        // A coin purchase pays the price its row shows; an ad purchase raises the level for free.
+        onUpgradePurchase += (upgrade, index, video) =>
+        {
+            if (!video)
+                Game.data.coins -= (int)GetUpgradePrice(index);
+            slots[index].upgradeValue = ++Game.data.upgradesValue[index];
+            UpdateUpgradeAvailability(index);
+        };
+
         // Called after the handlers are attached.
         base.Start();
     }
@@ -106,7 +115,8 @@ public class UpgradesUI : UIScreen
 
         if (availableIndexes.Count > 0)
         {
-            randomVideoUpgrades.Add(availableIndexes[UnityEngine.Random.Range(0, availableIndexes.Count)]);
+            WatchADUpgradeIndex = availableIndexes[UnityEngine.Random.Range(0, availableIndexes.Count)];
+            randomVideoUpgrades.Add(WatchADUpgradeIndex);
         }
     }
 
@@ -177,9 +187,9 @@ public class UpgradesUI : UIScreen
         // offers.
         if (success)
         {
+            randomVideoUpgrades.Clear();
             onUpgradePurchase?.Invoke(null, WatchADUpgradeIndex, true);
             GetComponentInParent<UIMenu>().HideBuyUpgradeAD();
-            randomVideoUpgrades.Clear();
         }
         else
         {

@@ -418,6 +418,7 @@ public class LevelFlowTests : IDisposable
             if (typeof(Component).IsAssignableFrom(field.FieldType))
                 field.SetValue(revive, Add<RectTransform>(Add<RectTransform>(revive), field.Name).gameObject.AddComponent(field.FieldType));
         revive.reviveButton.button = On<Button>(revive.reviveButton);
+        revive.reviveButton.flare = revive.reviveButton.flash = Add<Image>(revive.reviveButton);
         On<Image>(revive.reviveButton);
         Skins.PlayerSkin.regionHeart = new GameObject();
         Skins.PlayerSkin.regionHeartShield = new GameObject();

@@ -120,11 +120,11 @@ public class RewardsTests
         return room;
     }
 
-    // Taps a dealt chest that is still closed and waits for its treasure popup to take input.
-    static UIChest Tap(UIChestRoom room)
+    // Taps a dealt chest that is still closed (the top prize if top) and waits for its treasure popup to take input.
+    static UIChest Tap(UIChestRoom room, bool top = false)
     {
         Scene.RunUntil(() => room.ready);
-        var chest = room.chests.First(c => !c.isDone && c.chestTreasure?.icon != null);
+        var chest = room.chests.First(c => !c.isDone && c.chestTreasure?.icon != null && (c.chestTreasure == room.chestTreasures[0]) == top);
         chest.OnPointerDown(new PointerEventData(null));
         Scene.RunUntil(() => room.treasurePopupGroup.interactable, 8f);
         return chest;
@@ -175,6 +175,8 @@ public class RewardsTests
         Assert.Equal(1f, room.choseChestGroup.alpha);
         Assert.True(room.ready);
         Assert.Equal(2, room.attempt);
+        var badges = Enumerable.Range(0, 12).Select(_ => { room.OpenChestRoom(); return room.bestRubies.gameObject.activeSelf; }).ToList();
+        Assert.True(badges.Contains(true) && badges.Contains(false));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -247,6 +249,7 @@ public class RewardsTests
     [Fact]
     public void ClosingThePopupReturnsToTheChestsUntilAttemptsRunOutThenOffersTheAd()
     {
+        Random.InitState(1); // a deal with two chests besides the top prize
         var room = OpenRoom(Salon());
 
         Tap(room);
@@ -277,17 +280,19 @@ public class RewardsTests
     }
 
     [Fact]
-    public void CloseChestRoomGoesHomeBehindTheFadeAndTellsItsListeners()
+    public void TheTopPrizeClosesTheRoomHomeBehindTheFadeAndTellsItsListeners()
     {
         var ui = Salon();
         var room = OpenRoom(ui);
         var rig = ui.uiCamera.transform.parent;
-        rig.position = new Vector3(5, 0, 0);
         int closed = 0;
         room.onChestRoomClose.AddListener(() => closed++);
 
-        room.CloseChestRoom();
-        Assert.Equal(1, closed);
+        Tap(room, true);
+        rig.position = new Vector3(5, 0, 0);
+        room.ClosePopup();
+        Scene.RunUntil(() => closed > 0);
+        Assert.Equal((1, 1), (closed, room.attempt));
         EngineLoop.Run(0.25f);
 
         Assert.Equal(1f, ui.cameraBlackFade.color.a);

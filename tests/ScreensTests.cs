@@ -179,7 +179,7 @@ public class ScreensTests
         Assert.Equal(new[] { 1.3f, 1.3f, 1.3f, 1f, 1f }, rate.stars.Select(s => s.localScale.x), (a, b) => Mathf.Abs(a - b) < 1e-4f);
         Assert.True(rate.rateUsButton.gameObject.activeSelf);
         Assert.False(rate.RateUsAvaialble());
-        rate.SetStar(5);
+        rate.SetStar(4);
         Assert.True(rate.RateUsAvaialble());
 
         rate.RateUs();
@@ -275,11 +275,11 @@ public class ScreensTests
         offline.OfflineEarnings(4);
         offline.Give(false);
         offline.Give(false);
-        Assert.Equal(604, DataManager.instance.money);
+        Assert.Equal((604, 604), (DataManager.instance.money, PlayerPrefs.GetInt("money")));
         EngineLoop.Run(0.45f);
         Assert.Equal(4, coins.Cast<Transform>().Count(c => c.gameObject.activeSelf));
         EngineLoop.Run(1f);
-        Assert.Equal(1, coins.childCount);
+        Assert.Equal((1, "604"), (coins.childCount, UIManager.instance.coinsText.text));
 
         offline.OfflineEarnings(40);
         offline.Initialize();
@@ -304,7 +304,7 @@ public class ScreensTests
         Assert.True(copy.anchoredPosition.x < -100 && copy.anchoredPosition.y < -100);
         EngineLoop.Run(0.55f);
 
-        Assert.Equal(17, DataManager.instance.money);
+        Assert.Equal((17, 17), (DataManager.instance.money, PlayerPrefs.GetInt("money")));
         Assert.Equal("CoinPing", ping.PlayedOneShots.Single().name);
         Assert.Equal(fly.image.transform, coins.Cast<Transform>().Single());
     }
@@ -361,13 +361,18 @@ public class ScreensTests
     }
 
     [Fact]
-    public void PerfectButtonKeepsItsScaleWhenPlayedStoppedAndUnlocked()
+    public void PerfectButtonBlinksInLoopsAndKeepsItsScaleWhenStoppedAndUnlocked()
     {
         var perfect = Scene.Add<UIPerfectButton>("perfect");
         perfect.button = perfect.gameObject.AddComponent<Button>();
         perfect.gameObject.AddComponent<Image>();
         perfect.normalButton = Blank();
         perfect.playOnAwake = true;
+        (perfect.flare, perfect.flash) = (Ui<Image>(), Ui<Image>());
+        perfect.flare.color = perfect.flash.color = Color.clear;
+        (perfect.blinkDuration, perfect.flashStartTime, perfect.flashDuration, perfect.flashFade) = (0.6f, 0.1f, 0.2f, 0.8f);
+        (perfect.scaleStartTime, perfect.scaleDuration, perfect.scale, perfect.delay) = (0.1f, 0.2f, 1.2f, 0.5f);
+        string Blink() => $"{perfect.transform.localScale.x:0.0} {perfect.flash.color.a:0.0} {perfect.flare.color.a:0.0}";
         perfect.button.interactable = false;
         Live(perfect);
 
@@ -381,6 +386,12 @@ public class ScreensTests
 
         perfect.Unlock();
         Assert.Equal((true, perfect.normalButton), (perfect.button.interactable, perfect.GetComponent<Image>().sprite));
+        EngineLoop.Run(0.3f);
+        Assert.Equal("1.2 0.8 1.0", Blink());
+        EngineLoop.Run(0.5f);
+        Assert.Equal("1.0 0.0 0.0", Blink());
+        EngineLoop.Run(0.6f);
+        Assert.Equal("1.2 0.8 1.0", Blink());
 
         var screen = Scene.Add<UIPerfectButton>("screen button");
         screen.gameObject.AddComponent<PerfectScreen>();
@@ -538,9 +549,11 @@ public class ScreensTests
         Assert.Equal(new[] { 0, 1, 3, 4 }, upgrades.randomVideoUpgrades.OrderBy(i => i));
         Assert.Equal("- -  0.5 True", Row(3));
         upgrades.randomVideoUpgrades.Clear();
+        Hud(10000);
         upgrades.PurchaseUpgrade(3);
         upgrades.PurchaseUpgrade(2);
         Assert.Equal(new[] { ((Upgrade)null, 3, false) }, bought);
+        Assert.Equal((9200, 9200, "2 1,200"), (Game.data.coins, PlayerPrefs.GetInt("money"), upgrades.slots[3].levelText.text + " " + upgrades.slots[3].priceText.text));
     }
 
     [Fact]
@@ -554,15 +567,17 @@ public class ScreensTests
         Live(Scene.Add<ADManager>("ads")).InitializeRewardedAds();
         var bought = new List<(Upgrade, int, bool)>();
         var upgrades = Upgrades(bought);
-        upgrades.randomVideoUpgrades.Add(1);
+        Game.data.upgradesValue = new[] { 5, 3, 5, 5, 5 };
+        upgrades.AddRandomVideoUpgrade();
 
-        upgrades.GetUpgradeAD(3);
-        EngineLoop.Run(0.1f);
-        Assert.DoesNotContain(MaxSdk.Calls, c => c.StartsWith("MaxSdk.ShowRewardedAd"));
         upgrades.GetUpgradeAD(0);
         EngineLoop.Run(0.1f);
+        Assert.DoesNotContain(MaxSdk.Calls, c => c.StartsWith("MaxSdk.ShowRewardedAd"));
+        upgrades.GetUpgradeAD(1);
+        EngineLoop.Run(0.1f);
 
-        Assert.Equal(new[] { ((Upgrade)null, 0, true) }, bought);
+        Assert.Equal(new[] { ((Upgrade)null, 1, true) }, bought);
+        Assert.Equal("4 1,000", upgrades.slots[1].levelText.text + " " + upgrades.slots[1].priceText.text);
         Assert.False(upgrades.GetComponentInParent<UIMenu>().buyUpgradeADButton.activeSelf);
         Assert.Empty(upgrades.randomVideoUpgrades);
         Assert.Empty(EngineLoop.Exceptions);

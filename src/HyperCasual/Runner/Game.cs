@@ -15,7 +15,7 @@ namespace HyperCasual.Runner
             public int coins
             {
                 get => DataManager.instance.money;
-                set => DataManager.instance.money = value;
+                set => DataManager.instance.AddMoney(value - DataManager.instance.money, false);
             }
             public int[] upgradesValue = new int[5];
         }
