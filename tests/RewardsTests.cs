@@ -122,11 +122,11 @@ public class RewardsTests : System.IDisposable
         return room;
     }
 
-    // Taps a dealt chest that is still closed and waits for its treasure popup to take input.
-    static UIChest Tap(UIChestRoom room)
+    // Taps a dealt chest that is still closed (the top prize if top) and waits for its treasure popup to take input.
+    static UIChest Tap(UIChestRoom room, bool top = false)
     {
         Scene.RunUntil(() => room.ready);
-        var chest = room.chests.First(c => !c.isDone && c.chestTreasure?.icon != null);
+        var chest = room.chests.First(c => !c.isDone && c.chestTreasure?.icon != null && (c.chestTreasure == room.chestTreasures[0]) == top);
         chest.OnPointerDown(new PointerEventData(null));
         Scene.RunUntil(() => room.treasurePopupGroup.interactable, 8f);
         return chest;
@@ -169,6 +169,8 @@ public class RewardsTests : System.IDisposable
 
         Assert.Equal(new[] { Color.black, Color.black, Color.white }, room.keysIcons.Select(k => k.GetComponent<Image>().color));
         Assert.Equal((1f, 1f, true, 2), (room.chestRoomGroup.alpha, room.choseChestGroup.alpha, room.ready, room.attempt));
+        var badges = Enumerable.Range(0, 12).Select(_ => { room.OpenChestRoom(); return room.bestRubies.gameObject.activeSelf; }).ToList();
+        Assert.True(badges.Contains(true) && badges.Contains(false));
     }
 
     [Fact]
@@ -227,6 +229,7 @@ public class RewardsTests : System.IDisposable
     [Fact]
     public void ClosingThePopupReturnsToTheChestsUntilAttemptsRunOutThenOffersTheAd()
     {
+        Random.InitState(1); // a deal with two chests besides the top prize
         var room = OpenRoom(Salon());
 
         Tap(room);
@@ -252,17 +255,19 @@ public class RewardsTests : System.IDisposable
     }
 
     [Fact]
-    public void CloseChestRoomGoesHomeBehindTheFadeAndTellsItsListeners()
+    public void TheTopPrizeClosesTheRoomHomeBehindTheFadeAndTellsItsListeners()
     {
         var ui = Salon();
         var room = OpenRoom(ui);
         var rig = ui.uiCamera.transform.parent;
-        rig.position = new Vector3(5, 0, 0);
         int closed = 0;
         room.onChestRoomClose.AddListener(() => closed++);
 
-        room.CloseChestRoom();
-        Assert.Equal(1, closed);
+        Tap(room, true);
+        rig.position = new Vector3(5, 0, 0);
+        room.ClosePopup();
+        Scene.RunUntil(() => closed > 0);
+        Assert.Equal((1, 1), (closed, room.attempt));
         EngineLoop.Run(0.25f);
 
         Assert.Equal((1f, false, Vector3.zero), (ui.cameraBlackFade.color.a, room.chestRoomGroup.gameObject.activeSelf, rig.position));
