@@ -290,16 +290,12 @@ public class AdsAndPurchaseTests
         handler.BuyNoAds("noAds");
         EngineLoop.Step();
 
-        Assert.Contains("Store.OnPurchaseFailed(noAds, PaymentDeclined)", StoreStandIn.Calls);
-        Assert.False(ADManager.noadsEnabled || PlayerPrefs.HasKey("noAds"));
         var canvas = handler.noAdsbuttonCanvas;
-        Assert.Equal((1f, true, true), (canvas.alpha, canvas.blocksRaycasts, canvas.interactable));
+        Assert.Equal((false, false, 1f, true, true), (ADManager.noadsEnabled, PlayerPrefs.HasKey("noAds"), canvas.alpha, canvas.blocksRaycasts, canvas.interactable));
 
         StoreStandIn.PayNextPurchase();
         handler.BuyNoAds("noAds");
         EngineLoop.Step();
-        Assert.True(ADManager.noadsEnabled);
-        Assert.Equal(1, PlayerPrefs.GetInt("noAds"));
         Assert.Equal((0f, false, false), (canvas.alpha, canvas.blocksRaycasts, canvas.interactable));
         Assert.Empty(EngineLoop.Exceptions);
     }

@@ -25,7 +25,7 @@ public class AudioAndMediaTests : System.IDisposable
     [Fact]
     public void PlayRapidRepeatsTheClipOnGameTimeUntilStopped()
     {
-        var handler = MakeAudioHandler(AudioClip.Create("hit", 44100, 1, 44100, false));
+        var handler = MakeAudioHandler(Clip("hit"));
         AudioHandler.soundsOn = true;
         var played = handler.soundSource.PlayedOneShots;
         var times = new List<float>();
@@ -47,7 +47,7 @@ public class AudioAndMediaTests : System.IDisposable
     [Fact]
     public void AudioSettingsRoundTripThroughTheSavedStore()
     {
-        var handler = MakeAudioHandler(AudioClip.Create("hit", 100, 1, 100, false));
+        var handler = MakeAudioHandler(Clip("hit"));
         Assert.False(AudioHandler.musicOn || AudioHandler.soundsOn);
 
         AudioHandler.musicOn = true;

@@ -148,13 +148,11 @@ public class LevelFlowTests : IDisposable
         Assert.Equal(3, LevelManager.level);
         Run(0.05f);
 
-        Assert.Equal(Color.black, ui.cameraBlackFade.color);
         Assert.False(audio.soundLoopSource.isPlaying || coin || trap);
-        Assert.Equal((2, 2, 0f), (LevelManager.level, PlayerPrefs.GetInt("level"), PlayerPrefs.GetFloat("levelProgress", -1)));
+        Assert.Equal((Color.black, 2, 2, 0f), (ui.cameraBlackFade.color, LevelManager.level, PlayerPrefs.GetInt("level"), PlayerPrefs.GetFloat("levelProgress", -1)));
         Near(Vector3.zero, player.transform.position);
         Near(Vector3.one, player.transform.localScale);
-        Assert.Equal(4, player.meshController.currentPlayerParts.FindAll(Shown).Count);
-        Assert.False(Shown(player.ragdoll.ragdoll) || player.dead);
+        Assert.Equal((4, false, false), (player.meshController.currentPlayerParts.FindAll(Shown).Count, Shown(player.ragdoll.ragdoll), player.dead));
         Assert.Equal(1.4f, player.speed, 3);
         Assert.True(ui.userCamera.target == player.transform && ui.worldCurveController.target == player.transform);
         Near(new Vector3(0, 0.9f, 5), lm.pigTransform.localPosition);
@@ -327,9 +325,8 @@ public class LevelFlowTests : IDisposable
         var parts = new List<PlayerPart>(player.meshController.currentPlayerParts);
 
         popups.ScaleTransition();
-        Assert.Equal((1f, 1, 7, -1), (Time.timeScale, HapticPatterns.Calls.Count, PlayerPrefs.GetInt("money"), player.playerLenght.PlayerID));
+        Assert.Equal((1f, 1, 7, -1, "HIT THE TARGET!"), (Time.timeScale, HapticPatterns.Calls.Count, PlayerPrefs.GetInt("money"), player.playerLenght.PlayerID, ui.tutorial.GetComponentInChildren<TMP_Text>().text));
         Assert.True(rig.enabled && rig.target == Field<RectTransform>("scaleTransition") && !ui.worldCurveController.enabled);
-        Assert.Equal("HIT THE TARGET!", ui.tutorial.GetComponentInChildren<TMP_Text>().text);
         Run(0.1f);
         Near(new Vector3(0, 1, 0), effects.GetComponentInChildren<ParticleSystem>().transform.position);
         Run(0.8f);
@@ -451,8 +448,7 @@ public class LevelFlowTests : IDisposable
         Assert.Equal("MIN 150 / 150", revive.progressText.text);
         revive.Revive_Watch();
         Run(5f);
-        Assert.Equal(0f, levelController.music.volume);
-        Assert.False(Shown(revive.noThanks));
+        Assert.Equal((0f, false), (levelController.music.volume, Shown(revive.noThanks)));
 
         Time.timeScale = 0.1f;
         revive.Revive_Callback(false);
@@ -477,14 +473,12 @@ public class LevelFlowTests : IDisposable
         player.dead = true;
 
         revive.Revive_Callback(true);
-        Assert.True(Skins.PlayerSkin.regionHeartShield.activeSelf && !Skins.PlayerSkin.regionHeart.activeSelf);
-        Assert.False(Shown(revive.counterProgressLine) || Shown(revive.counterProgressCenter));
+        Assert.True(Skins.PlayerSkin.regionHeartShield.activeSelf && !Skins.PlayerSkin.regionHeart.activeSelf && !Shown(revive.counterProgressLine) && !Shown(revive.counterProgressCenter));
         Run(1f);
         Assert.Equal(1f, revive.group.alpha);
         Run(0.2f);
 
-        Assert.Equal((1f, 1f, 3), (Time.timeScale, levelController.music.volume, LevelManager.level));
-        Assert.True(revive.group.alpha == 0f && !revive.group.interactable && !revive.group.blocksRaycasts && !player.dead);
+        Assert.Equal((1f, 1f, 3, 0f, false, false, false), (Time.timeScale, levelController.music.volume, LevelManager.level, revive.group.alpha, revive.group.interactable, revive.group.blocksRaycasts, player.dead));
         Near(new Vector3(0, 400, 0), revive.heart.parent.localPosition);
         Near(Vector3.one, revive.heart.localScale);
     }
@@ -528,8 +522,7 @@ public class LevelFlowTests : IDisposable
 
         tile.OnTriggerStay(Runner(0));
         Assert.False(tile.GetComponent<Collider>().enabled || Shown(ui.gameModule));
-        Assert.Equal((1, 4, true, 1), (entered, games.finishPrice, games.showFinishWindow, Played("Victory")));
-        Assert.Equal((-1, -1), (PlayerPrefs.GetInt("finishPrice"), PlayerPrefs.GetInt("phase")));
+        Assert.Equal((1, 4, true, 1, -1, -1), (entered, games.finishPrice, games.showFinishWindow, Played("Victory"), PlayerPrefs.GetInt("finishPrice"), PlayerPrefs.GetInt("phase")));
         Run(3.9f);
         Assert.False(button.interactable);
         Run(0.2f);

@@ -185,11 +185,9 @@ public class ProceduresTests : System.IDisposable
         Light light = room.currentLight = Add<Light>(room);
         On(room);
         On(shave).StartShaveProcedure();
-        Assert.Equal((40f, 0f), (Camera.main.fieldOfView, light.intensity));
-        Assert.True(shave.currentTool.toolGraphic.gameObject.activeInHierarchy);
+        Assert.Equal((40f, 0f, true), (Camera.main.fieldOfView, light.intensity, shave.currentTool.toolGraphic.gameObject.activeInHierarchy));
         Assert.Equal(new[] { new Vector3(1, 2, 0), new Vector3(2, 2, 0), new Vector3(3, 2, 0) }, shave.hairGroups.Select(g => g.transform.position));
-        Assert.Same(shave.activeSkin.transform, shave.hairGroups[1].transform.parent);
-        Assert.Equal(33, shave.remainHairs.Count);
+        Assert.Equal((shave.activeSkin.transform, 33), (shave.hairGroups[1].transform.parent, shave.remainHairs.Count));
 
         shave.toolHolder.transform.localPosition = new Vector3(0, 0, 0.5f);
         Drag(shave.rightJoystick, 100, 0);
@@ -215,16 +213,10 @@ public class ProceduresTests : System.IDisposable
         Assert.Equal(1, sounds.childCount);
         Drag(shave.rightJoystick, 100, 0);
         EngineLoop.Run(0.6f);
-        Assert.Equal(2, sounds.childCount);
-        Assert.Equal(17, HapticPatterns.Calls.Count);
-        Assert.Equal(new Vector3(0.01f, 0.01f, 0.01f), hairs[0].localScale);
+        Assert.Equal((2, 17, new Vector3(0.01f, 0.01f, 0.01f)), (sounds.childCount, HapticPatterns.Calls.Count, hairs[0].localScale));
 
         EngineLoop.Run(2.5f);
-        Assert.Equal(new Vector3(0, -3, 1), shave.currentTool.transform.localPosition);
-        Assert.Equal(3, shave.activeSkin.characterAnimator.GetInteger("WinId"));
-        Assert.True(shave.activeSkin.thumbUp.activeSelf);
-        Assert.False(shave.procedureClock.isRunning);
-        Assert.Equal(1f, shave.canvas.progressBarHandler.progressBar.value);
+        Assert.Equal((new Vector3(0, -3, 1), 3, true, false, 1f), (shave.currentTool.transform.localPosition, shave.activeSkin.characterAnimator.GetInteger("WinId"), shave.activeSkin.thumbUp.activeSelf, shave.procedureClock.isRunning, shave.canvas.progressBarHandler.progressBar.value));
         Assert.Equal(new[] { bell }, audio.soundSource.PlayedOneShots);
         Assert.Equal(new[] { "finished" }, log);
         shave.PreviousState();
@@ -322,8 +314,7 @@ public class ProceduresTests : System.IDisposable
         beard.GenerateHairs();
         Assert.True(beard.sprayTool.toolSfx[0].isPlaying);
         EngineLoop.Run(0.5f);
-        Assert.Equal(2, States(beard.points.Take(3)).Count(shown => shown));
-        Assert.Equal(10, PowderResources.Singleton.powderResource);
+        Assert.Equal((2, 10), (States(beard.points.Take(3)).Count(shown => shown), PowderResources.Singleton.powderResource));
 
         beard.points.ForEach(p => p.gameObject.SetActive(true));
         Assert.Equal(new[] { true, false, false, true }, RemoveHairAtHalf(beard));
@@ -331,16 +322,11 @@ public class ProceduresTests : System.IDisposable
 
         beard.ResetProcedure();
         EngineLoop.Run(0.5f);
-        Assert.False(beard.beards[1].activeSelf);
-        Assert.False(beard.currentToolBalls[0].ballPrefab.activeSelf);
-        Assert.Equal(0, beard.currentCoveredPoint);
-        Assert.True(Shown(beard.shaveCanvas));
+        Assert.Equal((false, false, 0, true), (beard.beards[1].activeSelf, beard.currentToolBalls[0].ballPrefab.activeSelf, beard.currentCoveredPoint, Shown(beard.shaveCanvas)));
 
         beard.FinishShave();
         EngineLoop.Run(2.1f);
-        Assert.False(Shown(beard.shaveCanvas));
-        Assert.Same(Galaxy._environment.transform, level.levelComplete.transform);
-        Assert.Equal(0f, beard.speedSlider.value);
+        Assert.Equal((false, Galaxy._environment.transform, 0f), (Shown(beard.shaveCanvas), level.levelComplete.transform, beard.speedSlider.value));
         Assert.Equal(new[] { "finished" }, log);
     }
 
@@ -360,8 +346,7 @@ public class ProceduresTests : System.IDisposable
         beard.currentHair.GetChild(1).gameObject.SetActive(false);
         beard.SwtichTools();
         EngineLoop.Run(5.2f);
-        Assert.Equal("Let's shave Makeup", beard.dialogText.text);
-        Assert.Equal(beard.foot.transform.position, CameraAt);
+        Assert.Equal(("Let's shave Makeup", beard.foot.transform.position), (beard.dialogText.text, CameraAt));
     }
 
     [Fact]
@@ -374,8 +359,7 @@ public class ProceduresTests : System.IDisposable
         EngineLoop.Run(0.9f);
         Assert.True(condition.browLine.activeSelf);
         EngineLoop.Run(0.2f);
-        Assert.False(condition.browLine.activeSelf);
-        Assert.Same(condition.browTooner, condition.browRend.sharedMaterial);
+        Assert.Equal((false, condition.browTooner), (condition.browLine.activeSelf, condition.browRend.sharedMaterial));
 
         Assert.Equal(new[] { false, true, true, true }, RemoveHairAtHalf(brows));
 
@@ -392,10 +376,7 @@ public class ProceduresTests : System.IDisposable
         EngineLoop.Run(1.05f);
         Assert.Equal(new Vector3(-0.5f, 2, 1), brows.currentHair.position);
         EngineLoop.Run(2f);
-        Assert.Equal(40, Galaxy._environment.GetComponent<ResourseController>().marketResourcesLevel);
-        Assert.Equal(3, PackDamager.Singleton.packs);
-        Assert.True(BubblesPopController.singleTon.bubble.activeSelf);
-        Assert.False(Shown(brows.currentHair));
+        Assert.Equal((40, 3, true, false), (Galaxy._environment.GetComponent<ResourseController>().marketResourcesLevel, PackDamager.Singleton.packs, BubblesPopController.singleTon.bubble.activeSelf, Shown(brows.currentHair)));
     }
 
     [Fact]
@@ -413,11 +394,7 @@ public class ProceduresTests : System.IDisposable
         EngineLoop.Run(0.6f);
         Assert.Equal(1f, image.color.a);
         EngineLoop.Run(9f);
-        Assert.Equal("Un sopracciglio perfetto in pochi minuti!", brows.dialogText.text);
-        Assert.False(Shown(brows.shaveCanvas));
-        Assert.Equal("FaceMask", Shown(Makeup()));
-        Assert.Equal(panel.position, CameraAt);
-        Assert.False(audio.soundLoopSource.isPlaying);
+        Assert.Equal(("Un sopracciglio perfetto in pochi minuti!", false, "FaceMask", panel.position, false), (brows.dialogText.text, Shown(brows.shaveCanvas), Shown(Makeup()), CameraAt, audio.soundLoopSource.isPlaying));
     }
 
     static T Bare<T>() where T : Procedure => On(Scene.Add<T>());
@@ -437,13 +414,11 @@ public class ProceduresTests : System.IDisposable
         MakeUpCondition.Singleton.isComplete = true;
         ProceduresCrossConditions.CheckAllHeadConditions();
         EngineLoop.Run(1.1f);
-        Assert.True(brows.isActive);
-        Assert.Equal(panel.position, CameraAt);
+        Assert.Equal((true, panel.position), (brows.isActive, CameraAt));
 
         brows.isComplete = true;
         ProceduresCrossConditions.CheckAllHeadConditions();
-        Assert.Equal("Brows", Shown(Makeup()));
-        Assert.False(HeadCondition.Singleton.isComplete);
+        Assert.Equal(("Brows", false), (Shown(Makeup()), HeadCondition.Singleton.isComplete));
 
         chin.isComplete = true;
         ProceduresCrossConditions.CheckAllHeadConditions();
@@ -465,9 +440,7 @@ public class ProceduresTests : System.IDisposable
         FootCondition.Singleton.isWaxed = waxed;
         ProceduresCrossConditions.CheckFootConditions();
         EngineLoop.Run(1.1f);
-        Assert.Equal(shown, Shown(Makeup()));
-        Assert.Equal(grinder, blowDryer.isActive);
-        Assert.Equal(grinder ? panel.position : new Vector3(0, 0, -10), CameraAt);
+        Assert.Equal((shown, grinder, grinder ? panel.position : new Vector3(0, 0, -10)), (Shown(Makeup()), blowDryer.isActive, CameraAt));
     }
 
     static Wax MakeWax()
@@ -512,10 +485,8 @@ public class ProceduresTests : System.IDisposable
         wax.paintInfo.paintTimes = 5;
         wax.ResetWax();
         Assert.True(wax.waxAnimator.GetCurrentAnimatorStateInfo(0).IsName("WaxGenerateIdle"));
-        Assert.Equal(1f, wax.waxAnimator.speed);
-        Assert.Equal(Vector3.one, wax.activeSkin.thumbUp.transform.localScale);
+        Assert.Equal((1f, Vector3.one, 0), (wax.waxAnimator.speed, wax.activeSkin.thumbUp.transform.localScale, wax.paintInfo.paintTimes));
         Assert.Equal(wax.paintInfo.points, Hairs(wax));
-        Assert.Equal(0, wax.paintInfo.paintTimes);
         Assert.Equal(Hairs(wax), wax.paintInfo.blobContainer.Select(b => b.transform.localPosition));
         Assert.True(Shown(wax.sprayTool.toolGraphic));
         EngineLoop.Step();
@@ -535,15 +506,12 @@ public class ProceduresTests : System.IDisposable
         EngineLoop.Run(3.5f);
         Assert.Contains("PlayPreset SoftImpact", HapticPatterns.Calls);
         Assert.Empty(Hairs(wax));
-        Assert.False(wax.activeSkin.Boobs.activeSelf);
-        Assert.Equal(3, wax.activeSkin.characterAnimator.GetInteger("WinId"));
-        Assert.True(wax.waxAnimator.GetCurrentAnimatorStateInfo(0).IsName("WaxFadeOut"));
+        Assert.Equal((false, 3, true), (wax.activeSkin.Boobs.activeSelf, wax.activeSkin.characterAnimator.GetInteger("WinId"), wax.waxAnimator.GetCurrentAnimatorStateInfo(0).IsName("WaxFadeOut")));
         Assert.True(paint.GetPixel(1, 1).a == 0f && wax.paintInfo.brush != brush);
         Assert.Equal(new[] { bell }, audio.soundSource.PlayedOneShots);
         Assert.Equal(new[] { "finished" }, log);
         EngineLoop.Run(1f);
-        Assert.Equal(new Vector3(0, -21, 0), wax.sprayTool.transform.localPosition);
-        Assert.Equal(1f, bar.progressBar.value);
+        Assert.Equal((new Vector3(0, -21, 0), 1f), (wax.sprayTool.transform.localPosition, bar.progressBar.value));
         EngineLoop.Run(1f);
         Assert.True(wax.sprayTool == null);
     }
@@ -577,8 +545,7 @@ public class ProceduresTests : System.IDisposable
         Transform ink = makeup.paints[0].canvas.transform;
         ink.position = new Vector3(0, 0, 5);
         makeup.StartLips();
-        Assert.Equal("Lips Lips", Shown(makeup));
-        Assert.True(Shown(makeup.rightJoystick));
+        Assert.Equal(("Lips Lips", true), (Shown(makeup), Shown(makeup.rightJoystick)));
         Assert.True(Vector3.Distance(Vector3.left, Camera.main.transform.forward) < 1e-4f);
 
         Drag(makeup.rightJoystick, 50, 0);
@@ -615,13 +582,8 @@ public class ProceduresTests : System.IDisposable
         Drag(makeup.rightJoystick, 50, 0);
         EngineLoop.Run(1.1f);
         Assert.Equal(new[] { "finish" }, log);
-        Assert.Equal(1f, Gley.MasterAudio.MasterAudio.GroupVolumes["ToolSFX"]);
-        Assert.False(Shown(mask.canvas) || mask.stencil.activeSelf);
-        Assert.Equal("Lips Brows FaceMask Wax Hair Lips", Shown(makeup));
-        Assert.False(HeadCondition.Singleton.isComplete);
-        Assert.Equal(level.levelComplete.transform.position, CameraAt);
-        Assert.False(audio.soundLoopSource.isPlaying);
-        Assert.False(Shown(makeup.rightJoystick));
+        Assert.Equal((1f, "Lips Brows FaceMask Wax Hair Lips", level.levelComplete.transform.position), (Gley.MasterAudio.MasterAudio.GroupVolumes["ToolSFX"], Shown(makeup), CameraAt));
+        Assert.False(Shown(mask.canvas) || mask.stencil.activeSelf || HeadCondition.Singleton.isComplete || audio.soundLoopSource.isPlaying || Shown(makeup.rightJoystick));
 
         mask.OnProcedureFinish = () => log.Add("done");
         makeup.Invoke("FinishProcedure", 0);
@@ -634,9 +596,7 @@ public class ProceduresTests : System.IDisposable
         Camera.main.transform.position = Vector3.zero;
         PlayLoop();
         makeup.MakeupComplete();
-        Assert.True(makeup.faceMaskAnimation.GetCurrentAnimatorStateInfo(0).IsName("FaceMaskRemovalAnimation"));
-        Assert.Equal("finished", log.Last());
-        Assert.False(audio.soundLoopSource.isPlaying);
+        Assert.Equal((true, "finished", false), (makeup.faceMaskAnimation.GetCurrentAnimatorStateInfo(0).IsName("FaceMaskRemovalAnimation"), log.Last(), audio.soundLoopSource.isPlaying));
         EngineLoop.Run(0.35f);
         Assert.False(makeup.faceMaskSkinned.enabled || makeup.dirtMask.activeSelf);
         EngineLoop.Run(5.7f);

@@ -157,11 +157,9 @@ public class RewardsTests : System.IDisposable
 
         room.OpenChestRoom();
 
-        Assert.Same(UIPlayer.Instance.templeInfo.chests[0], room.bestTreasure);
-        Assert.Same(room.bestTreasure.GetSkinIcon(), room.bestTreasureIcon.sprite);
+        Assert.Equal((UIPlayer.Instance.templeInfo.chests[0], room.bestTreasure.GetSkinIcon()), (room.bestTreasure, room.bestTreasureIcon.sprite));
         var dealt = room.chests.Where(c => c.chestTreasure?.icon != null).ToList();
-        Assert.True(dealt.Count >= 2);
-        Assert.Contains(dealt, c => c.chestTreasure == room.chestTreasures[0]);
+        Assert.True(dealt.Count >= 2 && dealt.Exists(c => c.chestTreasure == room.chestTreasures[0]));
         Assert.All(dealt, c => Assert.Equal(c.chestTreasure.count.ToString(), c.goldText.text));
         Assert.False(room.ready);
 
@@ -194,8 +192,7 @@ public class RewardsTests : System.IDisposable
         Assert.Equal((2, 2, 2, 1f, false), (DataManager.instance.money, PlayerPrefs.GetInt("Keys"), room.collectedKeys, room.treasurePopupGroup.alpha, chest.goldIcon.gameObject.activeSelf));
         Assert.Contains("SafetyPlayfab.CollectTreasure(2, True)", SafetyPlayfab.Calls);
         Assert.Contains("VibrateSuccess", Vibration.Calls);
-        Assert.Same(chest.chestTreasure.icon, room.treasurePopupIcon.sprite);
-        Assert.Equal(new Vector2(150, 125), room.treasurePopupIcon.rectTransform.sizeDelta);
+        Assert.Equal((chest.chestTreasure.icon, new Vector2(150, 125)), (room.treasurePopupIcon.sprite, room.treasurePopupIcon.rectTransform.sizeDelta));
     }
 
     [Fact]
@@ -285,9 +282,8 @@ public class RewardsTests : System.IDisposable
 
         room.OpenChestRoom();
 
-        Assert.Equal((false, 0, false, Vector3.zero, 0f), (room.ready, room.attempt, opened.chestPivot.gameObject.activeSelf, opened.chestPivot.localScale, opened.itemUI.alpha));
+        Assert.Equal((false, 0, false, Vector3.zero, 0f, new Vector2(80, 80)), (room.ready, room.attempt, opened.chestPivot.gameObject.activeSelf, opened.chestPivot.localScale, opened.itemUI.alpha, opened.goldIcon.rectTransform.sizeDelta));
         Assert.All(room.chests, c => Assert.False(c.isDone));
-        Assert.Equal(new Vector2(80, 80), opened.goldIcon.rectTransform.sizeDelta);
     }
 
     [Fact]
@@ -314,8 +310,7 @@ public class RewardsTests : System.IDisposable
         var wide = Icon(200, 100);
 
         chest.FillTreasure(wide, 1500);
-        Assert.Same(wide, chest.goldIcon.transform.GetChild(0).GetComponent<Image>().sprite);
-        Assert.Equal(("1,500", new Vector2(100, 50), new Vector2(0, -70)), (chest.goldText.text, chest.goldIcon.rectTransform.sizeDelta, chest.goldText.rectTransform.anchoredPosition));
+        Assert.Equal((wide, "1,500", new Vector2(100, 50), new Vector2(0, -70)), (chest.goldIcon.transform.GetChild(0).GetComponent<Image>().sprite, chest.goldText.text, chest.goldIcon.rectTransform.sizeDelta, chest.goldText.rectTransform.anchoredPosition));
 
         chest.FillTreasure(Icon(100, 200), 3);
         Assert.Equal((new Vector2(50, 100), new Vector2(0, -120)), (chest.goldIcon.rectTransform.sizeDelta, chest.goldText.rectTransform.anchoredPosition));
@@ -468,8 +463,7 @@ public class RewardsTests : System.IDisposable
         var rolled = lottery.transform.Cast<Transform>().Single(t => t.name == "DefaultSkin_Lottery" && t.gameObject.activeSelf);
         var door = rolled.localPosition;
         Assert.Contains(door, new[] { new Vector3(345, -390), new Vector3(-385, -485), new Vector3(470, -535) });
-        Assert.Equal(new Vector3(Mathf.Sign(door.x), 5, 0), rolled.GetComponent<Rigidbody>().velocity);
-        Assert.Equal((1f, 0f, 1), (Time.timeScale, lottery.group.alpha, closed));
+        Assert.Equal((new Vector3(Mathf.Sign(door.x), 5, 0), 1f, 0f, 1), (rolled.GetComponent<Rigidbody>().velocity, Time.timeScale, lottery.group.alpha, closed));
     }
 
     [Fact]

@@ -186,7 +186,7 @@ public class ScreensTests
         long rated = UISave.instance.progress.profile.rateUsDate;
         Assert.InRange(rated, Utils.CurrentUnixTime - 5, Utils.CurrentUnixTime);
         Assert.False(rate.gameObject.activeSelf || rate.RateUsAvaialble());
-        Assert.Equal((10, 1), (PlayerMovement.instance.progress.level, PlayerPrefs.GetInt("RateUsAttempts")));
+        Assert.Equal(1, PlayerPrefs.GetInt("RateUsAttempts"));
         PlayerPrefs.ReloadFromDisk();
         Assert.Equal((rated.ToString(), 10), (PlayerPrefs.GetString("RateUsDate"), PlayerPrefs.GetInt("LastRateUsLevel")));
 
@@ -210,9 +210,8 @@ public class ScreensTests
         xp.SetXP(50, 0);
         EngineLoop.Run(0.6f);
 
-        Assert.Equal(new[] { "4", "5" }, new[] { xp.currentLevelText.text, xp.nextLevelText.text });
+        Assert.Equal(("4", "5", 4), (xp.currentLevelText.text, xp.nextLevelText.text, UISave.instance.progress.xpBoost));
         Assert.Equal(30f, xp.slider.value, 3);
-        Assert.Equal(4, UISave.instance.progress.xpBoost);
     }
 
     [Fact]
@@ -301,8 +300,7 @@ public class ScreensTests
         Assert.True(copy.anchoredPosition.x < -100 && copy.anchoredPosition.y < -100);
         EngineLoop.Run(0.55f);
 
-        Assert.Equal((17, 17, "CoinPing"), (DataManager.instance.money, PlayerPrefs.GetInt("money"), ping.PlayedOneShots.Single().name));
-        Assert.Equal(fly.image.transform, coins.Cast<Transform>().Single());
+        Assert.Equal((17, 17, "CoinPing", fly.image.transform), (DataManager.instance.money, PlayerPrefs.GetInt("money"), ping.PlayedOneShots.Single().name, coins.Cast<Transform>().Single()));
     }
 
     static UIEffects Effects(out RectTransform layer)

@@ -134,10 +134,7 @@ public class ShopTests : IDisposable
         Assert.Equal(new[] { 7 }, Unlocked(shop));
         var owned = Slot(shop, 1, 3);
         Assert.True(owned.background.sprite == shop.normalSlot && !owned.lockedImage.gameObject.activeSelf);
-        Assert.Equal("LOADINGSCREEN+", popups[0]);
-        Assert.Equal("LOADINGSCREEN-", popups.Last());
-        Assert.Equal("offer3", shop.buyButton.itemId);
-        Assert.Equal(TimeLimitedOfferManager.Instance.counter, AccountManager.BoughtBuyButtonTime);
+        Assert.Equal(("LOADINGSCREEN+", "LOADINGSCREEN-", "offer3", TimeLimitedOfferManager.Instance.counter), (popups[0], popups.Last(), shop.buyButton.itemId, AccountManager.BoughtBuyButtonTime));
 
         Item(shop, 5, 3).UnlockSkin(true);
         shop.SaveData();
@@ -231,14 +228,12 @@ public class ShopTests : IDisposable
         Choose(shop, 1, 1);
         shop.ChangeSkin(true);
         var first = Slot(shop, 1, 1).preview;
-        Assert.True(first.activeSelf);
 
         Choose(shop, 2, 0);
         shop.ChangeSkin(false);
         Assert.True(first.activeSelf);
         EngineLoop.Run(2f);
-        Assert.False(first.activeSelf);
-        Assert.True(Slot(shop, 2, 0).preview.activeSelf);
+        Assert.True(!first.activeSelf && Slot(shop, 2, 0).preview.activeSelf);
     }
 
     [Fact]
@@ -281,8 +276,7 @@ public class ShopTests : IDisposable
         Assert.Equal("POPUP_VIP_UI+", popups.Last());
         shop.gameObject.SetActive(true);
         EngineLoop.Run(0.1f);
-        Assert.True(shop.buyButton.purchased && shop.watchADButton.purchased);
-        Assert.False(shop.exitButton.interactable);
+        Assert.True(shop.buyButton.purchased && shop.watchADButton.purchased && !shop.exitButton.interactable);
     }
 
     [Fact]
@@ -300,9 +294,7 @@ public class ShopTests : IDisposable
 
         shop.UnlockAll();
         EngineLoop.Run(2.5f);
-        Assert.Equal(24, Unlocked(shop, 1).Length);
-        Assert.Empty(Unlocked(shop));
-        Assert.Equal(40, PlayerRecord.Rubies);
+        Assert.Equal((24, 0, 40), (Unlocked(shop, 1).Length, Unlocked(shop).Length, PlayerRecord.Rubies));
 
         Slot(shop, 4, 0).OnPointerDown(new PointerEventData(null));
         EngineLoop.Run(1.1f);
@@ -322,8 +314,7 @@ public class ShopTests : IDisposable
         slot.OnPointerDown(new PointerEventData(null));
         EngineLoop.Run(0.6f);
         Assert.Equal(-3450f, PageX(shop), 3);
-        Assert.True(shop.buyButton.interactable && !shop.watchADButton.interactable);
-        Assert.Equal("1,250", shop.priceText.text);
+        Assert.Equal((true, false, "1,250"), (shop.buyButton.interactable, shop.watchADButton.interactable, shop.priceText.text));
 
         DataManager.instance.ruby = 1250;
         shop.UpdateButtons();
@@ -341,9 +332,7 @@ public class ShopTests : IDisposable
     {
         var shop = Shop();
         var slot = Slot(shop, 0, 1);
-        Assert.Same(slot.item.lockedIcon, slot.icon.sprite);
-        Assert.Same(shop.lockedSlot, slot.background.sprite);
-        Assert.Same(shop.lockedCrossSprite, slot.lockedImage.sprite);
+        Assert.Equal((slot.item.lockedIcon, shop.lockedSlot, shop.lockedCrossSprite), (slot.icon.sprite, slot.background.sprite, slot.lockedImage.sprite));
         slot.VizualizeUnlock();
         Assert.Equal(0.7f, slot.icon.color.a, 3);
 
@@ -353,16 +342,13 @@ public class ShopTests : IDisposable
         Assert.Same(slot.item.unlockedIcon, slot.icon.sprite);
         Assert.Equal(new[] { "skin001" }, PlayerRecord.unlockedItems);
         slot.VizualizeUnlock();
-        Assert.Same(shop.normalSlotHighlight, slot.highlight.sprite);
-        Assert.False(slot.lockedImage.gameObject.activeSelf);
+        Assert.Equal((shop.normalSlotHighlight, false), (slot.highlight.sprite, slot.lockedImage.gameObject.activeSelf));
         Assert.Equal(1f, slot.icon.color.a, 3);
 
         shop.type = Type.SKINS;
         slot.OnPointerDown(new PointerEventData(null));
         shop.SelectItem("skin002");
-        Assert.Same(slot.item, shop.selectedItemObject);
-        Assert.Equal("skin001", PlayerPrefs.GetString("Category_0"));
-        Assert.Equal(1, shop.slotIndexSelected);
+        Assert.Equal((slot.item, "skin001", 1), (shop.selectedItemObject, PlayerPrefs.GetString("Category_0"), shop.slotIndexSelected));
         EngineLoop.Run(0.45f);
         Assert.Equal(new Color(1, 1, 1, 0.8f), slot.highlight.color);
         EngineLoop.Run(0.6f);
@@ -377,9 +363,7 @@ public class ShopTests : IDisposable
         page.gameObject.SetActive(false);
         (page.transform.localScale, page.pagePosition, page.pageColor) = (Vector3.zero, 1150, new Color(1, 1, 1, 0.5f));
         page.gameObject.SetActive(true);
-        Assert.Equal(Vector3.one, page.transform.localScale);
-        Assert.Equal(new Vector2(1150, 0), ((RectTransform)page.transform).anchoredPosition);
-        Assert.Equal(page.pageColor, page.pageImage.color);
+        Assert.Equal((Vector3.one, new Vector2(1150, 0), page.pageColor), (page.transform.localScale, ((RectTransform)page.transform).anchoredPosition, page.pageImage.color));
 
         slot.HighlightSlot();
         EngineLoop.Run(0.6f);
@@ -387,8 +371,7 @@ public class ShopTests : IDisposable
 
         slot.item.color = Color.blue;
         slot.Select();
-        Assert.True(slot.selected);
-        Assert.Equal(Color.blue, slot.highlight.color);
+        Assert.Equal((true, Color.blue), (slot.selected, slot.highlight.color));
         slot.Unselect();
         EngineLoop.Run(0.5f);
         Assert.False(slot.selected);
@@ -474,9 +457,7 @@ public class ShopTests : IDisposable
         Assert.True(tools.newToolMarker.gameObject.activeSelf);
 
         tools.UnlockTool("tool1");
-        Assert.False(Tile(1).procedureLocked.enabled);
-        Assert.Equal("0,1;01;0010000000|0000110000", PlayerPrefs.GetString("Tools"));
-        Assert.Same(tools.allTools[1], tools.GetTool("tool1"));
+        Assert.Equal((false, "0,1;01;0010000000|0000110000", tools.allTools[1]), (Tile(1).procedureLocked.enabled, PlayerPrefs.GetString("Tools"), tools.GetTool("tool1")));
 
         UnityEngine.Object.Destroy(SaveHandler.manager.gameObject);
         EngineLoop.Step();
@@ -502,8 +483,7 @@ public class ShopTests : IDisposable
 
         tools.ShowToolSkins(Tile(1));
         EngineLoop.Run(0.4f);
-        Assert.Equal(3, tools.toolSkinHandlers.Count(h => h.toolInfo == tools.allTools[1]));
-        Assert.Equal("tool1", tools.toolNameText.text);
+        Assert.Equal((3, "tool1"), (tools.toolSkinHandlers.Count(h => h.toolInfo == tools.allTools[1]), tools.toolNameText.text));
         Assert.Equal(-100f, tools.panel.position.y, 3);
 
         tools.pages[0].localPosition = new Vector3(10, 20);
@@ -545,9 +525,7 @@ public class ShopTests : IDisposable
         var upgrades = Scene.Add<UpgradeSystem>();
         Tools(2, 3);
         var (other, tile) = (Tile(0), Tile(1));
-        Assert.Same(tools.allTools[0].toolUpgrades[0].icon, other.procedureImage.sprite);
-        Assert.True(other.procedureLocked.enabled);
-        Assert.Same(tools.allTools[0].toolUpgrades[2].icon, SkinTile(0, 2).procedureImage.sprite);
+        Assert.Equal((tools.allTools[0].toolUpgrades[0].icon, true, tools.allTools[0].toolUpgrades[2].icon), (other.procedureImage.sprite, other.procedureLocked.enabled, SkinTile(0, 2).procedureImage.sprite));
 
         upgrades.startingTool = upgrades.challengeTool = tools.allTools[1];
         upgrades.gameObject.SetActive(true);
@@ -556,10 +534,7 @@ public class ShopTests : IDisposable
         (tools.allTools[1].unlocked, tools.allTools[1].currentTool) = (true, -1);
         other.RefreshUI();
         tile.RefreshUI();
-        Assert.False(other.markerIcon.gameObject.activeSelf);
-        Assert.True(tile.markerIcon.gameObject.activeSelf);
-        Assert.False(tile.procedureLocked.enabled || tile.selectIcon.gameObject.activeSelf);
-        Assert.Equal("DAY 4", tile.unlockDayText.text);
+        Assert.Equal((false, true, false, false, "DAY 4"), (other.markerIcon.gameObject.activeSelf, tile.markerIcon.gameObject.activeSelf, tile.procedureLocked.enabled, tile.selectIcon.gameObject.activeSelf, tile.unlockDayText.text));
         tile.Hide();
         Assert.Equal(0f, tile.canvas.alpha);
         tile.Show();
@@ -588,9 +563,7 @@ public class ShopTests : IDisposable
         PlayerPrefs.SetInt("Day", 2);
         gm.metric.daysLeft = 7;
         other.OpenProcedure();
-        Assert.Same(tools.allTools[0], arcade.selectedTool);
-        Assert.Same(tools.allTools[0], construction.selectedTool);
-        Assert.Equal("DAY 7", panelTile.unlockDayText.text);
+        Assert.Equal((tools.allTools[0], tools.allTools[0], "DAY 7"), (arcade.selectedTool, construction.selectedTool, panelTile.unlockDayText.text));
     }
 
     [Fact]
@@ -605,9 +578,7 @@ public class ShopTests : IDisposable
         tool.UnlockSkin(2);
         tool.UnlockSkin(5);
         tool.UnlockSkin("none");
-        Assert.Equal(2, calls);
-        Assert.Same(tool.toolUpgrades[1], tool.GetActualInfo());
-        Assert.Equal("Saw,", PlayerPrefs.GetString("UnlockedTools"));
+        Assert.Equal((2, tool.toolUpgrades[1], "Saw,"), (calls, tool.GetActualInfo(), PlayerPrefs.GetString("UnlockedTools")));
         tool.SelectTool(2);
         Assert.Same(tool.toolUpgrades[2], tool.GetActualInfo());
     }

@@ -296,8 +296,7 @@ public class ToolsAndPaintingTests
         canvas.BakeBackground(character);
         EngineLoop.Step();
         Assert.True(canvas.background.sprite == capture.captureSprite && shot.height == 1 && character == null);
-        Assert.Equal(new Color32(64, 128, 0, 255), (Color32)shot.GetPixel(0, 0));
-        Assert.Equal(Color.white, shot.GetPixel(1, 0));
+        Assert.Equal((new Color32(64, 128, 0, 255), Color.white), ((Color32)shot.GetPixel(0, 0), shot.GetPixel(1, 0)));
     }
 
     [Fact]
