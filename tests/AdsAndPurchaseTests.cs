@@ -296,7 +296,7 @@ public class AdsAndPurchaseTests
         StoreStandIn.PayNextPurchase();
         handler.BuyNoAds("noAds");
         EngineLoop.Step();
-        Assert.Equal((0f, false, false), (canvas.alpha, canvas.blocksRaycasts, canvas.interactable));
+        Assert.Equal((true, 1, 0f, false, false), (ADManager.noadsEnabled, PlayerPrefs.GetInt("noAds"), canvas.alpha, canvas.blocksRaycasts, canvas.interactable));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
