@@ -36,8 +36,10 @@ public static class Program
         foreach (GameObject root in roots)
             foreach (MonoBehaviour mb in root.GetComponents<MonoBehaviour>())
                 Fill(mb, mb.transform);
-        // The level the scene holds, which a restart turns back on.
-        Object.FindObjectOfType<LevelManager>(true).levels.Add(Inactive("level", null));
+        // The level the scene holds, which a restart turns back on, and the Skin on its player.
+        LevelManager levelManager = Object.FindObjectOfType<LevelManager>(true);
+        levelManager.levels.Add(Inactive("level", null));
+        Fill(levelManager.playerController.gameObject.AddComponent<Skin>(), levelManager.playerController.transform);
         Dictionary<(Object, string), string> shown = Drawn();
         foreach (GameObject root in roots) root.SetActive(true);
         EngineLoop.Run(3f);
