@@ -282,12 +282,12 @@ public partial class ADManager: MonoBehaviour
 		PlayerPrefs.SetString("InterPlacement", adPlacement);
 		PlayerPrefs.Save();
 
-		Debug.Log("SHOW INTER " + (60f * Time.timeSinceLevelLoad > 120 ? 2 : 1).ToString());
-		if (60f * Time.timeSinceLevelLoad < 120)
-			FirebaseAnalytics.Instance.LogAD_ads("got2minPlay_barrel", $"Barrel-{(GameData.instance.apples > 8 ? "Full" : "Normal")}");
+		Debug.Log("SHOW INTER " + (Time.timeSinceLevelLoad > 120 ? 2 : 1).ToString());
+		if (Time.timeSinceLevelLoad < 120)
+			FirebaseAnalytics.Instance?.LogAD_ads("got2minPlay_barrel", $"Barrel-{(GameData.instance.apples > 8 ? "Full" : "Normal")}");
 
 		MaxSdk.ShowInterstitial(instance.interstitialAdUnitId, adPlacement);
-		ContinueGame();
+		PauseGame();
 	}
 	
 	private void LoadInterstitial()
@@ -400,7 +400,7 @@ public partial class ADManager: MonoBehaviour
 		
 		MaxSdk.ShowRewardedAd(instance.rewardedAdUnitId);
 		
-		FirebaseAnalytics.Instance.LogAD_ads("got2minPlay_rewarded", $"Rewarded-{(GameData.instance.apples >= 8 ? "Full" : "Normal")}");
+		FirebaseAnalytics.Instance?.LogAD_ads("got2minPlay_rewarded", $"Rewarded-{(GameData.instance.apples >= 8 ? "Full" : "Normal")}");
 		
 		instance.rewardVideoPlacement = adPlacement;
 		PauseGame();

@@ -84,6 +84,7 @@ public class AudioHandler : SerializedMonoBehaviour
     public void PlayRapid(string clipKey, float delay)
     {
         var clip = clips[clipKey];
+        StopRapidPlay();
         rapidVar = StartCoroutine(RapidCoroutine(clip, delay));
     }
 
@@ -100,7 +101,7 @@ public class AudioHandler : SerializedMonoBehaviour
 
     public void StopRapidPlay()
     {
-        // Only the latest handle is kept, so a loop from an earlier PlayRapid keeps running.
+        // PlayRapid stops the earlier loop before it starts one, so the latest handle is the only loop.
         if (rapidVar != null)
             StopCoroutine(rapidVar);
     }

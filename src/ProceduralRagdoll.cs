@@ -73,7 +73,7 @@ public class ProceduralRagdoll : MonoBehaviour
         }
        
         foreach(BodyPart x in partsForBalance){
-            Vector3 f = new Vector3(x.force * dir.x, 0, x.force * dir.y);
+            Vector3 f = new Vector3(x.force * dir.x, 0, x.force * dir.z);
             // VelocityChange ignores mass: force 0.5 with hip velocity x of 2 adds 1 to x.
             x.rg.AddForce(f, ForceMode.VelocityChange);
         }

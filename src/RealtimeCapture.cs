@@ -64,6 +64,7 @@ public class RealtimeCapture : MonoBehaviour
         tempTexture.SetPixels(0, screenShot.width - blockHeight, blockWidth, blockHeight, screenShot.GetPixels(srcX, srcY, blockWidth, blockHeight));
 
         tempTexture.Apply();
+        Destroy(screenShot);
         screenShot = tempTexture;
 
         // This is set after Render, so it affects later renders and not this capture.

@@ -28,4 +28,9 @@ public class SimplePlay : MonoBehaviour
         if(clip != null)
             AnimationHelper.Play(clip, graph);
     }
+
+    void OnDestroy()
+    {
+        graph.Destroy();
+    }
 }

@@ -43,8 +43,8 @@ public class UIChestRoom : MonoBehaviour
 
     void Awake()
     {
-        // Built once with auto-kill off and left paused, so Reset can pause it and ClosePopup can
-        // insert it on each visit.
+        // Built with auto-kill off and left paused, so Reset can pause it. A tween nested in a
+        // sequence dies with it, so ClosePopup nests a new fade here each time.
         noThanksTween = noThanksText.DOFade(1, 0.3f).SetEase(Ease.Linear).SetAutoKill(false).Pause();
     }
 
@@ -294,14 +294,14 @@ public class UIChestRoom : MonoBehaviour
         if (bestRewardDone)
         {
             chestRoomGroup.DOFade(0, 0.0f);
-            seq.Insert(0, noThanksTween)
+            seq.Insert(0, noThanksTween = noThanksText.DOFade(1, 0.3f).SetEase(Ease.Linear))
                 .AppendInterval(0.5f)
                 .AppendCallback(delegate () { this.CloseChestRoom(); });
         }
         else if (this.attempt == 0)
         {
             noThanksText.gameObject.SetActive(true);
-            seq.Insert(0, noThanksTween);
+            seq.Insert(0, noThanksTween = noThanksText.DOFade(1, 0.3f).SetEase(Ease.Linear));
         }
         else
         {

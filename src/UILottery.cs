@@ -199,6 +199,7 @@ public class UILottery : MonoBehaviour
         }
 
         lotteryParts[0].SetActive(true);
+        lotteryParts[0].transform.eulerAngles = partsRotations[0];
         lotteryParts[0].transform.DOLocalMove(new Vector3(-550f, -10f), 0.35f);
         // SetRelative adds -90° to the current angle instead of setting an absolute angle.
         lotteryParts[0].transform.DOLocalRotate(new Vector3(0f, 0f, -90f), 0.35f).SetRelative();
@@ -225,6 +226,7 @@ public class UILottery : MonoBehaviour
 
         sphere.gameObject.SetActive(true);
         sphere.transform.localPosition = new Vector3(30f, 0f);
+        sphere.isKinematic = false;
         sphere.velocity = new Vector3(20f, -7.5f, 0f) * 25f;
 
         sphere.transform.localEulerAngles = Vector3.zero;

@@ -99,6 +99,7 @@ public class UIPopups : MonoBehaviour
             this.popupButton.gameObject.GetComponent<RectTransform>().DOScale(0f, 0.4f).OnComplete(delegate
             {
                 this.popupButton.gameObject.SetActive(false);
+                this.popupButton.interactable = true;
             });
         }
     }
@@ -385,6 +386,7 @@ public class UIPopups : MonoBehaviour
         {
             ComboText.text = "COMBO x" + pointsCombo;
             ComboText.transform.DOKill();
+            ComboText.DOKill();
             ComboText.DOFade(1, 0.2f);
             // The label rises from y -87.7 to 0 over 0.5s, fades in over 0.2s, and fades out over
             // 0.3s after 1.5s.

@@ -158,6 +158,9 @@ public class AudioAndMediaTests : System.IDisposable
         Assert.Equal(new[] { play.clip }, graph.Clips);
         Assert.True(graph.IsPlaying() && GameObject.Find("sparkle(Clone)"));
         Assert.Equal(new[] { sound }, AudioHandler.instance.soundSource.PlayedOneShots);
+        Object.Destroy(play.gameObject);
+        EngineLoop.Step();
+        Assert.False(graph.IsValid());
     }
 
     static SpritePlayer MakeSpritePlayer(bool loop, Sprite[] sprites)

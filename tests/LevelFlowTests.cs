@@ -260,6 +260,8 @@ public class LevelFlowTests : IDisposable
         popups.HidePopupButton();
         Run(1f);
         Assert.Equal((2, false, false), (clicks, Shown(button), next.interactable));
+        popups.PopupButton(null);
+        Assert.True(button.interactable);
     }
 
     [Fact]

@@ -249,6 +249,14 @@ public class RewardsTests : System.IDisposable
 
         room.ShowOptions();
         Assert.True(!room.noThanksText.gameObject.activeSelf && room.choseChestGroup.interactable);
+
+        room.OpenChestRoom();
+        Tap(room);
+        room.ClosePopup();
+        Tap(room);
+        room.ClosePopup();
+        EngineLoop.Run(0.35f);
+        Assert.Equal(1f, room.noThanksText.alpha);
     }
 
     [Fact]
@@ -415,7 +423,7 @@ public class RewardsTests : System.IDisposable
 
         lottery.WatchAD();
 
-        Assert.Equal(new Vector3(500, -187.5f, 0), lottery.sphere.velocity);
+        Assert.Equal((new Vector3(500, -187.5f, 0), false), (lottery.sphere.velocity, lottery.sphere.isKinematic));
         var kick = lottery.sphere.transform.position.normalized + Vector3.up;
         Assert.Equal(2, balls.Count);
         Assert.All(balls, b => Assert.Equal(kick, b.GetComponent<Rigidbody>().velocity));

@@ -15,7 +15,7 @@ namespace DG.Tweening
         internal Ease ease = Ease.OutQuad;
         internal AnimationCurve curve;
         internal bool isIndependentUpdate, autoKill = true, isRelative, active = true, playing = true;
-        internal bool startupDone, started, complete, keepAlive;
+        internal bool startupDone, started, complete;
         internal object id, target;
         internal Sequence parent;
         internal TweenCallback onStart, onUpdate, onStepComplete, onComplete;
@@ -167,7 +167,6 @@ namespace DG.Tweening
             atPosition += t.delay;
             t.delay = t.delayElapsed = 0f;
             if (t.loops < 0) t.loops = 1;
-            if (t.parent == null) t.keepAlive = !t.autoKill;
             t.parent = this;
             t.autoKill = false;
             t.started = t.complete = false;
@@ -233,14 +232,13 @@ namespace DG.Tweening
             fresh = true;
         }
 
-        // Nested tweens die with the sequence, except those made with SetAutoKill(false): they are let go, paused.
+        // Nested tweens die with the sequence, SetAutoKill(false) or not.
         internal override void OnKilled()
         {
             foreach (Item i in items)
             {
                 if (i.tween == null || i.tween.parent != this) continue;
-                if (i.tween.keepAlive) { i.tween.parent = null; i.tween.playing = false; i.tween.autoKill = false; }
-                else i.tween.Kill(false);
+                i.tween.Kill(false);
             }
         }
     }

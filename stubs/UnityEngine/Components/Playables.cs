@@ -7,7 +7,7 @@ namespace UnityEngine.Playables
     {
         sealed class State
         {
-            internal bool playing;
+            internal bool playing, destroyed;
             internal readonly List<AnimationClip> clips = new List<AnimationClip>();
         }
 
@@ -16,7 +16,7 @@ namespace UnityEngine.Playables
         public static PlayableGraph Create() => Create(null);
         public static PlayableGraph Create(string name) => new PlayableGraph { m_State = new State() };
 
-        public bool IsValid() => m_State != null;
+        public bool IsValid() => m_State != null && !m_State.destroyed;
         public bool IsPlaying() => IsValid() && m_State.playing;
 
         // Stand-in only: the clips given to AnimationClipPlayable.Create on this graph, in order.
@@ -25,6 +25,12 @@ namespace UnityEngine.Playables
         public void Play()
         {
             if (IsValid()) m_State.playing = true;
+        }
+
+        // Like the engine's handle: every copy of the graph is invalid afterwards.
+        public void Destroy()
+        {
+            if (IsValid()) m_State.destroyed = true;
         }
     }
 }
