@@ -91,8 +91,8 @@ public class Blob : MonoBehaviour
         gameObject.layer = 8;
 
         // Adding the difference sets every axis straight to 0.5 in one frame whenever x is below
-        // 10.
-        if (transform.localScale.x < 10f)
+        // 10, until the blob is destroyed; then the pop and Finish can hide it.
+        if (transform.localScale.x < 10f && !destroyed)
             transform.localScale += (Vector3.one * .5f - transform.localScale);
 
         // The rotation is per frame, not per second: 900 degrees per second at 60 fps.

@@ -145,6 +145,7 @@ public class CanvasHandler : MonoBehaviour
     public void HideLines()
     {
         CurvedLineRenderer line = GameManager.instance.currentCharacter == 0 ? tutorialLineRenderer[0] : tutorialLineRenderer[1];
+        DOTween.Kill(line);
         line.StopAnimations();
         line.gameObject.SetActive(false);
     }
@@ -153,23 +154,23 @@ public class CanvasHandler : MonoBehaviour
     {
         CurvedLineRenderer line = GameManager.instance.currentCharacter == 0 ? tutorialLineRenderer[0] : tutorialLineRenderer[1];
 
-        // After 0.5 s the colors animate once. ResetColors then repeats every 2 s without end,
-        // because SetLoops(-1) means infinite.
+        // After 0.5 s the colors animate once. ResetColors then repeats every 2 s until HideLines
+        // kills the line's calls, because SetLoops(-1) means infinite.
         DOVirtual.DelayedCall(0.5f, () =>
         {
             line.ChangeVertexColor();
             line.AnimateColor();
-            DOVirtual.DelayedCall(2, () => { line.ResetColors(); }, false).SetLoops(-1);
-        });
+            DOVirtual.DelayedCall(2, () => { line.ResetColors(); }, false).SetLoops(-1).SetTarget(line);
+        }).SetTarget(line);
     }
 
     public GameObject SpawnKey()
     {
         Profiler.BeginSample("Key Spawn");
-        // Unlike GetLinesReady, only character 1 picks the second line here; all other indices use
-        // the first.
+        // As in GetLinesReady, only character 0 uses the first line; every other index uses the
+        // second.
         var tutorialLine = this.tutorialLineRenderer[0].transform;
-        if(GameManager.instance.currentCharacter == 1)
+        if(GameManager.instance.currentCharacter != 0)
             tutorialLine = this.tutorialLineRenderer[1].transform;
         
         var spots = this.keySpawnPoints;

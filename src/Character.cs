@@ -192,8 +192,10 @@ public class Character : MonoBehaviour
         // is cleared again afterwards.
         RenderTexture.active = rt;
         sendMessageTex.ReadPixels(new Rect(0, 0, rt.width, rt.height), 0, 0);
+        sendMessageTex.Apply();
         pictureCamera.targetTexture = null;
         RenderTexture.active = null;
+        Destroy(rt);
         Destroy(pictureCamera.gameObject);
         avatar = sendMessageTex;
         return avatar;
@@ -222,9 +224,9 @@ public class Character : MonoBehaviour
             case AttributeType.Glasses:
                 if (info.glasses.attributeValue == null)
                     return;
-                // This takes the first object of the linked attribute's values. It requires
-                // linkedAttribute to be set and its values to be a List<GameObject>.
-                GameObject glasObj = ((List<GameObject>)info.glasses.linkedAttribute.values)[0];
+                // This takes the first object of the glasses' values, which must be a
+                // List<GameObject>.
+                GameObject glasObj = ((List<GameObject>)info.glasses.values)[0];
                 foreach (SkinnedMeshRenderer mesh in glasObj.GetComponentsInChildren<SkinnedMeshRenderer>())
                     foreach (Material mat in GetComponent<SkinnedMeshRenderer>().materials)
                     {
@@ -327,8 +329,8 @@ public class Character : MonoBehaviour
             // At 60 fps the hip covers about 3.8% of the remaining distance each frame.
             hip.position = Vector3.Lerp(hip.position, position, 2.3f * Time.deltaTime);
 
-            // The root follows only the hip's height; its x and z are kept.
-            transform.position = new Vector3(transform.position.x, hip.position.y, transform.position.z);
+            // The root follows the hip.
+            transform.position = hip.position;
 
             var direction = (position - transform.position).normalized;
             transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.Euler(0, Mathf.Atan2(direction.z, direction.x) * Mathf.Rad2Deg, 0), 4 * Time.deltaTime);

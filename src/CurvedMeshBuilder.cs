@@ -105,15 +105,17 @@ public class CurvedMeshBuilder : MonoBehaviour
     {
         PrepareSegments();
         // Points are matched by Vector3 ==, which in Unity only tolerates differences with a
-        // squared distance under 1e-10. The transform itself is not destroyed.
+        // squared distance under 1e-10. The segment leaves the list, but the transform itself is
+        // not destroyed.
         var position = segment.localPosition + transform.localPosition;
 
-        for (int i = 0; i < temporalSegmentsPosition.Count; i++)
+        for (int i = 0; i < segmentsPosition.Count; i++)
         {
-            if (temporalSegmentsPosition[i] == position)
+            if (segmentsPosition[i] == position)
             {
-                temporalSegmentsPosition.RemoveAt(i);
-                temporalSegmentsRotation.RemoveAt(i);
+                segmentsPosition.RemoveAt(i);
+                segmentsRotation.RemoveAt(i);
+                segments.RemoveAt(i--);
             }
         }
 
@@ -289,7 +291,8 @@ public class CurvedMeshBuilder : MonoBehaviour
 
     private void Save(List<Vector3> position, List<Quaternion> rotation)
     {
-        for (int i = 0; i < position.Count; i++)
+        // Cached points without a segment, as AddSegment leaves on an empty list, are skipped.
+        for (int i = 0; i < position.Count && i < segments.Count; i++)
         {
             segments[i].position = position[i];
             segments[i].rotation = rotation[i];
@@ -298,8 +301,9 @@ public class CurvedMeshBuilder : MonoBehaviour
 
     /// <summary>
     /// Each pair of consecutive points yields interpolateResolution points, so 3 points at
-    /// resolution 4 give 8. The nested lerps form a cubic Bezier curve over neighbours A, B, C, D,
-    /// which runs from A at v = 0 toward D at v = 1.
+    /// resolution 4 give 8. The nested lerps form a cubic Bezier curve from point i (A) at v = 0
+    /// toward point i + 1 (D) at v = 1; B and C pull it along the neighbours' chords, so the spans
+    /// join smoothly (Catmull-Rom).
     /// </summary>
     private void InterpolateSegments()
     {
@@ -310,16 +314,17 @@ public class CurvedMeshBuilder : MonoBehaviour
         {
             var dist = Vector3.Distance(segmentsPosition[i], segmentsPosition[i + 1]);
 
-            // Clamping repeats the first and last point at the ends, so for i = 0, A equals B.
-            var segmentA = segmentsPosition[ClampSegmentsIndex(i - 1)];
-            var segmentB = segmentsPosition[ClampSegmentsIndex(i)];
-            var segmentC = segmentsPosition[ClampSegmentsIndex(i + 1)];
-            var segmentD = segmentsPosition[ClampSegmentsIndex(i + 2)];
+            // Clamping repeats the first and last point at the ends, so for i = 0 the previous
+            // point is point i itself.
+            var segmentA = segmentsPosition[ClampSegmentsIndex(i)];
+            var segmentB = segmentA + (segmentsPosition[ClampSegmentsIndex(i + 1)] - segmentsPosition[ClampSegmentsIndex(i - 1)]) / 6;
+            var segmentC = segmentsPosition[ClampSegmentsIndex(i + 1)] - (segmentsPosition[ClampSegmentsIndex(i + 2)] - segmentA) / 6;
+            var segmentD = segmentsPosition[ClampSegmentsIndex(i + 1)];
 
-            var directionA = segmentsRotation[ClampSegmentsIndex(i - 1)];
+            var directionA = segmentsRotation[ClampSegmentsIndex(i)];
             var directionB = segmentsRotation[ClampSegmentsIndex(i)];
             var directionC = segmentsRotation[ClampSegmentsIndex(i + 1)];
-            var directionD = segmentsRotation[ClampSegmentsIndex(i + 2)];
+            var directionD = segmentsRotation[ClampSegmentsIndex(i + 1)];
 
             var forward = (segmentB - segmentA).normalized;
 
@@ -361,8 +366,8 @@ public class CurvedMeshBuilder : MonoBehaviour
                             v
                         );
                 // Each point is nudged 0.001 along a perpendicular. The nudge is zero whenever
-                // forward is zero, as on the first span where A equals B, because normalizing a
-                // zero vector gives zero.
+                // forward is zero, as when A equals B, because normalizing a zero vector gives
+                // zero.
                 var normalP = Vector3.Cross(forward, dist > 0 ? newSegmentDirection * Vector3.one : Vector3.zero)
                     .normalized;
                 var newPos = newSegmentPosition + normalP * 0.001f;
@@ -392,10 +397,10 @@ public class CurvedMeshBuilder : MonoBehaviour
 
             for (int j = 0; j < pipeSegmentCount; j++)
             {
-                // Rings lie in the local XY plane around Vector3.forward whatever the point's
-                // rotation; 8 segments give 45 degree steps.
+                // Rings lie around the point's forward (its rotation times Vector3.forward); 8
+                // segments give 45 degree steps.
                 var angle = 360f / pipeSegmentCount * j;
-                var spawnDirection = Quaternion.AngleAxis(angle, Vector3.forward);
+                var spawnDirection = temporalSegmentsRotation[i] * Quaternion.AngleAxis(angle, Vector3.forward);
                 var spawnPos = seg + spawnDirection * Vector3.up * pipeRadius;
 
                 vertices.Add(spawnPos);

@@ -66,12 +66,16 @@ public class Fungus : Procedure
 
     public void GenerateGroup()
     {
-        // Every tagged object under the environment item is hidden first. Only those inside groups
-        // are shown again and counted below. Each tagged object needs a MeshRenderer, or
-        // GetComponent returns null and the call throws.
+        // Every tagged object under the environment item is hidden and its colliders turned off
+        // first. Only those inside groups are shown, made tappable again and counted below. Each
+        // tagged object needs a MeshRenderer, or GetComponent returns null and the call throws.
         foreach (Transform obj in environmentSettings.environmentItem.GetComponentsInChildren<Transform>())
         {
-            if (obj.tag == "mushroom" || obj.tag == "blob") obj.GetComponent<MeshRenderer>().enabled = false;
+            if (obj.tag == "mushroom" || obj.tag == "blob")
+            {
+                obj.GetComponent<MeshRenderer>().enabled = false;
+                foreach (Collider c in obj.GetComponents<Collider>()) c.enabled = false;
+            }
         }
 
         for (int m = 0; m < groups.Count; m++)
@@ -86,6 +90,7 @@ public class Fungus : Procedure
                 {
                     remainFungus.Add(obj);
                     obj.GetComponent<MeshRenderer>().enabled = true;
+                    foreach (Collider c in obj.GetComponents<Collider>()) c.enabled = true;
                 }
             }
         }
@@ -108,10 +113,11 @@ public class Fungus : Procedure
                 RaycastHit hit;
 
                 // Only the first collider hit counts, so a tagged object behind another collider
-                // cannot be tapped.
+                // cannot be tapped. A piece already knocked off is no longer counted and is left
+                // alone.
                 if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit))
                 {
-                    if (hit.transform.tag == "mushroom" || hit.transform.tag == "blob")
+                    if ((hit.transform.tag == "mushroom" || hit.transform.tag == "blob") && remainFungus.Contains(hit.transform))
                     {
                         RemoveObject(hit.transform, hit.point, true);
                     }
@@ -151,8 +157,8 @@ public class Fungus : Procedure
     }
 
     /// <summary>
-    /// Removes one tapped object and reports progress. With fungus true the object and its children
-    /// fall and are destroyed by timers. With false only the children are hidden and uncounted.
+    /// Removes one tapped object and its children from the count and reports progress. With fungus
+    /// true they fall and are destroyed by timers. With false only the children are hidden.
     /// Progress is reported even if obj was not in the list.
     /// </summary>
     public void RemoveObject(Transform obj, Vector3 hitPoint, bool fungus)
@@ -180,8 +186,8 @@ public class Fungus : Procedure
         // Удаляем объект или обьекты
         obj.GetComponent<MeshRenderer>().enabled = false;
 
-        // Children leave remainFungus here only on the non-falling path. Falling children are
-        // handled below and stay counted.
+        // Children leave remainFungus here on the non-falling path. Falling children leave it
+        // below.
         foreach(Transform o in obj.GetComponentsInChildren<Transform>(true))
         {
             if (o != obj && fungus == false)
@@ -252,6 +258,8 @@ public class Fungus : Procedure
             {
                 if (o != obj)
                 {
+                    remainFungus.Remove(o);
+
                     o.gameObject.AddComponent<Rigidbody>();
                     o.GetComponent<Rigidbody>().AddForceAtPosition(Vector3.up * 1.5f, hitPoint, ForceMode.Impulse);
 

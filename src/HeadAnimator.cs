@@ -73,13 +73,15 @@ public class HeadAnimator : MonoBehaviour
         // Моргаем
         blinkTime += Time.deltaTime;
 
-        // Every 3 s blend shape 1 is set once and then held. Its weight is 100 − PingPong(2t,
-        // 100), so at Time.time 10 it is 100 − 20 = 80.
+        // Every 3 s the eyes blink: over 0.2 s blend shape 1 goes from 0 to 100 and back to 0.
         if (blinkTime >= 3)
         {
-            float s = Mathf.PingPong(Time.time * 2f, 100f) / 100;
+            DOVirtual.Float(1, 3, 0.2f, (t) =>
+            {
+                float s = Mathf.PingPong(t, 1f);
 
-            head.SetBlendShapeWeight(1, Mathf.Lerp(100, 0, s));
+                head.SetBlendShapeWeight(1, Mathf.Lerp(100, 0, s));
+            });
 
             blinkTime = 0;
         }
@@ -268,7 +270,7 @@ public class HeadAnimator : MonoBehaviour
 
                 Vector3 point = new Vector3(value, Input.mousePosition.y, 0);
 
-                Vector3 direction = new Vector3(0, Screen.width / 2, 0) - point;
+                Vector3 direction = new Vector3(Screen.width / 2, 0, 0) - point;
 
                 headRotation += direction.x * 2f;
                 headRotation = Mathf.Clamp(headRotation, minMaxRotation.x, minMaxRotation.y);

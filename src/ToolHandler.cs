@@ -325,7 +325,7 @@ public partial class ToolHandler : MonoBehaviour
 
                  if (isMoving && !erase)
                  {
-                     InkTexture texPaint = currentPaint.canvas.Find<InkTexture>("paintedTex");
+                     InkTexture texPaint = canvas.Find<InkTexture>("paintedTex");
 
                      // Only the centre pixel is sampled, e.g. (256, 256) on a 512×512 texture; any
                      // alpha above zero counts as painted.

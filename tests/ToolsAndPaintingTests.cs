@@ -197,6 +197,11 @@ public class ToolsAndPaintingTests
         Assert.True(ink.GetPixel(256, 256) == Color.red && tool.temporalPaintTexture == ink && paint.executed && spot.audioSource.isPlaying);
         Assert.Equal(0.7f, MasterAudio.GroupVolumes["ToolSFX"]);
         Assert.False(tool.PaintLogic(true, Vector3.forward, paint, () => checks++) || checks != 2);
+        spot.GetComponent<Collider>().enabled = true; spot.wasInit = false;
+        tool.toolPointer.position = new Vector3(0.2f, 0, 0);
+        var fresh = Live(Scene.Add<PaintCanvas>());
+        tool.PaintLogic(true, Vector3.forward, fresh, null);
+        Assert.True(fresh.executed);
     }
 
     [Fact]
@@ -321,6 +326,8 @@ public class ToolsAndPaintingTests
         Assert.Equal(canvas.keySpawnPoints.Take(2), keys.Select(k => k.GetComponent<KeyBearer>().spawnPoint));
         Near(new Vector3(-0.4f, -0.05f, -0.45f), keys[0].transform.localPosition);
         Near(new Vector3(0, 0, 360 - 70.395f), keys[0].transform.localEulerAngles);
+        game.currentCharacter = 2;
+        Assert.Same(canvas.tutorialLineRenderer[1].transform, canvas.SpawnKey().transform.parent);
     }
 
     [Fact]
@@ -352,7 +359,10 @@ public class ToolsAndPaintingTests
 
         Frames(180, () => head.MoveHead(new Vector3(20, 0, 0)));
         Assert.Equal(40f + 30f, Yaw(head.head), 1);
+        Input.mousePosition = new Vector3(Screen.width / 2, 0, 0);
         head.ResetHead();
+        EngineLoop.Run(0.5f);
+        Assert.Equal(70f, Yaw(head.head), 1);
         Frames(180, () => head.MoveHead(Vector3.zero));
         Assert.Equal(40f, Yaw(head.head), 1);
         head.minMaxRotation.x = -60;
@@ -362,8 +372,9 @@ public class ToolsAndPaintingTests
         EngineLoop.Run(4f);
         Assert.Equal(0f, head.head.GetBlendShapeWeight(1));
         head.PauseAnimation(false);
-        EngineLoop.Run(3.05f);
-        Assert.NotEqual(0f, head.head.GetBlendShapeWeight(1));
+        float shut = 0;
+        Frames(200, () => shut = Mathf.Max(shut, head.head.GetBlendShapeWeight(1)));
+        Assert.True(shut > 80 && head.head.GetBlendShapeWeight(1) == 0);
 
         head.wearHolder = Child(head, "wear").transform;
         EngineLoop.Step();
@@ -385,10 +396,12 @@ public class ToolsAndPaintingTests
         int[] t = mesh.triangles;
         Assert.Equal((7 * 4, 6 * 4 * 6), (v.Length, t.Length));
         Assert.Equal(new[] { 0, 5, 1, 0, 4, 5 }, t.Take(6));
-        Near(new Vector3(0.171875f, 0, 0), RingCentre(v, 1));
+        Near(new Vector3(0.1796875f, -0.000707f, 0.000707f), RingCentre(v, 1), 1e-5f);
+        Near(new Vector3(1, -0.000707f, 0.000707f), RingCentre(v, 4), 1e-5f);
         foreach (var s in builder.segments) s.rotation = Quaternion.Euler(0, 90, 0);
         builder.BuildMesh();
-        Near(new Vector3(0.171875f, 0, 0), RingCentre(mesh.vertices, 1));
+        Near(new Vector3(0.1796875f, 0.000707f, 0.000707f), RingCentre(mesh.vertices, 1), 1e-5f);
+        Assert.Equal(mesh.vertices[4].x, mesh.vertices[5].x, 4);
 
         builder = Live(Tube(Scene.Inactive("tube"), 4, Vector3.zero, new Vector3(3, 4, 0)));
         builder.BuildMesh();
@@ -397,7 +410,10 @@ public class ToolsAndPaintingTests
         builder.BuildMesh();
         builder.RemoveSegment(builder.segments[0]);
         builder.interpolate = false; builder.BuildMesh();
-        Assert.Equal(6 * 4, builder.GetComponent<MeshFilter>().sharedMesh.vertexCount);
+        Assert.Equal((2, 7 * 4), (builder.segments.Count, builder.GetComponent<MeshFilter>().sharedMesh.vertexCount));
+        var bare = Live(Tube(Scene.Inactive("tube"), 4));
+        bare.BuildMesh();
+        bare.AddSegment(Vector3.one, Quaternion.identity);
 
         var tube = Tube(Scene.Inactive("tube"), 2, Vector3.zero, new Vector3(1, 0, 0), new Vector3(2, 0, 0));
         tube.autoBuild = true;
@@ -477,6 +493,7 @@ public class ToolsAndPaintingTests
         Assert.True(blob.GetComponentsInChildren<End>().Single().core.GetComponentInChildren<DragRigidbody>() && waiter.GetBool("Walk"));
         EngineLoop.Run(6f);
         Assert.True(blob.destroyed && blob.endFx.transform.parent == null && waiter.GetBool("Walkback") && waiter.GetBool("Holdball"));
+        Assert.Equal(Vector3.zero, blob.transform.localScale);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -532,6 +549,9 @@ public class ToolsAndPaintingTests
             piece.AddComponent<MeshRenderer>().enabled = false;
             piece.AddComponent<SphereCollider>().radius = 0.25f;
         }
+        var sub = Child(group.transform.GetChild(0), "mushroom"); sub.tag = "mushroom"; sub.AddComponent<MeshRenderer>();
+        var stray = Child(settings.environmentItem.transform, "blob"); stray.tag = "blob"; stray.AddComponent<MeshRenderer>();
+        stray.AddComponent<SphereCollider>().transform.position = new Vector3(-3, 0, -0.5f);
         fungus.groups = new List<GameObject> { group };
         Live(fungus).StartProcedure();
         return fungus;
@@ -562,7 +582,7 @@ public class ToolsAndPaintingTests
 
         fungus.fallTime = 1;
         var pieces = fungus.groups[0].transform.Cast<Transform>().ToArray();
-        foreach (var piece in pieces)
+        foreach (var piece in pieces.Concat(pieces))
         {
             Input.mousePosition = Camera.main.WorldToScreenPoint(piece.position);
             Input.SetMouseButton(0, true); EngineLoop.Step();
@@ -594,7 +614,7 @@ public class ToolsAndPaintingTests
         info.lipsColor = new CharacterAttribute { attributeValue = 2 };
         info.eyesTexture = new CharacterAttribute { attributeValue = 0 };
         info.browsColor = new CharacterAttribute { attributeValue = 0 };
-        info.glasses = new CharacterAttribute { linkedAttribute = new CharacterAttribute { values = new List<GameObject> { frame } } };
+        info.glasses = new CharacterAttribute { values = new List<GameObject> { frame } };
         Live(customer).ChangeSkinColor();
         AssertSkin(customer.character, 2, 0);
         var age = new CharacterAttribute();
@@ -608,6 +628,7 @@ public class ToolsAndPaintingTests
         Assert.False(frame.activeSelf);
 
         var feature = Child(customer, "freckles");
+        GameManager.instance.glasses = new List<GameObject> { frame };
         customer.procedures = new List<Level.ProcedureType> { Lips, Brows };
         customer.RandomGenerate();
         info = customer.info;
@@ -617,6 +638,9 @@ public class ToolsAndPaintingTests
         Assert.False(feature.activeSelf);
         customer.procedures.Add(Level.ProcedureType.Makeup); customer.RandomGenerate();
         Assert.True(feature.activeSelf);
+        info.glasses.attributeValue = 0;
+        customer.DisableAttribute(Character.AttributeType.Glasses);
+        Assert.False(frame.activeSelf);
 
         Assert.Equal((340, 390), (customer.CreateAvatar().width, customer.avatar.height));
         var spot = new GameObject("spot").transform; spot.position = new Vector3(3, 0, 4);
@@ -639,6 +663,9 @@ public class ToolsAndPaintingTests
         Assert.True(customer.AnimationPlaying("Idle") && !customer.AnimationPlaying("Walk"));
         EngineLoop.Run(1f);
         Assert.InRange(customer.transform.position.y, 1.4f, 2.5f);
+        customer.MoveTo(new Vector3(3, customer.transform.position.y, 0));
+        EngineLoop.Run(5f);
+        Assert.InRange(customer.transform.position.x, 2.4f, 3.6f);
         customer.PlayIdle();
         Assert.Equal(-9, customer.anim.GetInteger("state"));
     }
