@@ -156,8 +156,8 @@ public class Shave : Procedure
                                                PublicValues.analogSensitivity * Time.deltaTime * Settings.gameSpeed);
             }
 
-            limiter.ClampPosition(toolHolder.transform.position, new Vector3(-100f, -100f, -100f), new Vector3(100f, 100f, 100f));
-            limiter.ClampPosition(toolHolder.transform.localPosition, new Vector3(-100f, -100f, -100f),
+            toolHolder.transform.position = limiter.ClampPosition(toolHolder.transform.position, new Vector3(-100f, -100f, -100f), new Vector3(100f, 100f, 100f));
+            toolHolder.transform.localPosition = limiter.ClampPosition(toolHolder.transform.localPosition, new Vector3(-100f, -100f, -100f),
                 new Vector3(100f, 100f, 100f));
             // Local z is forced back to 0 after every step so the tool stays on the holder's
             // parent plane and moves only in x and y.
@@ -318,7 +318,7 @@ public class Shave : Procedure
 
         DOVirtual.DelayedCall(1f, delegate ()
         {
-            hairPrefab.gameObject.transform.DOScale(new Vector3(0.001f, 0.001f, 0.001f), 0.5f);
+            hairGroups?.ForEach(hairGroup => hairGroup.transform.DOScale(new Vector3(0.001f, 0.001f, 0.001f), 0.5f));
 
             currentTool.DisableMinigameMode();
 

@@ -72,14 +72,14 @@ public class ShaveBeard : Shave
     public override void StartShaveProcedure()
     {
         // Each active beard becomes currentHair in turn, so the last one wins. Every beard gets a
-        // 10 s LoopCall that, while it is still active, hides it and restarts with the remaining
-        // active beards.
-        beards.Where(x => x.activeInHierarchy).ToList().ForEach(x => { currentHair = x.transform; this.LoopCall(10, delegate ()
+        // 10 s LateCall that, while it is still active, hides it and restarts with the remaining
+        // active beards, if any are left.
+        beards.Where(x => x.activeInHierarchy).ToList().ForEach(x => { currentHair = x.transform; this.LateCall(10, delegate ()
        {
            if(x.activeInHierarchy)
            {
                x.SetActive(false);
-               StartShaveProcedure();
+               if (beards.Any(b => b.activeInHierarchy)) StartShaveProcedure();
            }
 
        }); });

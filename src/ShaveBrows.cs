@@ -56,12 +56,12 @@ public class ShaveBrows : Shave
     }
     public override void StartShaveProcedure()
     {
-        beards.Where(x => x.activeInHierarchy).ToList().ForEach(x => { currentHair = x.transform; this.LoopCall(10, delegate ()
+        beards.Where(x => x.activeInHierarchy).ToList().ForEach(x => { currentHair = x.transform; this.LateCall(10, delegate ()
        {
            if(x.activeInHierarchy)
            {
                x.SetActive(false);
-               StartShaveProcedure();
+               if (beards.Any(b => b.activeInHierarchy)) StartShaveProcedure();
            }
        }); });
         hairGenerated = true;
@@ -151,10 +151,10 @@ public class ShaveBrows : Shave
                 // Every callback fires after the same 0.2 s, so all reveals land in one frame.
                 this.LateCall(0.2f, delegate ()
                 {
-                    points = points.Where(x => x.gameObject.activeInHierarchy).ToList();
-                    if (points.Count > 0)
+                    var hidden = points.Where(x => !x.gameObject.activeInHierarchy).ToList();
+                    if (hidden.Count > 0)
                     {
-                        Transform point = points[UnityEngine.Random.Range(0, points.Count)];
+                        Transform point = hidden[UnityEngine.Random.Range(0, hidden.Count)];
                         point.gameObject.SetActive(true);
                     }
                 });

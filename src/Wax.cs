@@ -160,6 +160,9 @@ public class Wax : Procedure
             });
         }
 
+        // The spray tool is destroyed at the end of the win sequence; nothing is left to follow.
+        if (sprayTool == null) return;
+
         // The spray tool's local x divided by the wax bounds' half width goes through Map01, and
         // that result subtracted from 1 is smoothed with a 0.008 s smooth time. tapticDelay holds
         // the SmoothDamp velocity. This runs even when off, so wax must be assigned here.

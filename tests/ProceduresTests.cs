@@ -225,7 +225,7 @@ public class ProceduresTests : System.IDisposable
         shave.ResetProcedure();
         EngineLoop.Run(0.6f);
         Assert.All(hairs, h => Assert.True(h == null));
-        Assert.Equal(3, shave.hairGroups.Count(g => g != null));
+        Assert.Equal((3, Vector3.one), (shave.hairGroups.Count(g => g != null), shave.hairGroups[0].transform.localScale));
     }
 
     static T MakeShaver<T>(params float[] heights) where T : Shave
@@ -301,6 +301,8 @@ public class ProceduresTests : System.IDisposable
         stick.OnEndDrag(null);
         EngineLoop.Step();
         Assert.False(Shown(shave.currentBall));
+        EngineLoop.Run(11.5f);
+        Assert.False(Shown(shave.currentHair));
     }
 
     [Fact]
