@@ -62,8 +62,11 @@ public class Follow : MonoBehaviour
     /// </summary>
     public void ForceUpdate()
     {
-        FollowPosition();
-        FollowRotation();
+        if (target)
+        {
+            FollowPosition();
+            FollowRotation();
+        }
     }
 
     public void FollowPosition()
@@ -106,13 +109,13 @@ public class Follow : MonoBehaviour
         }
         else if (rotationMode == RotationMode.manualMode)
         {
-            // Each axis is smoothed on its own, taking the shorter way around 360 degrees, and
-            // eulerOffset is added afterwards.
-            float eulerX = Mathf.SmoothDampAngle(transform.eulerAngles.x, target.eulerAngles.x, ref refEulerX,
+            // Each axis is smoothed on its own, taking the shorter way around 360 degrees, from the
+            // rotation without eulerOffset, and eulerOffset is added afterwards.
+            float eulerX = Mathf.SmoothDampAngle(transform.eulerAngles.x - eulerOffset.x, target.eulerAngles.x, ref refEulerX,
                 rotationSmoothDamp);
-            float eulerY = Mathf.SmoothDampAngle(transform.eulerAngles.y, target.eulerAngles.y, ref refEulerY,
+            float eulerY = Mathf.SmoothDampAngle(transform.eulerAngles.y - eulerOffset.y, target.eulerAngles.y, ref refEulerY,
                 rotationSmoothDamp);
-            float eulerZ = Mathf.SmoothDampAngle(transform.eulerAngles.z, target.eulerAngles.z, ref refEulerZ,
+            float eulerZ = Mathf.SmoothDampAngle(transform.eulerAngles.z - eulerOffset.z, target.eulerAngles.z, ref refEulerZ,
                 rotationSmoothDamp);
             transform.eulerAngles = new Vector3(eulerX, eulerY, eulerZ) + eulerOffset;
         }

@@ -54,8 +54,8 @@ public class SpritePlayer : MonoBehaviour
                 yield return new WaitForSeconds(1f / (float)this.fps);
                 this.render.sprite = this.sprites[i];
             }
-            // A non-looping stream stays on the last sprite.
-            if (!this.loop)
+            // A non-looping stream stays on the last sprite; one with no sprites ends.
+            if (!this.loop || this.sprites.Length == 0)
             {
                 break;
             }

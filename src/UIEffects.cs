@@ -135,12 +135,13 @@ public class UIEffects : MonoBehaviour
             yield return new WaitForSeconds(Time.deltaTime / 2);
 
             // The loop runs on elapsed time, but the value changes only while counter ≥ 0. The
-            // tick where counter reaches zero snaps to the exact target.
+            // tick where counter reaches zero, or where the time runs out first below 60 fps,
+            // snaps to the exact target.
             counter--;
 
             if (counter >= 0f)
             {
-                if (counter == 0)
+                if (counter == 0 || time <= 0)
                     number = to;
                 else
                     number += from > to ? (int)Mathf.Floor(step) : (int)Mathf.Ceil(step);

@@ -73,8 +73,8 @@ public class UIRateUs : UIScreen
 
     public override void Hide()
     {
-        PlayerMovement.instance.progress.level = UISave.instance.progress.profile.lastRateUsLevel + 4;
-        UISave.instance.progress.profile.lastRateUsLevel = PlayerMovement.instance.progress.level;
+        int level = PlayerMovement.instance.progress.level;
+        UISave.instance.progress.profile.lastRateUsLevel = level;
 
         AddAttempts();
         

@@ -45,13 +45,14 @@ public class UIScrollSwipe : MonoBehaviour, IDragHandler, IEndDragHandler, IBegi
             
             if (swipe == 0 && currentPage != i)
             {
-                // swipe packs the page index in its ones digit and direction as ±10. For example,
-                // page 2 with positive delta gives 12, and Abs % 10 recovers 2.
+                // swipe packs the page index in its ones digit and the direction in its sign. For
+                // example, page 2 gives 12 with positive delta and -12 with negative, and Abs % 10
+                // recovers 2.
                 if (pagePosition + distance  > transform.localPosition.x + delta && pagePosition - distance < transform.localPosition.x + delta)
-                    swipe = i + 10*(int)Mathf.Sign(delta);
+                    swipe = (i + 10) * (int)Mathf.Sign(delta);
                 else if (pagePosition + distance < transform.localPosition.x + delta && pagePosition - distance > transform.localPosition.x + delta)
                 {
-                    swipe = i + 10 * (int)Mathf.Sign(delta);
+                    swipe = (i + 10) * (int)Mathf.Sign(delta);
                     indexCounter++;
                     // More than one match in this branch cancels the swipe.
                     if (indexCounter > 1)

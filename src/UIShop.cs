@@ -238,7 +238,7 @@ public class UIShop : MonoBehaviour
                 SwipePage(5);
             }
         }
-        else if (Input.mousePosition.x + xIndex > xTemp) 
+        else if (Input.mousePosition.x - xIndex > xTemp) 
         {
             if (currentPage > 0) 
             {
@@ -726,6 +726,9 @@ public class UIShop : MonoBehaviour
         // waits exactly that long before swapping in the new active tab.
         enabledTabs[currentCategory].GetComponent<CanvasGroup>().DOFade(0, 0.5f);
         enabledTabs[currentCategory].transform.DOScale(0.9f, 0.5f);
+        disabledTabs[currentCategory].SetActive(true);
+        disabledTabs[currentCategory].GetComponent<CanvasGroup>().DOFade(1, 0.5f);
+        disabledTabs[currentCategory].transform.DOScale(1, 0.5f);
         currentCategory = newIndex;
         currentPage = 0;
 
@@ -764,13 +767,13 @@ public class UIShop : MonoBehaviour
     }
 
     /// <summary>
-    /// Index of the selected item counted across all pages up to the current one. The selected item
-    /// is looked up only on the current page.
+    /// Index of the selected item counted across all pages up to the one that holds it.
     /// </summary>
     private int GetGlobalIndexInt() 
     { 
-        int result = categories[currentCategory].pages[currentPage].items.IndexOf(selectedItemObject);
-        for (int i = 0; i < currentPage; i++) 
+        int page = System.Array.FindIndex(categories[currentCategory].pages, p => p.items.Contains(selectedItemObject));
+        int result = categories[currentCategory].pages[page].items.IndexOf(selectedItemObject);
+        for (int i = 0; i < page; i++) 
         { 
             result += categories[currentCategory].pages[i].items.Count;
         }

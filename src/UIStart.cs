@@ -31,15 +31,14 @@ public class UIStart : UIScreen
 
     public void HideNoAdsButton()
     {
-        // Neither method changes alpha, so whether the button is toggled depends on the alpha the
-        // canvas already has.
+        // Neither method changes alpha: a canvas faded out to 0 is left as it is by both.
         if (noAdsbuttonCanvas == null || noAdsbuttonCanvas.alpha == 0f) return;
 
         noAdsbuttonCanvas.gameObject.SetActive(false);
     }
     public void ShowNoAdsButton()
     {
-        if (noAdsbuttonCanvas == null || noAdsbuttonCanvas.alpha > 0f) return;
+        if (noAdsbuttonCanvas == null || noAdsbuttonCanvas.alpha == 0f) return;
         noAdsbuttonCanvas.gameObject.SetActive(true);
     }
 

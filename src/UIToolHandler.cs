@@ -137,7 +137,7 @@ public class UIToolHandler : MonoBehaviour, IPointerClickHandler
         selectIcon.gameObject.SetActive(toolInfo.currentTool > -1);
         // The label keeps its previous text when GM or its metric is missing.
         if ( GM.Current != null && GM.Current.metric != null )
-            unlockDayText.text = "DAY " + GM.Current.metric.daysLeft;
+            unlockDayText.text = "DAY " + toolInfo.unlockDay;
     }
 
     public void OnPointerClick(PointerEventData eventData)

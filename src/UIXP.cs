@@ -79,6 +79,7 @@ public partial class UIXP : MonoBehaviour
         }
 
         slider.value += AddXP;
+        rankXPText.text = ((int)slider.value).ToString() + "/" + ((int)maxRankXP).ToString();
         // Stores the rank reached as xpBoost.
         UISave.instance.progress.xpBoost = currentRank;
     }

@@ -199,7 +199,7 @@ public class AudioAndMediaTests : System.IDisposable
         cam.gameObject.tag = "MainCamera";
         cam.transform.position = new Vector3(3f, 0f, -4f);
         cam.gameObject.SetActive(true);
-        var player = MakeSpritePlayer(false, new Sprite[0]);
+        var player = MakeSpritePlayer(true, new Sprite[0]);
         player.lookAtCamera = true;
         player.transform.position = new Vector3(0f, 0f, 0f);
 

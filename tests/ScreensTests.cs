@@ -133,7 +133,7 @@ public class ScreensTests
 
         start.HideNoAdsButton();
         start.ShowNoAdsButton();
-        Assert.False(noAds.activeSelf);
+        Assert.True(noAds.activeSelf);
         start.noAdsbuttonCanvas.alpha = 0;
         start.ShowNoAdsButton();
         start.HideNoAdsButton();
@@ -163,7 +163,7 @@ public class ScreensTests
     [Fact]
     public void RateUsStarsRatingHideAndTheCooldownFromTheAttempts()
     {
-        Live(Scene.Add<UISave>("save")).progress.profile.lastRateUsLevel = 6;
+        Live(Scene.Add<UISave>("save")).progress.profile.lastRateUsLevel = 3;
         Live(Scene.Add<PlayerMovement>("player")).progress.level = 10;
         var rate = Scene.Add<UIRateUs>("rate us");
         rate.RateUsLink = "https://store.example/app";
@@ -210,7 +210,7 @@ public class ScreensTests
         xp.SetXP(50, 0);
         EngineLoop.Run(0.6f);
 
-        Assert.Equal(("4", "5", 4), (xp.currentLevelText.text, xp.nextLevelText.text, UISave.instance.progress.xpBoost));
+        Assert.Equal(("4", "5", 4, "30/100"), (xp.currentLevelText.text, xp.nextLevelText.text, UISave.instance.progress.xpBoost, xp.rankXPText.text));
         Assert.Equal(30f, xp.slider.value, 3);
     }
 
@@ -330,6 +330,10 @@ public class ScreensTests
         Assert.Equal((3, "100 coins", "7"), (Coins(), up.text, down.text));
         EngineLoop.Run(0.4f);
         Assert.Equal(0, Coins());
+        Time.timeScale = 2;
+        effects.TextCounter(up, 0, 60);
+        EngineLoop.Run(0.6f);
+        Assert.Equal("60", up.text);
     }
 
     [Fact]
@@ -464,6 +468,9 @@ public class ScreensTests
         Assert.Equal(new[] { false, true, false }, Dots(swipe));
         Drag(2, -15, -20);
         Assert.Equal(2, swipe.currentPage);
+        swipe = Swipe(10, 0);
+        Drag(8, -20, -15);
+        Assert.Equal(9, swipe.currentPage);
     }
 
     static string Look(UIProgress.ProgressPoint p) => p.progressPoint.gameObject.activeSelf ? (p.progressPoint.sprite?.name ?? "-") + p.progressPoint.color.a.ToString("0.##") : "hidden";
@@ -597,7 +604,7 @@ public class ScreensTests
         var local = Follower(target, Follow.PositionMode.localMode, Follow.RotationMode.None, parent);
         var inherit = Follower(target, Follow.PositionMode.None, Follow.RotationMode.inheritMode);
         var manual = Follower(target, Follow.PositionMode.None, Follow.RotationMode.manualMode);
-        manual.rotationSmoothDamp = 0.1f;
+        (manual.rotationSmoothDamp, manual.eulerOffset) = (0.1f, new Vector3(0, 10, 0));
         var look = Follower(target, Follow.PositionMode.None, Follow.RotationMode.lookAtMode);
 
         EngineLoop.Run(0.05f);
@@ -607,7 +614,7 @@ public class ScreensTests
 
         Near(new Vector3(10, 1, 0), world.transform.position);
         Near(new Vector3(5, 1, -2.5f), local.transform.localPosition);
-        Assert.True(Quaternion.Angle(inherit.transform.rotation, target.rotation) < 0.5f && Quaternion.Angle(manual.transform.rotation, target.rotation) < 0.5f);
+        Assert.True(Quaternion.Angle(inherit.transform.rotation, target.rotation) < 0.5f && Quaternion.Angle(manual.transform.rotation, Quaternion.Euler(0, 100, 0)) < 0.5f);
         Assert.True(Vector3.Angle(look.transform.forward, new Vector3(10, -15, 0)) < 0.5f);
 
         world.ChangeOffset(3);

@@ -179,6 +179,9 @@ public class ShopTests : IDisposable
         shop.OnFingerRelease();
         EngineLoop.Run(0.6f);
         Assert.Equal(-1150f, PageX(shop), 3);
+        shop.OnFingerStartDrag();
+        shop.OnFingerRelease();
+        Assert.Equal(1, shop.currentPage);
 
         shop.OnFingerStartDrag();
         Input.mousePosition = new Vector3(700, 0);
@@ -226,6 +229,7 @@ public class ShopTests : IDisposable
     {
         var shop = Shop();
         Choose(shop, 1, 1);
+        shop.SwipePage(0);
         shop.ChangeSkin(true);
         var first = Slot(shop, 1, 1).preview;
 
@@ -302,6 +306,7 @@ public class ShopTests : IDisposable
         shop.ChangeCategory(1);
         EngineLoop.Run(1.1f);
         Assert.Equal(0f, PageX(shop), 3);
+        Assert.True(shop.disabledTabs[0].activeSelf && shop.disabledTabs[0].GetComponent<CanvasGroup>().alpha == 1);
     }
 
     [Fact]
@@ -520,7 +525,6 @@ public class ShopTests : IDisposable
     public void TilesFillRefreshHideFlashTheDayAndOpenFromTheUnlockDay()
     {
         var gm = Scene.Add<GM>("gm");
-        gm.metric.daysLeft = 4;
         gm.gameObject.SetActive(true);
         var upgrades = Scene.Add<UpgradeSystem>();
         Tools(2, 3);
@@ -531,7 +535,7 @@ public class ShopTests : IDisposable
         upgrades.gameObject.SetActive(true);
         (other.markerIcon, tile.markerIcon) = (UI<Image>(other.transform), UI<Image>(tile.transform));
         tile.markerIcon.gameObject.SetActive(false);
-        (tools.allTools[1].unlocked, tools.allTools[1].currentTool) = (true, -1);
+        (tools.allTools[1].unlocked, tools.allTools[1].currentTool, tools.allTools[1].unlockDay) = (true, -1, 4);
         other.RefreshUI();
         tile.RefreshUI();
         Assert.Equal((false, true, false, false, "DAY 4"), (other.markerIcon.gameObject.activeSelf, tile.markerIcon.gameObject.activeSelf, tile.procedureLocked.enabled, tile.selectIcon.gameObject.activeSelf, tile.unlockDayText.text));
@@ -561,9 +565,8 @@ public class ShopTests : IDisposable
         other.OpenProcedure();
         Assert.Null(arcade.selectedTool);
         PlayerPrefs.SetInt("Day", 2);
-        gm.metric.daysLeft = 7;
         other.OpenProcedure();
-        Assert.Equal((tools.allTools[0], tools.allTools[0], "DAY 7"), (arcade.selectedTool, construction.selectedTool, panelTile.unlockDayText.text));
+        Assert.Equal((tools.allTools[0], tools.allTools[0], "DAY 2"), (arcade.selectedTool, construction.selectedTool, panelTile.unlockDayText.text));
     }
 
     [Fact]
