@@ -49,7 +49,7 @@ public class UIManager : MonoBehaviour
     public static float currentTime;
 
     private int tempCoinsCount = -1;
-    private int tempRubyCount;
+    private int tempRubyCount = -1;
 
     public void Awake()
     {

@@ -56,6 +56,7 @@ public class UIProgress : MonoBehaviour
         for (int i = 0; i < points.Count; i++)
         {
             var point = points[i];
+            point.progressPoint.gameObject.SetActive(true);
 
             // Points with index above totalPoints are hidden. The point at index totalPoints
             // itself stays visible, so 5 total keeps points 0..5.

@@ -31,6 +31,12 @@ public class UIShopSlot : MonoBehaviour, IPointerDownHandler, ISkin
         InitalizeSlot(item);
     }
 
+    // The delayed highlight must not run on a destroyed slot.
+    void OnDestroy()
+    {
+        exitShopTween.Kill();
+    }
+
     public void InitalizeSlot(UIShopItem fill)
     {
         item = fill;
