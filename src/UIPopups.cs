@@ -193,22 +193,22 @@ public class UIPopups : MonoBehaviour
             }
         }
         UIManager.instance.tutorial.ChangeText(UITutorialType.TransitionHitTarget);
-        foreach (PlayerPart playerPart2 in LevelManager.instance.playerController.meshController.currentPlayerParts)
+        foreach (PlayerPart playerPart in LevelManager.instance.playerController.meshController.currentPlayerParts)
         {
-            playerPart2.transform.DOKill();
-            playerPart2.transform.DOMove(new Vector3(0f, 2f, 18f), 0.5f).OnComplete(delegate
+            playerPart.transform.DOKill();
+            playerPart.transform.DOMove(new Vector3(0f, 2f, 18f), 0.5f).OnComplete(delegate
             {
-                if (playerPart2.transform.localPosition.z < 0)
+                if (playerPart.transform.localPosition.z < 0)
                 {
-                    playerPart2.transform.localPosition = new Vector3(0, 2f, 0);
+                    playerPart.transform.localPosition = new Vector3(0, 2f, 0);
                 }
                 else
                 {
-                    playerPart2.transform.localPosition = new Vector3(0, 2f, 18f);
+                    playerPart.transform.localPosition = new Vector3(0, 2f, 18f);
                 }
-                playerPart2.ChangeMode(PartMode.Levitate);
+                playerPart.ChangeMode(PartMode.Levitate);
             });
-            playerPart2.MoveParts().Jump(new Vector3(Random.Range(10f, 11f), Random.Range(0.5f, 2f) + playerPart2.transform.localPosition.y, -45), 10 + (playerPart2.transform.localPosition.z / 3), 1, 1f);
+            playerPart.MoveParts().Jump(new Vector3(Random.Range(10f, 11f), Random.Range(0.5f, 2f) + playerPart.transform.localPosition.y, -45), 10 + (playerPart.transform.localPosition.z / 3), 1, 1f);
         }
         // This needs at least one current player part.
         Transform playerT =LevelManager.instance.playerController.meshController.currentPlayerParts[0].transform;
@@ -229,21 +229,21 @@ public class UIPopups : MonoBehaviour
                 // The landing point is 1.2 units ahead per unit of Lenght. For example, a Lenght
                 // of 5 lands the parts 6 units in front.
                 Vector3 vector = LevelManager.instance.playerController.transform.position + (forward * 1.2f * LevelManager.instance.playerController.playerLenght.Lenght);
-                foreach (PlayerPart playerPart4 in spawnedParts)
+                foreach (PlayerPart playerPart in spawnedParts)
                 {
-                    playerPart4.ChangeMode(PartMode.Fall);
+                    playerPart.ChangeMode(PartMode.Fall);
                 }
 
-                foreach (PlayerPart playerPart5 in spawnedParts)
+                foreach (PlayerPart playerPart in spawnedParts)
                 {
-                    playerPart5.MoveParts().Jump(vector + new Vector3(Random.Range(-0.1f, 0.1f), 0f, Random.Range(-0.1f, 0.1f)), Random.Range(1.5f, 2f), 1, 0.75f);
-                    playerPart5.transform.DOScale(new Vector3(2.1f, 2.1f, 2.1f), 0.7f);
+                    playerPart.MoveParts().Jump(vector + new Vector3(Random.Range(-0.1f, 0.1f), 0f, Random.Range(-0.1f, 0.1f)), Random.Range(1.5f, 2f), 1, 0.75f);
+                    playerPart.transform.DOScale(new Vector3(2.1f, 2.1f, 2.1f), 0.7f);
 
                     // Parts at indices star and above die. With star 3, indices 0 to 2 survive.
-                    if (spawnedParts.IndexOf(playerPart5) > star - 1)
+                    if (spawnedParts.IndexOf(playerPart) > star - 1)
                     {
-                        playerPart5.GetComponent<Health>().Die();
-                        playerPart5.transform.DOScale(new Vector3(2.1f, 2.1f, 2.1f), 0.35f);
+                        playerPart.GetComponent<Health>().Die();
+                        playerPart.transform.DOScale(new Vector3(2.1f, 2.1f, 2.1f), 0.35f);
                     }
                 }
             });
