@@ -228,7 +228,7 @@ public class UIPopups : MonoBehaviour
                 Vector3 forward = LevelManager.instance.playerController.transform.forward;
                 // The landing point is 1.2 units ahead per unit of Lenght. For example, a Lenght
                 // of 5 lands the parts 6 units in front.
-                Vector3 vector = LevelManager.instance.playerController.transform.position + (forward * 1.2f * LevelManager.instance.playerController.playerLenght.Lenght);
+                Vector3 landingPoint = LevelManager.instance.playerController.transform.position + (forward * 1.2f * LevelManager.instance.playerController.playerLenght.Lenght);
                 foreach (PlayerPart playerPart in spawnedParts)
                 {
                     playerPart.ChangeMode(PartMode.Fall);
@@ -236,7 +236,7 @@ public class UIPopups : MonoBehaviour
 
                 foreach (PlayerPart playerPart in spawnedParts)
                 {
-                    playerPart.MoveParts().Jump(vector + new Vector3(Random.Range(-0.1f, 0.1f), 0f, Random.Range(-0.1f, 0.1f)), Random.Range(1.5f, 2f), 1, 0.75f);
+                    playerPart.MoveParts().Jump(landingPoint + new Vector3(Random.Range(-0.1f, 0.1f), 0f, Random.Range(-0.1f, 0.1f)), Random.Range(1.5f, 2f), 1, 0.75f);
                     playerPart.transform.DOScale(new Vector3(2.1f, 2.1f, 2.1f), 0.7f);
 
                     // Parts at indices star and above die. With star 3, indices 0 to 2 survive.
@@ -296,10 +296,10 @@ public class UIPopups : MonoBehaviour
     /// </summary>
     public void CoinPickup(int coins)
     {
-        RectTransform rectTransform = EffectsManager.instance.GetCoinsIcon(true);
+        RectTransform coinsIcon = EffectsManager.instance.GetCoinsIcon(true);
 
         this.coinsPickup.DOFade(1, 0.5f);
-        this.coinsPickup.transform.DOMove(rectTransform.position, 0.5f).SetDelay(0.5f).OnComplete(delegate
+        this.coinsPickup.transform.DOMove(coinsIcon.position, 0.5f).SetDelay(0.5f).OnComplete(delegate
         {
             this.coinsPickup.transform.localPosition = new Vector3(0f, -55f);
             this.coinsPickup.alpha = 0f;
@@ -318,10 +318,10 @@ public class UIPopups : MonoBehaviour
     {
         if (LevelManager.currentKillOnRun >= 2)
         {
-            RectTransform rectTransform = EffectsManager.instance.rubyIcon;
+            RectTransform rubyIcon = EffectsManager.instance.rubyIcon;
             int count = 1;
             this.keysGroup.DOFade(1, 0.5f);
-            this.keysGroup.transform.DOMove(rectTransform.position, 0.5f).SetDelay(0.5f).OnComplete(delegate
+            this.keysGroup.transform.DOMove(rubyIcon.position, 0.5f).SetDelay(0.5f).OnComplete(delegate
             {
                 this.keysGroup.transform.localPosition = new Vector3(0f, -55f);
                 this.keysGroup.alpha = 0f;
