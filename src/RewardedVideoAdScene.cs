@@ -83,11 +83,7 @@ public class RewardedVideoAdScene : BaseScene
 	void OnDestroy()
 	{
 		#if UNITY_ANDROID
-		RewardedVideoAd ad2 = this.rewardedVideoAd;
-		if (ad2 != null)
-		{
-			ad2.Dispose();
-		}
+		this.rewardedVideoAd?.Dispose();
 		#endif
 	}
 
