@@ -162,7 +162,7 @@ public class UIChestRoom : MonoBehaviour
 
         var chest = SaveManager.Instance.AskActiveChest(bestTreasure.GetID());
         collectedKeys = chest.keys;
-        bestTreasureIcon.sprite = (Sprite)bestTreasure.GetSkinIcon();
+        bestTreasureIcon.sprite = bestTreasure.GetSkinIcon();
 
         // Every key icon goes back to white, then the first chest.keys icons darken. A keys value
         // above keysIcons.Count would index past the list.
@@ -202,7 +202,7 @@ public class UIChestRoom : MonoBehaviour
         eventReward.eventType = EventFactory.PlayerAddItem;
         Reward reward = new Reward();
         reward.factoryType = RewardFactory.Gold;
-        reward.amount = (int)chest.chestTreasure.count; 
+        reward.amount = chest.chestTreasure.count; 
         eventReward.rewards.Add(reward);
         EventFactory.Instance.FireEvent(EventCategory.Game, eventReward);
 
@@ -266,11 +266,11 @@ public class UIChestRoom : MonoBehaviour
         }
 
         // Only treasures named "Keys" add to collectedKeys, using their count.
-        collectedKeys += chest.chestTreasure.treasureName == "Keys" ? (int)chest.chestTreasure.count : 0;
+        collectedKeys += chest.chestTreasure.treasureName == "Keys" ? chest.chestTreasure.count : 0;
 
         // Blocks further chest taps until ClosePopup's sequence completes.
         this.ready = false;
-        var collectTreasureTask = SafetyPlayfab.Instance.CollectTreasure((int)chest.chestTreasure.count, chest.chestTreasure.treasureName == "Keys");
+        var collectTreasureTask = SafetyPlayfab.Instance.CollectTreasure(chest.chestTreasure.count, chest.chestTreasure.treasureName == "Keys");
     }
 
     /// <summary>
