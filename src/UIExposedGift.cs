@@ -27,8 +27,6 @@ public class UIExposedGift : UIGift
 
     public override bool IsAvailable()
     {
-        bool available;
-        available = default(bool);
-        return available;
+        return false;
     }
 }

@@ -41,9 +41,7 @@ public class UIGift : MonoBehaviour
 
     public virtual bool IsAvailable()
     {
-        bool available;
-        available = default(bool);
-        return available;
+        return false;
     }
 
     public virtual string GetScreenName()

@@ -21,9 +21,7 @@ public class UIKeys : UIScreen
 
     public bool RequestKey(int level)
     {
-        bool granted;
-        granted = default(bool);
-        return granted;
+        return false;
     }
 
     public void UpdateKeys(bool sfx = false)
