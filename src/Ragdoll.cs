@@ -25,7 +25,7 @@ public class Ragdoll : MonoBehaviour
         Rigidbody[] child = ragdoll.GetComponentsInChildren<Rigidbody>();
         Rigidbody[] childRigidbodies;
         Vector3 vector;
-        if (!(!epic))
+        if (epic)
         {
             Collider componentInChildren = ragdoll.GetComponentInChildren<Collider>();
             childRigidbodies = componentInChildren.GetComponentsInChildren<Rigidbody>();
