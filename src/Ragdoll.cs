@@ -22,41 +22,41 @@ public class Ragdoll : MonoBehaviour
     /// </summary>
     public void EpicRagdoll(Player player, bool epic, Vector3? additionalForce)
     {
-        Rigidbody[] child = ragdoll.GetComponentsInChildren<Rigidbody>();
+        Rigidbody[] ragdollRigidbodies = ragdoll.GetComponentsInChildren<Rigidbody>();
         Rigidbody[] childRigidbodies;
-        Vector3 vector;
+        Vector3 push;
         if (epic)
         {
-            Collider componentInChildren = ragdoll.GetComponentInChildren<Collider>();
-            childRigidbodies = componentInChildren.GetComponentsInChildren<Rigidbody>();
+            Collider firstCollider = ragdoll.GetComponentInChildren<Collider>();
+            childRigidbodies = firstCollider.GetComponentsInChildren<Rigidbody>();
             // When falling, the fall is reversed and scaled. A velocity of (0, -10, 4) gives (0,
             // 15, -6).
             if (player.rg.linearVelocity.y < 0f)
             {
-                vector = player.rg.linearVelocity * -1.5f;
+                push = player.rg.linearVelocity * -1.5f;
             }
             else
             {
-                vector = -player.moveDirection * 70f + transform.up * 375f;
+                push = -player.moveDirection * 70f + transform.up * 375f;
                 // additionalForce is added only on this non-falling path and is ignored when the
                 // player is falling.
                 if (additionalForce != null)
                 {
-                    vector = vector + additionalForce.Value;
+                    push = push + additionalForce.Value;
                 }
             }
         }
         else
         {
-            childRigidbodies = child;
-            vector = -player.rg.linearVelocity * 0.25f;
+            childRigidbodies = ragdollRigidbodies;
+            push = -player.rg.linearVelocity * 0.25f;
             // The player is hidden only on the non-epic path.
             player.gameObject.SetActive(false);
         }
         childRigidbodies.ToList<Rigidbody>().ForEach(delegate (Rigidbody x)
         {
             // VelocityChange ignores mass, so light and heavy limbs gain the same speed.
-            x.AddForce(vector, ForceMode.VelocityChange);
+            x.AddForce(push, ForceMode.VelocityChange);
         });
     }
 
