@@ -174,7 +174,7 @@ public class Character : MonoBehaviour
     /// <summary>
     /// Makes image of player in 2D using picture function of camera
     /// </summary>
-    public Texture2D CreateAvatar(Vector3 cameraPosition, Quaternion cameraRotation, int height, int width, float fov = 50)
+    public Texture2D CreateAvatar(Vector3 cameraPosition, Quaternion cameraRotation, int width, int height, float fov = 50)
     {
         var pictureCamera = new GameObject("picture cam").AddComponent<Camera>();
         pictureCamera.transform.parent = transform.parent;
@@ -184,9 +184,9 @@ public class Character : MonoBehaviour
         // Only depth is cleared, so the color buffer is not wiped before rendering.
         pictureCamera.clearFlags = CameraClearFlags.Depth;
 
-        RenderTexture rt = new RenderTexture(height, width, 24);
+        RenderTexture rt = new RenderTexture(width, height, 24);
         pictureCamera.targetTexture = rt;
-        Texture2D sendMessageTex = new Texture2D(height, width, TextureFormat.ARGB32, false);
+        Texture2D sendMessageTex = new Texture2D(width, height, TextureFormat.ARGB32, false);
         pictureCamera.Render();
         // ReadPixels copies from RenderTexture.active, so rt has to be active before the read. It
         // is cleared again afterwards.
@@ -264,8 +264,8 @@ public class Character : MonoBehaviour
     {
         // The integer part of normalizedTime counts loops, so % 1 gives progress in the current
         // loop. A value of 2.97 gives 0.97, which passes the default 0.95.
-        float num = anim.GetCurrentAnimatorStateInfo(0).normalizedTime;
-        return anim.GetCurrentAnimatorStateInfo(0).IsTag(tag) && num % 1f >= goTime;
+        float normalizedTime = anim.GetCurrentAnimatorStateInfo(0).normalizedTime;
+        return anim.GetCurrentAnimatorStateInfo(0).IsTag(tag) && normalizedTime % 1f >= goTime;
     }
 
     public void PlayIdle()
