@@ -96,9 +96,9 @@ public class Character : MonoBehaviour
 
         // Each helper copies procedures without one type at the moment it is called. Later changes
         // to procedures do not reach the attributes.
-        List<Level.ProcedureType> rem() => (from x in procedures where x != Level.ProcedureType.Lips select (Level.ProcedureType)x).ToList();
-        List<Level.ProcedureType> remEyebrows() => (from x in procedures where x != Level.ProcedureType.Brows select (Level.ProcedureType)x).ToList();
-        List<Level.ProcedureType> remGlasses() => (from x in procedures where x != Level.ProcedureType.Glasses select (Level.ProcedureType)x).ToList();
+        List<Level.ProcedureType> rem() => (from x in procedures where x != Level.ProcedureType.Lips select x).ToList();
+        List<Level.ProcedureType> remEyebrows() => (from x in procedures where x != Level.ProcedureType.Brows select x).ToList();
+        List<Level.ProcedureType> remGlasses() => (from x in procedures where x != Level.ProcedureType.Glasses select x).ToList();
 
         //Generate colors
         info.hairColor = new CharacterAttribute

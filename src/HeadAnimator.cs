@@ -336,7 +336,7 @@ public class HeadAnimator : MonoBehaviour
             {
                 list[i].transform.parent = null;
 
-                SkinnedMeshRenderer skin = (list[i] as SkinnedMeshRenderer);
+                SkinnedMeshRenderer skin = list[i];
 
                 // GetComponentInParent checks the head's own object first, so these are the head's
                 // bones and root bone, and the wear follows the head rig.
