@@ -53,11 +53,11 @@ public class Blob : MonoBehaviour
 
         void AddRigi(GameObject gameObject)
         {
-            Vector3 vector = new Vector3(Random.Range(min.x, max.x), Random.Range(min.y, max.y), Random.Range(min.z, max.z));
+            Vector3 randomPoint = new Vector3(Random.Range(min.x, max.x), Random.Range(min.y, max.y), Random.Range(min.z, max.z));
             var rigidb = gameObject.AddComponent<Rigidbody>();
             // This gives speed 50 toward the random point, seen from the world origin. For
             // example, (3,4,0) becomes (30,40,0). A zero vector would give NaN.
-            rigidb.velocity = (vector * 50) / vector.magnitude;
+            rigidb.velocity = (randomPoint * 50) / randomPoint.magnitude;
             // The list is rebuilt after the new Rigidbody is added so that it includes it.
             blobs = blooob.transform.GetChildrenWithComponent<Rigidbody>().Select(x => x.GetComponent<Rigidbody>()).ToArray();
             foreach (Collider col in gameObject.transform.GetComponentsInChildren<Collider>())
@@ -127,9 +127,9 @@ public class Blob : MonoBehaviour
             var min = blobMesh.bounds.min;
             var max = blobMesh.bounds.max;
             gameObject.AddComponent<DragRigidbody>();
-            Vector3 vector = new Vector3(Random.Range(min.x, max.x), Random.Range(min.y, max.y), Random.Range(min.z, max.z));
+            Vector3 randomPoint = new Vector3(Random.Range(min.x, max.x), Random.Range(min.y, max.y), Random.Range(min.z, max.z));
             var rigidb = gameObject.AddComponent<Rigidbody>();
-            rigidb.velocity = (vector * 50) / vector.magnitude;
+            rigidb.velocity = (randomPoint * 50) / randomPoint.magnitude;
             blobs = blooob.transform.GetChildrenWithComponent<Rigidbody>().Select(x => x.GetComponent<Rigidbody>()).ToArray();
         }
 
