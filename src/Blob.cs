@@ -239,9 +239,8 @@ public class Blob : MonoBehaviour
         
         // The effect is detached so the shrink does not shrink it.
         pressFx.transform.parent = null;
-        Transform blobTransform;
-        (blobTransform = transform).localScale = Vector3.one;
-        blobTransform.DOScale(Vector3.zero, 0.5f);
+        transform.localScale = Vector3.one;
+        transform.DOScale(Vector3.zero, 0.5f);
 
         pressFx.gameObject.SetActive(true);
     }

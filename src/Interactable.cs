@@ -60,21 +60,12 @@ public partial class Interactable : MonoBehaviour
             this.enabled = false;
             this.isDone = false;
             base.GetComponent<Collider>().enabled = false;
-            UnityEvent triggerEvent = this.onTriggerEnter;
-            if (triggerEvent != null)
-            {
-                triggerEvent.Invoke();
-            }
+            this.onTriggerEnter?.Invoke();
             base.GetComponent<IInteractable>()?.Interact();
             UnityEngine.Object.Destroy(base.gameObject, 0.5f);
             return;
         }
-        UnityEvent enterEvent = this.onTriggerEnter;
-        if (enterEvent == null)
-        {
-            return;
-        }
-        enterEvent.Invoke();
+        this.onTriggerEnter?.Invoke();
     }
 
     public void OnTriggerStay(Collider other)
@@ -85,12 +76,7 @@ public partial class Interactable : MonoBehaviour
         {
             base.GetComponent<Collider>().enabled = false;
             base.GetComponent<IInteractable>()?.Interact();
-            UnityEvent triggerEvent = this.onTriggerEnter;
-            if (triggerEvent == null)
-            {
-                return;
-            }
-            triggerEvent.Invoke();
+            this.onTriggerEnter?.Invoke();
         }
     }
 
