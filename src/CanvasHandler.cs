@@ -110,36 +110,36 @@ public class CanvasHandler : MonoBehaviour
 
     public void BakeBackground(Character character)
     {
-        CaptureAndBakeCharacter instantiate = GameManager.instance.captureAndBakeCharacter;
-        background.sprite = instantiate.captureSprite;
+        CaptureAndBakeCharacter capture = GameManager.instance.captureAndBakeCharacter;
+        background.sprite = capture.captureSprite;
         // Height keeps the teller rect's aspect at half the screenshot width. For example, a width
         // of 1024 and a 400x800 rect gives 512 * 800 / 400 = 1024 rows.
-        int height = (int)((instantiate.screenShotBack.width / 2f) * instantiate.teller.rect.height / instantiate.teller.rect.width);
-        instantiate.screenShotBack.height = height;
+        int height = (int)((capture.screenShotBack.width / 2f) * capture.teller.rect.height / capture.teller.rect.width);
+        capture.screenShotBack.height = height;
         for (int y = 0; y < height; y++)
         {
             // Only the left half is written. Each pixel there becomes itself plus the pixel half a
             // width to its right.
-            for (int x = 0; x < instantiate.screenShotBack.width / 2; x++)
+            for (int x = 0; x < capture.screenShotBack.width / 2; x++)
             {
-                int x2 = x + instantiate.screenShotBack.width / 2;
-                Color color = instantiate.screenShotBack.GetPixel(x, y);
-                Color color2 = instantiate.screenShotBack.GetPixel(x2, y);
+                int x2 = x + capture.screenShotBack.width / 2;
+                Color color = capture.screenShotBack.GetPixel(x, y);
+                Color color2 = capture.screenShotBack.GetPixel(x2, y);
                 // default(Color) is fully transparent black, so empty pixels count as white before
                 // the sum.
                 if (color == default(Color))
                     color = Color.white;
                 if (color2 == default(Color))
                     color2 = Color.white;
-                instantiate.screenShotBack.SetPixel(x, y, color + color2);
+                capture.screenShotBack.SetPixel(x, y, color + color2);
                 
             }
         }
 
         // SetPixel edits stay on the CPU copy until Apply uploads them.
-        instantiate.screenShotBack.Apply();
+        capture.screenShotBack.Apply();
         // The character is destroyed only after its capture has been merged.
-        instantiate.DestroyCharacter();
+        capture.DestroyCharacter();
     }
 
     public void HideLines()
