@@ -246,31 +246,31 @@ public class Shave : Procedure
         // hairSpawnPoints needs at least hairGroupsCount entries, otherwise indexing throws.
         for (int i = 0; i < hairGroupsCount; i++)
         {
-            GameObject hairSpawnPoint = Instantiate(hairPrefab.gameObject, hairSpawnPoints[i].position,
+            GameObject hairGroup = Instantiate(hairPrefab.gameObject, hairSpawnPoints[i].position,
                 hairSpawnPoints[i].rotation, transform);
 
             // SetParent keeps the world pose, so the group stays at its spawn point after moving
             // under the skin.
-            hairSpawnPoint.transform.SetParent(activeSkin.transform);
+            hairGroup.transform.SetParent(activeSkin.transform);
 
-            int childCount = hairSpawnPoint.transform.childCount;
+            int childCount = hairGroup.transform.childCount;
 
             for (int j = 0; j < childCount; j++)
             {
                 // Each child of a spawned group counts as one hair for completion.
-                hairSpawnPoint.transform.GetChild(j).localScale = Vector3.one;
+                hairGroup.transform.GetChild(j).localScale = Vector3.one;
 
-                remainHairs.Add(hairSpawnPoint.transform.GetChild(j));
+                remainHairs.Add(hairGroup.transform.GetChild(j));
             }
 
-            hairGroups.Add(hairSpawnPoint);
+            hairGroups.Add(hairGroup);
         }
 
         // Every active object tagged ShaverHair in the scene gets this scale, not only the ones
         // spawned in this call.
-        foreach (GameObject wax in GameObject.FindGameObjectsWithTag("ShaverHair"))
+        foreach (GameObject hair in GameObject.FindGameObjectsWithTag("ShaverHair"))
         {
-            wax.transform.localScale = new Vector3(0.008f, 0.008f, 0.008f);
+            hair.transform.localScale = new Vector3(0.008f, 0.008f, 0.008f);
         }
     }
 
