@@ -168,12 +168,12 @@ public class UIManager : MonoBehaviour
                     // Counting starts from the last stored target, not from the number on screen.
                     // For example, a stored 100 and a new value of 250 with counterTime 1 shows
                     // about 175 at 0.5s.
-                    var tempca = ruby ? tempRubyCount : tempCoinsCount;
+                    var startCount = ruby ? tempRubyCount : tempCoinsCount;
 
-                    var tempCount = tempca;
+                    var tempCount = startCount;
                     // The getter returns the fixed start value, and the setter writes tempCount,
                     // which OnUpdate formats into the label.
-                    DOTween.To(() => tempca, x => tempCount = x, value, counterTime).SetEase(Ease.Linear).OnUpdate(() =>
+                    DOTween.To(() => startCount, x => tempCount = x, value, counterTime).SetEase(Ease.Linear).OnUpdate(() =>
                     {
                         countText.text = ruby ? tempCount.ToString() : Helpers.FormatMoney(tempCount);
                     });
@@ -302,15 +302,15 @@ public class UIManager : MonoBehaviour
                     // The burst colour depends on the first player part, so currentPlayerParts
                     // must not be empty.
                     var demonColor = playerController.meshController.currentPlayerParts[0].GetComponent<PlayerPart>().GetBelt();
-                    var particle1 = VFXManager.instance.PlayVFX(ParticlePool.ParticleType.COIN_SMASH, moneyIcon.transform.position, new Vector3(0f, 180f, 0f), 0.1f, false);
-                    particle1.Settings.InitialColor = demonColor ? ColorsManager.instance.demonHorn : ColorsManager.instance.coinColor;
+                    var particle = VFXManager.instance.PlayVFX(ParticlePool.ParticleType.COIN_SMASH, moneyIcon.transform.position, new Vector3(0f, 180f, 0f), 0.1f, false);
+                    particle.Settings.InitialColor = demonColor ? ColorsManager.instance.demonHorn : ColorsManager.instance.coinColor;
                     InitData initData = new InitData
                     {
                         InitialVelocity = Vector3.zero,
                         SizeMultiplier = 0.22f
                     };
 
-                    particle1.InitializeParticle(initData);
+                    particle.InitializeParticle(initData);
 
                     AudioManager.PlaySound(AudioManager.ParticleExplosion, 0.7f, 0.9f, 1.2f);
 
@@ -381,8 +381,8 @@ public class UIManager : MonoBehaviour
 
                 var playerController = LevelManager.instance.playerController;
                 var demonColor = playerController.meshController.currentPlayerParts[0].GetComponent<PlayerPart>().GetBelt();
-                var particle1 = VFXManager.instance.PlayVFX(ParticlePool.ParticleType.COIN_SMASH, moneyIcon.transform.position, new Vector3(0f, 180f, 0f), 0.1f, false);
-                particle1.Settings.InitialColor = demonColor ? ColorsManager.instance.demonHorn : ColorsManager.instance.coinColor;
+                var particle = VFXManager.instance.PlayVFX(ParticlePool.ParticleType.COIN_SMASH, moneyIcon.transform.position, new Vector3(0f, 180f, 0f), 0.1f, false);
+                particle.Settings.InitialColor = demonColor ? ColorsManager.instance.demonHorn : ColorsManager.instance.coinColor;
 
                 InitData initData = new InitData
                 {
@@ -390,7 +390,7 @@ public class UIManager : MonoBehaviour
                     SizeMultiplier = 0.22f
                 };
 
-                particle1.InitializeParticle(initData);
+                particle.InitializeParticle(initData);
 
                 AudioManager.PlaySound(AudioManager.ParticleExplosion, 0.7f, 0.9f, 1.2f);
 
