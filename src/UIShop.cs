@@ -324,15 +324,15 @@ public class UIShop : MonoBehaviour
             for (int a = 0; a < categories[category].pages[i].pageUI.slots.Count; a++)
             {
                 string allItem = (i + 1) + "." + (a + 1);
-                var owned = false;
+                var banned = false;
                 for (int b = 0; bans != null && b < bans.Length; b++)
                 {
                     if (bans[b] == allItem)
                     {
-                        owned = true;
+                        banned = true;
                     }
                 }
-                if (!owned && !categories[category].pages[i].pageUI.slots[a].item.unlocked && !freeSlots.Contains(categories[category].pages[i].pageUI.slots[a]))
+                if (!banned && !categories[category].pages[i].pageUI.slots[a].item.unlocked && !freeSlots.Contains(categories[category].pages[i].pageUI.slots[a]))
                 {
                     freeSlots.Add(categories[category].pages[i].pageUI.slots[a]);
                 }
@@ -844,12 +844,12 @@ public class UIShop : MonoBehaviour
                 // Re-applies unlocks with the new entry appended in the ",category.page.item"
                 // format that LoadCategory matches.
                 LoadCategory(categories[currentCategory].selectedItem, AccountManager.OwnedSkins + "," + currentCategory + "." + (x + 1) + "." + i, currentCategory);
-                var anim2 = FindObjectOfType<Dashboard>().GetComponentsInChildren<Animator>(true);
+                var animators = FindObjectOfType<Dashboard>().GetComponentsInChildren<Animator>(true);
                 AudioManager.instance.PlaySFX("SKIN_UNLOCK");
-                for (var a = 0; a < anim2.Length; a++) 
+                for (var a = 0; a < animators.Length; a++) 
                 {
-                    if (anim2[a].gameObject.name != "Skins_Animator") continue;
-                    anim2[a].Play("SkinUnlock_Anim", -1, 0f);
+                    if (animators[a].gameObject.name != "Skins_Animator") continue;
+                    animators[a].Play("SkinUnlock_Anim", -1, 0f);
                 }
             }
         }
