@@ -22,7 +22,7 @@ public class UIShopSlot : MonoBehaviour, IPointerDownHandler, ISkin
     public Image curtain;
     public GameObject preview;
 
-    private Tween exitShopTween;
+    private Tween highlightTween;
 
     public int id => page.slots.IndexOf(this);
 
@@ -34,7 +34,7 @@ public class UIShopSlot : MonoBehaviour, IPointerDownHandler, ISkin
     // The delayed highlight must not run on a destroyed slot.
     void OnDestroy()
     {
-        exitShopTween.Kill();
+        highlightTween.Kill();
     }
 
     public void InitalizeSlot(UIShopItem fill)
@@ -131,7 +131,7 @@ public class UIShopSlot : MonoBehaviour, IPointerDownHandler, ISkin
             shop.audio.Slot(0);
 
             // Runs after the 0.4 s unselect fades started in the loop above.
-            exitShopTween = DOVirtual.DelayedCall(0.5f, () =>
+            highlightTween = DOVirtual.DelayedCall(0.5f, () =>
             {
                 HighlightSlot();
             });
