@@ -32,10 +32,10 @@ public class SpritePlayer : MonoBehaviour
     {
         // Faces along the camera's motion since the last move. lastCameraPosition changes only
         // when the camera moves.
-        Vector3 vector = Camera.main.transform.position - this.lastCameraPosition;
-        if (vector != Vector3.zero)
+        Vector3 cameraMotion = Camera.main.transform.position - this.lastCameraPosition;
+        if (cameraMotion != Vector3.zero)
         {
-            base.transform.forward = vector;
+            base.transform.forward = cameraMotion;
             this.lastCameraPosition = Camera.main.transform.position;
             return;
         }
