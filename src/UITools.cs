@@ -167,10 +167,10 @@ public partial class UITools : UIScreen
 	{
 		// Page 0's position is raised by the panel height and moved to world space. Half the
 		// height is then taken off, matching the offset ShowToolSkins uses.
-		Vector2 vector = UICells.manager.GetPosition(0, out var _) + new Vector2(0f, this.panel.rect.height);
-		vector = this.panel.parent.TransformPoint(vector);
-		vector -= new Vector2(0f, this.panel.rect.height / 2f);
-		this.panel.DOMove(vector, 0.3f, false);
+		Vector2 position = UICells.manager.GetPosition(0, out var _) + new Vector2(0f, this.panel.rect.height);
+		position = this.panel.parent.TransformPoint(position);
+		position -= new Vector2(0f, this.panel.rect.height / 2f);
+		this.panel.DOMove(position, 0.3f, false);
 	}
 
 	public void SaveData()
