@@ -32,8 +32,7 @@ public class Upgrade : ScriptableObject
     /// </summary>
     public float GetAutoUpgradeValue()
     {
-        float val = Mathf.Clamp(baseValue + (currentLevel) * 0.2f, 0, 3);
-        return val;
+        return Mathf.Clamp(baseValue + (currentLevel) * 0.2f, 0, 3);
     }
 }
 
