@@ -65,7 +65,7 @@ public class UIRateUs : UIScreen
             // The first attempt waits level^0.65/3 hours (level 10 → 4.47/3 ≈ 1.49 h). Later
             // attempts wait a fixed 2 h.
             float rateUsCooldownHrs = attempts == 0 ? Mathf.Pow(level, 0.65f) / 3 : 2;
-            lastRateUsTime = Utils.CurrentUnixTime + (float)(rateUsCooldownHrs * 60 * 60);
+            lastRateUsTime = Utils.CurrentUnixTime + rateUsCooldownHrs * 60 * 60;
         }
         else
             lastRateUsTime = 0;
